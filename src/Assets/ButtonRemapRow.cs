@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonRemapRow : MonoBehaviour
+{
+    public MultiText Label;
+    public UIButton[] Buttons;
+}

@@ -1,0 +1,10 @@
+namespace Steam
+{
+    public enum MessageType
+    {
+        Text,
+        Kick,
+        StartCharacterSelection,
+        GameplaySelectionUpdate
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Debug_FrameDisplay : MonoBehaviour
+{
+    public bool ShowFrames;
+    public int FrameCount;
+}

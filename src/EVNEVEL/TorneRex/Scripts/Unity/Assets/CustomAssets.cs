@@ -1,0 +1,30 @@
+using UnityEngine;
+using Quantum.Retimed.Assets;
+
+public class MissionAsset : ScriptableObject {
+    public Mission Value;
+}
+
+public class ModifierSettingAsset : ScriptableObject {
+    public ModifierSetting Value;
+}
+
+public class ParticleEffectSettingsAsset : ScriptableObject {
+    public ParticleEffectSettings Value;
+}
+
+public class PlayerSettingsAsset : ScriptableObject {
+    public PlayerSettings Value;
+}
+
+public class SoundEffectSettingsAsset : ScriptableObject {
+    public SoundEffectSettings Value;
+}
+
+public class TeamTournamentSettingsAsset : ScriptableObject {
+    public TeamTournamentSettings Value;
+}
+
+public class UISettingsAsset : ScriptableObject {
+    public UISettings Value;
+}

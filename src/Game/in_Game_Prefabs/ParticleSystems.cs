@@ -1,0 +1,9 @@
+using System;
+using Quantum;
+using UnityEngine;
+
+public class ParticleSystems : MonoBehaviour
+{
+  [NotNull] public ParticleSystem[] Systems;
+  public ParticleType Type;
+}

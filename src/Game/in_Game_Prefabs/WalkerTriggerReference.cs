@@ -1,0 +1,8 @@
+using Quantum;
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class WalkerTriggerReference : MonoBehaviour
+{
+  public WalkerTrigger Settings;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class QuickChatSelection : MonoBehaviour
+{
+    public MultiText[] QuickChats;
+}

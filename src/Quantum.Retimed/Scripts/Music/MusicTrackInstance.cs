@@ -1,0 +1,45 @@
+using UnityEngine;
+using Quantum.Retimed.Assets;
+using Quantum.Retimed.Util;
+
+namespace Quantum.Retimed.Assets
+{
+    [System.Serializable]
+    public class MusicTrackInstance
+    {
+        public MusicTrack TrackSettings;
+
+        public float Start;
+
+        public float End;
+
+        public float FadeInDuration;
+
+        public float FadeOutDuration;
+
+        public float FadeVolume;
+
+        public float[] LayerVolumes = new float[5];
+
+        public float[] TargetLayerVolumes = new float[5];
+
+        public float[] LayerFadedSpeed = new float[5];
+
+        public MusicTrackInstance()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                LayerVolumes[i] = 1;
+                TargetLayerVolumes[i] = 1;
+                LayerFadedSpeed[i] = 1;
+            }
+        }
+
+        public string DebugString()
+        {
+            return $"TrackInstance {TrackSettings.name} start {Start} end {End} fadeIn {FadeInDuration} "
+                + $"fadeOut {FadeOutDuration} volume {FadeVolume} layerVolumes {LayerVolumes.ToDebugString()} "
+                + $"targetLayerVolumes {TargetLayerVolumes.ToDebugString()} layerFadeSpeed {LayerFadedSpeed.ToDebugString()}";
+        }
+    }
+}

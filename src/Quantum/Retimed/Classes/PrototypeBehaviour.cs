@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace DepricatedRetimed {
+    public abstract class PrototypeBehaviour : MonoBehaviour {
+    }
+}

@@ -1,0 +1,14 @@
+using Photon.Deterministic;
+using Quantum;
+using UnityEngine;
+
+
+
+//Local Components
+[LocalComponent(EntityTypes.ParticleEffect)]
+public unsafe class LocalParticleEffect
+{
+    public int AssetObjectID;
+    public ParticleSystems Systems;
+    
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Photon.Deterministic;
+using Quantum;
+using Spine.Unity;
+
+
+[LocalComponent(ComponentTypes.PlayerCharacter)]
+public class LocalPlayerAnimation
+{
+    public const int MAX_GHOST_COUNT = 30;
+
+    public CharacterAnimationType AppliedAnimation;
+    public bool AppliedDirection;
+
+    public FP landDuration;
+    public FP landTime;
+}

@@ -1,0 +1,6 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class)]
+public class Singleton : Attribute
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RagdollTest : MonoBehaviour
+{
+
+  // Start is called before the first frame update
+  void Start()
+  {
+  }
+
+}

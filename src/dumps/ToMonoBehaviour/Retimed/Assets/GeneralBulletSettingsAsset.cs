@@ -1,0 +1,7 @@
+using Quantum.Retimed.Assets;
+using UnityEngine;
+
+public class GeneralBulletSettingsAsset : ScriptableObject
+{
+    public GeneralBulletSettings Value;
+}

@@ -1,0 +1,7 @@
+using Quantum.Retimed.Assets;
+using UnityEngine;
+
+public class IcicleSettingsAsset : ScriptableObject
+{
+    public IcicleSettings Value;
+}
