@@ -51,7 +51,7 @@ public class CharacterOverlay : MonoBehaviour, IState
 		
 		if (MusicSystem.IsTrackPlayingOrScheduled(Game.Current.MenuMusic, pursuitTrack) == false)
 		{
-			Int32 scheduledTrackIndex = MusicSystem.SwitchMusic(Game.Current.MenuMusic, pursuitTrack);
+			var scheduledTrackIndex = MusicSystem.SwitchMusic(Game.Current.MenuMusic, pursuitTrack);
 			MusicSystem.SetLayerID(scheduledTrackIndex, 2);
 		}
 	}

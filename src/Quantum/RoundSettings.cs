@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Quantum;
+using Quantum.Retimed.Assets;
 using UnityEngine;
 namespace DepricatedRetimed {
     public class RoundSettings {

@@ -204,14 +204,14 @@ public class Game : MonoBehaviour {
 					roundState == RoundState.OutroActive);
 			}
 
-			CursorVisible = (!isInMenu && UIInput.InputType != EInputModeType.None) ||
-				(isInMenu && (PauseOverlayActive || isNonOverlayPlayState) && UIInput.InputType != EInputModeType.None);
+			CursorVisible = (!isInMenu && UIInput.InputType != InputType.None) ||
+				(isInMenu && (PauseOverlayActive || isNonOverlayPlayState) && UIInput.InputType != InputType.None);
 
 			bool cursorLocked =  isInMenu && !PauseOverlayActive && !isNonOverlayPlayState;
 			Cursor.visible = CursorVisible || UserSettings.ForceMouseCursorVisible;
 			Cursor.lockState = cursorLocked && !UserSettings.ForceMouseCursorVisible ? CursorLockMode.Locked : CursorLockMode.None;
 
-			if (Input.GetKeyDown(KeyCode.V) && UserSettings.ExhibitionMode)
+			if (UnityEngine.Input.GetKeyDown(KeyCode.V) && UserSettings.ExhibitionMode)
 				ChangeMainGameState(EGameState.AttractionScreen);
 
 			PauseOverlayActive = NextFramePauseOverlayActive;

@@ -21,7 +21,7 @@ public class StatsOverlay : MonoBehaviour, IState
 
 	void Update()
 	{
-		ReadOnlyCollection<Rewired.Player> rwPlayers = InputHandler.RewiredPlayers; //will call the construction if not done
+		ReadOnlyCollection<Rewired.Player> rwPlayers = InputHandler.RewiredPlayers.AsReadOnly(); //will call the construction if not done
 
 		if (Game.Current.ActiveWorld?.QuantumGame != null)
 		{

@@ -1,4 +1,5 @@
 using Quantum;
+using Quantum.Retimed.Assets;
 using UnityEngine;
 using System.IO;
 using MSLib.Linq;

@@ -140,7 +140,7 @@ public class QuantumRoom : MonoBehaviour, IState
         Game.ChangeMainGameState(EGameState.PrivateLobby);
     }
 
-    public void JoinPrivateLobbyInCharacterSelection(CloudRegionCode region, string room, bool waitForGameStart)
+    public void JoinPrivateLobbyInCharacterSelection(CloudRegionCode region, string room, bool waitForGameStart = false)
     {
         _joinRoom.Start(region, room, waitForGameStart);
         NetworkAction = ENetworkAction.JoinRoom;
@@ -593,7 +593,7 @@ public static class QuantumRoomHelper
     public const double MAX_TIME = 4294967.295;
     public const double HALF_MAX_TIME = 2147483.6475;
 
-    public static double AddTime(double baseTime, double addition)
+    public static double AddTime(this double baseTime, double addition)
     {
         double added = baseTime + addition;
         if (added > MAX_TIME)
@@ -604,7 +604,7 @@ public static class QuantumRoomHelper
         return added;
     }
 
-    public static double SubtractTime(double baseTime, double subtraction)
+    public static double SubtractTime(this double baseTime, double subtraction)
     {
         double subtr = baseTime - subtraction;
         if (subtr < 0)
@@ -615,7 +615,7 @@ public static class QuantumRoomHelper
         return subtr;
     }
 
-    public static bool IsBigger(double baseTime, double comparable)
+    public static bool IsBigger(this double baseTime, double comparable)
     {
         if (Math.Abs(baseTime - comparable) > HALF_MAX_TIME)
         {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Quantum;
 using UnityEngine;
 using Player = Rewired.Player;
+using Input = UnityEngine.Input;
 
 public class UIInput
 {

@@ -124,7 +124,7 @@ public class AssembleRoom: INetworkAction {
                 }
 
                 var  matchType     = QuantumRoom.GetRoomMatchType();
-                byte maxPlayerCount = QuantumRoomHelper.MaxPlayerCount(matchType);
+                byte maxPlayerCount = (byte)QuantumRoomHelper.MaxPlayerCount(matchType);
                 PhotonNetwork.room.MaxPlayers = maxPlayerCount;
                 room.IsVisible                = true;
                 if (PhotonNetwork.room.PlayerCount < _targetPlayerCount &&

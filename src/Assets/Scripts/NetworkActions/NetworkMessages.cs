@@ -25,7 +25,7 @@ public class NetworkMessages: MonoBehaviour, IState {
         ShowEventMessage(action.ErrorMessageTerm, action.ErrorCode);
     }
 
-    public void ShowEventMessage(string term, string errorCode) {
+    public void ShowEventMessage(string term, string errorCode = null) {
         if (!string.IsNullOrEmpty(term)) {
             Text.TermSuffix = string.IsNullOrEmpty(errorCode) ? "" : ("\r\n" + LocalizationManager.GetTranslation("Menu/Error", s => errorCode, true, 0, true, false, null));
             Text.Term    = term;
@@ -36,7 +36,7 @@ public class NetworkMessages: MonoBehaviour, IState {
         }
     }
 
-    public int ShowStatusMessage(string term, string postFix, bool animateDots) {
+    public int ShowStatusMessage(string term, string postFix, bool animateDots = true) {
         Text.TermSuffix               = postFix;
         Text.Term                     = term;
         DotsAnimation.enabled         = animateDots;

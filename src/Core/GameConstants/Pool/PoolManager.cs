@@ -6,6 +6,7 @@ using Quantum;
 using Quantum.Retimed.Assets;
 using UnityEngine;
 using DefaultNamespace;
+using Entity = MS.ECS.Entity;
 
 public class PoolManager
 {

@@ -66,7 +66,7 @@ public class SteamStatsWrapper : MonoBehaviour {
         }
     }
 
-    public static void IncrementStat(string name, int increment, bool applyIfNecessary) {
+    public static void IncrementStat(string name, int increment, bool applyIfNecessary = true) {
 		if(_initialized) {
             if (SteamUserStats.GetStat(name, out int currentValue))
             {
@@ -91,7 +91,7 @@ public class SteamStatsWrapper : MonoBehaviour {
         }
     }
 
-    public static void IncrementStat(string name, float increment, bool applyIfNecessary)
+    public static void IncrementStat(string name, float increment, bool applyIfNecessary = true)
     {
         if (_initialized)
         {

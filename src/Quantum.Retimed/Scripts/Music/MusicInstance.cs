@@ -28,18 +28,18 @@ namespace Quantum.Retimed.Assets
 		{
 			set
 			{
-				PauseStart = AudioSettings.dspTime;
-				TimeOffset = value - AudioSettings.dspTime;
+				PauseStart = UnityEngine.AudioSettings.dspTime;
+				TimeOffset = value - UnityEngine.AudioSettings.dspTime;
 			}
 			get
 			{
-				return AudioSettings.dspTime + TimeOffset;
+				return UnityEngine.AudioSettings.dspTime + TimeOffset;
 			}
 		}
 
 		public double ScheduleTimeToEngineTime(double scheduleTime)
 		{
-			return scheduleTime - CurrentScheduleTime + AudioSettings.dspTime;
+			return scheduleTime - CurrentScheduleTime + UnityEngine.AudioSettings.dspTime;
 		}
 
 		public List<MusicTrackInstance> Tracks = new List<MusicTrackInstance>();

@@ -2,7 +2,7 @@ using Photon.Deterministic;
 using Quantum;
 using UnityEngine;
 
-[LocalComponent(ComponentTypes.Bullet)]
+[LocalComponent(ComponentTypes.BulletComponent)]
 public class LocalBullet
 {
     public BulletReference Reference;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 
 //Local Components
-[LocalComponent(EntityTypes.ParticleEffect)]
+[LocalComponent(EntityTypes.SlowmotionParticleEffect)]
 public unsafe class LocalParticleEffect
 {
     public int AssetObjectID;

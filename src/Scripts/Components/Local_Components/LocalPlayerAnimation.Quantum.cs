@@ -4,7 +4,7 @@ using Quantum;
 using Spine.Unity;
 
 
-[LocalComponent(ComponentTypes.PlayerCharacter)]
+[LocalComponent(ComponentTypes.PlayerAnimation)]
 public class LocalPlayerAnimation
 {
     public const int MAX_GHOST_COUNT = 30;

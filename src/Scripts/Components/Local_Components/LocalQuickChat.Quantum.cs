@@ -2,7 +2,7 @@ using Photon.Deterministic;
 using Quantum;
 using UnityEngine;
 
-[LocalComponent(EntityTypes.QuickChat)]
+[LocalComponent(EntityTypes.Player)]
 public class LocalQuickChat
 {
     public Transform Root;

@@ -4,7 +4,7 @@ using Photon.Deterministic;
 using Quantum;
 
 
-[LocalComponent(ComponentTypes.Player)]
+[LocalComponent(ComponentTypes.Shots)]
 public class LocalShots
 {
     public List<SpriteRenderer> Bullets;

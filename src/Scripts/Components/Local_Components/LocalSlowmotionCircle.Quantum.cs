@@ -4,7 +4,7 @@ using UnityEngine;
 using MSLib;
 
 
-[LocalComponent(ComponentTypes.Slomotion)]
+[LocalComponent(ComponentTypes.SlowmotionCircle)]
 public class LocalSlowmotionCircle
 {
     public const float SCALE = 12;

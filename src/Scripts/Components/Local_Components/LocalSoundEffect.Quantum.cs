@@ -5,7 +5,7 @@ using UnityEngine;
 
 
 //Local Components
-[LocalComponent(EntityTypes.SoundEffect)]
+[LocalComponent(EntityTypes.SlowmotionSoundEffect)]
 public unsafe class LocalSoundEffect
 {
     public AudioSource Source;

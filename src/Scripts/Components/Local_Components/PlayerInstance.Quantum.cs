@@ -2,7 +2,7 @@ using Photon.Deterministic;
 using Quantum;
 using UnityEngine;
 
-[LocalComponent(ComponentTypes.PlayerCharacter)]
+[LocalComponent(ComponentTypes.PlayerAnimation)]
 public class PlayerInstance
 {
     public PlayerReferences Player;

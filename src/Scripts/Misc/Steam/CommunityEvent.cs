@@ -413,7 +413,7 @@ public class CommunityEvent : MonoBehaviour
 
                     InvokeOnGameplaySelectionUpdate(sel);
 
-                    if (sel.Search != Steam.GameplaySelection.ESearch.None)
+                    if (sel.Search != Steam.GameplaySelection.SearchState.None)
                     {
                         if (_messageID == -1)
                         {

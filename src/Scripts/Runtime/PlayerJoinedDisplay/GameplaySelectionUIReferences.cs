@@ -37,7 +37,7 @@ namespace Steam
       RoundModeText.gameObject.SetActive(enabledState > 2);
       RoundModeText.Term = GetRoundModeTerm(gameplay.RoundMode);
 
-      BOXText.gameObject.SetActive(enabledState > 3 && gameplay.RoundMode == RoundMode.Tournament);
+      BOXText.gameObject.SetActive(enabledState > 3 && gameplay.RoundMode == RoundMode.BestOf);
       BOXText.Term = gameplay.BOxTargetRoundWins == 1 ? "Menu/BO1" : (gameplay.BOxTargetRoundWins == 2 ? "Menu/BO3" : "Menu/BO5");
 
     }
@@ -46,13 +46,13 @@ namespace Steam
     {
       switch (mode)
       {
-        case RoundMode.SingleMap:
+        case RoundMode.SingleRound:
           return "Menu/SingleMap";
         case RoundMode.Championship:
           return "Menu/Championship";
-        case RoundMode.Tournament:
+        case RoundMode.BestOf:
           return "Menu/Tournament";
-        case RoundMode.Singleplayer:
+        case RoundMode.Story:
           return "Menu/Singleplayer";
         default:
           throw new System.ArgumentOutOfRangeException(nameof(mode), mode, null);

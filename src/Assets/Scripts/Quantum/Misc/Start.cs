@@ -16,7 +16,7 @@ public class QuantumStart : MonoBehaviour
 {
     public GameSettingsScriptableObject Assets;
     public MapData MapData;
-    public static Player[] Players;
+    public static Rewired.Player[] Players;
 
     void Awake()
     {

@@ -16,6 +16,7 @@ using Rewired;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Player = Quantum.Player;
+using Entity = Quantum.Entity;
 
 // ReSharper disable once CheckNamespace
 
@@ -74,7 +75,7 @@ public class QuantumWorld
     private bool _initialized;
 
     public QuantumWorld(RoundSettings settings, LevelReferences references, MapLink map, Camera mainCamera,
-        IngameUI ui, ReplayFile replayFile = null)
+        IngameUI ui = null, ReplayFile replayFile = null)
     {
         settings.Editor = Application.isEditor;
         settings.FollowFirstPlayer = UserSettings.FollowFirstPlayer;
@@ -423,7 +424,7 @@ public class QuantumWorld
 
             if (Extensions.Contains(Session.LocalPlayerIndices, (int) player->Fields.PlayerRef))
             {
-                int playerIndex = InputSystem.GetLocalInput(f, player->Fields.PlayerRef).DeviceIndex;
+                int playerIndex = Quantum.Retimed.Systems.InputSystem.GetLocalInput(f, player->Fields.PlayerRef).DeviceIndex;
                 if (ReInput.players.GetPlayer(playerIndex).controllers.hasMouse)
                 {
                     LocalComponents.MouseCursor.Player = player->EntityRef;
@@ -467,7 +468,7 @@ public class QuantumWorld
         TeleporterIterator teleporters = f.GetAllTeleporters();
         while (teleporters.Next())
         {
-            Teleporter* teleporter = teleporters.Current;
+            Quantum.Teleporter* teleporter = teleporters.Current;
 
             for (int i = 0; i < teleporter->Fields.PortalsSize; i++)
             {
@@ -614,7 +615,7 @@ public class QuantumWorld
 
                 break;
 
-            case EntityTypes.SlomotionSoundEffect:
+            case EntityTypes.SlowmotionSoundEffect:
                 SlowmotionSoundEffect* effect = (SlowmotionSoundEffect*) entity;
                 LocalSoundEffect localSoundEffect = LocalComponents.GetLocalSoundEffect(entityRef);
                 SoundEffectAsset soundAsset = UnityDB.FindAsset<SoundEffectAsset>(effect->Fields.SoundEffect.Id);
@@ -626,7 +627,7 @@ public class QuantumWorld
                 localSoundEffect.DefaultPitch = source.pitch;
                 break;
 
-            case EntityTypes.SlomotionParticleEffect:
+            case EntityTypes.SlowmotionParticleEffect:
                 SlowmotionParticleEffect* particleEffect = (SlowmotionParticleEffect*) entity;
                 LocalParticleEffect localParticleEffect = LocalComponents.GetLocalParticleEffect(entityRef);
 
@@ -762,11 +763,11 @@ public class QuantumWorld
             case EntityTypes.DestructionPiece:
                 Object.Destroy(LocalComponents.GetDestructionPieceReference(entityRef).gameObject);
                 break;
-            case EntityTypes.SlomotionParticleEffect:
+            case EntityTypes.SlowmotionParticleEffect:
                 LocalParticleEffect localParticle = LocalComponents.GetLocalParticleEffect(entityRef);
                 Game.Pool.ParticlePools.Return(localParticle.Systems, localParticle.AssetObjectID);
                 break;
-            case EntityTypes.SlomotionSoundEffect:
+            case EntityTypes.SlowmotionSoundEffect:
                 LocalSoundEffect localSoundEffect = LocalComponents.GetLocalSoundEffect(entityRef);
                 Game.Pool.AudioSources.Return(localSoundEffect.Source);
                 break;
@@ -1035,7 +1036,7 @@ public class QuantumWorld
         while (playerIterator.Next())
         {
             Player* p = playerIterator.Current;
-            int index = InputSystem.GetLocalInput(f, p->EntityIndex).DeviceIndex;
+            int index = Quantum.Retimed.Systems.InputSystem.GetLocalInput(f, p->EntityIndex).DeviceIndex;
             Rewired.Player rewiredPlayer = ReInput.players.GetPlayer(index);
             Rewired.Player.ControllerHelper controllers = rewiredPlayer.controllers;
 
@@ -1128,7 +1129,7 @@ public class QuantumWorld
         {
             Frame f = game.Frames.Current;
 
-            int playerIndex = InputSystem.GetLocalInput(f, index).DeviceIndex;
+            int playerIndex = Quantum.Retimed.Systems.InputSystem.GetLocalInput(f, index).DeviceIndex;
             Rewired.Player player = ReInput.players.GetPlayer(playerIndex);
 
             Vector2 direction = player.GetAxis2D((int) KeyCodes.Horizontal, (int) KeyCodes.Vertical);

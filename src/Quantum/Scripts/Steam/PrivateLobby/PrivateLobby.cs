@@ -399,7 +399,7 @@ public class PrivateLobby : MonoBehaviour, IPrivateLobby, IState
 					GameplaySelection selection = new GameplaySelection();
 					selection.Serialize(_stream);
 					PrivateLobbyCallback.InvokeOnGameplaySelectionUpdate(selection);
-					if(selection.Search != EPlayerSearch.Idle)
+					if(selection.Search != GameplaySelection.SearchState.None)
 					{
 						if(_messageID == -1)
 						{

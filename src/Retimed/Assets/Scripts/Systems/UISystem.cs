@@ -6,6 +6,9 @@ using Quantum.Retimed.Assets;
 using Quantum.Retimed.Commands;
 using Rewired;
 using TMPro;
+using System.Linq;
+using Input = UnityEngine.Input;
+using Player = Quantum.Player;
 
 public static unsafe partial class UISystem {
   public static readonly int[] QuickChatActions = {23, 21, 22, 24};
@@ -104,8 +107,8 @@ public static unsafe partial class UISystem {
 
   public static LocalScoreDisplay CreateScoreDisplay(Frame f, IngameUI ui, int teamID) {
     var settings       = f.RuntimeConfig.RoundSettings;
-    var teamMode       = settings.TeamMode == TeamMode.TeamMode;
-    var battleXMode    = settings.RoundMode == RoundMode.BOX;
+    var teamMode       = settings.TeamMode == TeamMode.Team;
+    var battleXMode    = settings.RoundMode == RoundMode.BestOf;
     var bestOfRounds   = settings.BOxTargetRoundWins;
     var storyMode      = settings.StoryMode;
     var storyDifficult = settings.StoryModeDifficulty;
@@ -208,7 +211,7 @@ public static unsafe partial class UISystem {
 
   public static void UpdateQuickChat(QuantumGame game, Frame f, int[] localPlayers, LocalComponents localComponents) {
     var settings = f.RuntimeConfig.RoundSettings;
-    if (settings.LevelMode == LevelMode.LevelMode) {
+    if (settings.LevelMode == LevelMode.ReplayFile) {
       return;
     }
 

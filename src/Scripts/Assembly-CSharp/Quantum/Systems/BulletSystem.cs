@@ -34,6 +34,30 @@ public static class BulletSystem {
     };
   }
   
+  public static unsafe void ApplyVisuals(Frame f, LocalComponents localComponents) {
+    BulletIterator bullets = f.GetAllBullets();
+    while (bullets.Next()) {
+      Bullet* bullet = bullets.Current;
+      BulletReference reference = localComponents.GetLocalBullet(bullet->EntityRef).Reference;
+      reference.transform.SetPositionAndRotation(bullet->Transform2D.Position.ToUnityVector3(), bullet->Transform2D.Rotation.ToUnityQuaternion());
+
+      InlineArrayListFPVector2 positions = bullet->BulletComponent.Positions;
+      int count = Mathf.Min(positions.Count, _cachedPositions.Length - 1);
+      float totalLength = 0;
+      for (int i = 1; i < count; i++) {
+        totalLength += (positions[i] - positions[i - 1]).Magnitude.AsFloat;
+      }
+
+      for (int i = 0; i < reference.LineRenderers.Length; i++) {
+        LineRenderer line = reference.LineRenderers[i];
+        line.enabled = i == 0 && count > 1;
+        if (line.enabled) {
+          SetLineRendererPositionsAndColors(line, positions, 0, count, totalLength, 0, 0);
+        }
+      }
+    }
+  }
+
   public static void MovePositions(FixedSizeList<Vector3> positions, FixedSizeList<int> segmentIndicies, float maxLength) {
     float totalLength = 0;
     int positionCount = positions.Count;

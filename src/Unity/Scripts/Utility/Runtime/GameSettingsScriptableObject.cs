@@ -78,7 +78,7 @@ public class GameSettingsScriptableObject : ScriptableObject {
             AnimationSettings = AnimationSettings.Value,
             AudioSettings = SoundEffectSettings.Value,
             ParticleSettings = ParticleSettings.Value,
-            DefaultEffectRegion = new EffectRegion {
+            DefaultEffectRegion = new Quantum.EffectRegion {
                 Setting = DefaultEffectRegion
             },
             IcicleSettings = IcicleSettings.Value,

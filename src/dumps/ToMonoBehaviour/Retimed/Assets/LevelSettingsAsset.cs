@@ -3,5 +3,5 @@ using UnityEngine;
 
 public class LevelSettingsAsset : ScriptableObject
 {
-    public LevelSettings Value;
+    public Quantum.Retimed.Assets.LevelSettings Value;
 }

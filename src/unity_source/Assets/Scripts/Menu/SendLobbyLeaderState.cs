@@ -22,7 +22,7 @@ public class SendLobbyLeaderState : MonoBehaviour, IState {
     var communityEvent = Game.Current.References.CommunityEvent;
 
     if (privateLobby.RemoteLobbyOwner() || communityEvent.RemoteLobbyOwner()) {
-      var searchState = Game.Current.References.QuantumRoom.IsRoomSearching() ? GameplaySelection.SearchState.Searching : GameplaySelection.SearchState.Idle;
+      var searchState = Game.Current.References.QuantumRoom.IsRoomSearching() ? GameplaySelection.SearchState.Searching : GameplaySelection.SearchState.None;
       GameplaySelection currentGameplay = new GameplaySelection(Game.Current.State, Game.Current.PlayRoundSettings, UserSettings.MatchType, searchState);
 
       if (!currentGameplay.Equals(_lastSentGameplay)) {

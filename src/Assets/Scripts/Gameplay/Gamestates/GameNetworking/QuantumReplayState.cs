@@ -79,7 +79,7 @@ public class QuantumReplayState : MonoBehaviour, IState
         var replayFile = db.LoadFrom<ReplayFile>(replayFileContent);
 
         var RoundSettings = replayFile.RuntimeConfig.RoundSettings;
-        RoundSettings.LevelMode = Quantum.Retimed.Assets.LevelMode.REPLAY;
+        RoundSettings.LevelMode = Quantum.Retimed.Assets.LevelMode.ReplayFile;
 
         Level = Level.CreateLevel(RoundSettings, Game.Current.References.Camera, replayFile);
 

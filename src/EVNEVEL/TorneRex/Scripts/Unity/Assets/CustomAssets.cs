@@ -18,7 +18,7 @@ public class PlayerSettingsAsset : ScriptableObject {
 }
 
 public class SoundEffectSettingsAsset : ScriptableObject {
-    public SoundEffectSettings Value;
+    public Quantum.Retimed.Assets.SoundEffectSettings Value;
 }
 
 public class TeamTournamentSettingsAsset : ScriptableObject {
@@ -26,5 +26,5 @@ public class TeamTournamentSettingsAsset : ScriptableObject {
 }
 
 public class UISettingsAsset : ScriptableObject {
-    public UISettings Value;
+    public Quantum.Retimed.Assets.UISettings Value;
 }

@@ -58,7 +58,7 @@ public static class MusicSystem
 
     public static void Pause(MusicInstance music)
     {
-        music.PauseStart = AudioSettings.dspTime;
+        music.PauseStart = UnityEngine.AudioSettings.dspTime;
 
         for (var sampleIndex = 0; sampleIndex < music.Samples.Count; sampleIndex++)
         {
@@ -68,7 +68,7 @@ public static class MusicSystem
 
     public static void UnPause(MusicInstance music, bool isReplay)
     {
-        music.TimeOffset += music.PauseStart - AudioSettings.dspTime;
+        music.TimeOffset += music.PauseStart - UnityEngine.AudioSettings.dspTime;
 
         for (var sampleIndex = 0; sampleIndex < music.Samples.Count; sampleIndex++)
         {
@@ -279,7 +279,7 @@ public static class MusicSystem
         return track;
     }
 
-    public static MusicTrackInstance FadeToLayerID(this MusicTrackInstance track, int id, float fadeDuration)
+    public static MusicTrackInstance FadeToLayerID(this MusicTrackInstance track, int id, float fadeDuration = 1f)
     {
         if (track == null)
             return null;

@@ -34,7 +34,7 @@ public static class TimeSystem
                 localSlomotionCircle.SoundLoop.volume = Game.Assets.AudioSettings.SlomotionBubbleLoopVolume;
                 localSlomotionCircle.SoundStart.Play();
 
-                localSlomotionCircle.SoundLoop.PlayScheduled(AudioSettings.dspTime + 0.125);
+                localSlomotionCircle.SoundLoop.PlayScheduled(UnityEngine.AudioSettings.dspTime + 0.125);
             }
 
             if (!slomotionCircle->IsActive && localSlomotionCircle.TweenExpanding)

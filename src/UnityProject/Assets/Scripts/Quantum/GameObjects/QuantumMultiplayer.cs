@@ -425,7 +425,7 @@ public class QuantumMultiplayer : MonoBehaviour, IState
             {
                 var roundSettings = new RoundSettings()
                 {
-                    LevelMode = LevelMode.QUANTUM
+                    LevelMode = LevelMode.Stage
                 };
 
                 var map = new Quantum.MapLink

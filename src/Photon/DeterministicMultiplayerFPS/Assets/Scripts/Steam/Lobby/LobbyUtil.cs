@@ -41,7 +41,7 @@ namespace Steam {
         _stream.WriteByte((byte)TeamMode);
         _stream.WriteByte((byte)MatchType);
         _stream.WriteByte((byte)Search);
-      }
+      } else {
 
       State        = (EGameState)_stream.ReadByte();
       RoundMode    = (RoundMode) _stream.ReadByte();
@@ -49,6 +49,7 @@ namespace Steam {
       TeamMode     = (TeamMode)  _stream.ReadByte();
       MatchType    = (EMatchType)_stream.ReadByte();
       Search       = (SearchState)  _stream.ReadByte();
+      }
     }
   }
 
@@ -65,7 +66,7 @@ namespace Steam {
       _stream.Position = 0;
       _stream.Writing  = true;
 
-      _stream.WriteByte((byte)LobbyMessageType.StartCharacterSelection);
+      _stream.WriteByte((byte)MessageType.StartCharacterSelection);
       _stream.WriteByte((byte)region);
       _stream.WriteString(roomID);
       settings.Serialize(_stream);
@@ -77,7 +78,7 @@ namespace Steam {
       _stream.Position = 0;
       _stream.Writing  = true;
 
-      _stream.WriteByte((byte)LobbyMessageType.GameplaySelection);
+      _stream.WriteByte((byte)MessageType.GameplaySelectionUpdate);
       gameplay.Serialize(_stream);
       
       SteamMatchmaking.SendLobbyChatMsg(lobby, _dataBuffer,(Mathf.CeilToInt(_stream.Position / 8f)));

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Physics2DUtil;
 using System.Linq;
 using Quantum.Retimed.Util;
 
@@ -12,8 +11,8 @@ public class ConvexHullTest : MonoBehaviour
   // Update is called once per frame
   void Update()
   {
-    ConvexHull = Physics2DUtil.Physics2DUtil.GetConvexHull(Points.Select(t => (Vector2)t.position));
-    Rectangle = Physics2DUtil.Physics2DUtil.GetSmallestEnclosingRectangle(ConvexHull);
+    ConvexHull = Physics2DUtil.GetConvexHull(Points.Select(t => (Vector2)t.position));
+    Rectangle = Physics2DUtil.GetSmallestEnclosingRectangle(ConvexHull);
   }
 
   void OnDrawGizmos()
@@ -34,8 +33,8 @@ public class ConvexHullTest : MonoBehaviour
     }
 
     Gizmos.color = Color.red;
-    var p1 = MathUtil.MathUtil.RadRotate(new Vector2(-Rectangle.Extents.x, Rectangle.Extents.y), Rectangle.Angle);
-    var p2 = MathUtil.MathUtil.RadRotate(Rectangle.Extents, Rectangle.Angle);
+    var p1 = MathUtil.RadRotate(new Vector2(-Rectangle.Extents.x, Rectangle.Extents.y), Rectangle.Angle);
+    var p2 = MathUtil.RadRotate(Rectangle.Extents, Rectangle.Angle);
     var p3 = Rectangle.Center + p2;
     var p4 = Rectangle.Center - p2;
     var p5 = Rectangle.Center + p1;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Physics2DUtil;
 
 public class IntersectLineTriangleTest : MonoBehaviour
 {
@@ -19,10 +18,10 @@ public class IntersectLineTriangleTest : MonoBehaviour
 
   public void Update()
   {
-    ColliderPoints = Physics2DUtil.Physics2DUtil.GetVerticiesFromPolygonCollider(Collider);
-    ConvexPoints = Physics2DUtil.Physics2DUtil.GetConvexVerticiesFromPolygonCollider(Collider);
+    ColliderPoints = Physics2DUtil.GetVerticiesFromPolygonCollider(Collider);
+    ConvexPoints = Physics2DUtil.GetConvexVerticiesFromPolygonCollider(Collider);
 
-    Collided = Physics2DUtil.Physics2DUtil.CircleInsideTriangle(ColliderPoints[0], ColliderPoints[1], ColliderPoints[2],
+    Collided = Physics2DUtil.CircleInsideTriangle(ColliderPoints[0], ColliderPoints[1], ColliderPoints[2],
       CircleCenter.position, Radius);
 
   }

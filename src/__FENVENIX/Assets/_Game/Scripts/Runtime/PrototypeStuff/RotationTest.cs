@@ -14,16 +14,16 @@ public class RotationTest : MonoBehaviour
     switch (input)
     {
       case  Input.Angle:
-        Direction = MathUtil.MathUtil.DirectionFromAngle(Angle);
-        Rotation = MathUtil.MathUtil.RotationFromAngle(Angle);
+        Direction = MathUtil.DirectionFromAngle(Angle);
+        Rotation = MathUtil.RotationFromAngle(Angle);
         break;
       case Input.Direciton:
-        Angle = MathUtil.MathUtil.AngleFromDirection(Direction);
-        Rotation = MathUtil.MathUtil.RotationFromDirection(Direction);
+        Angle = MathUtil.AngleFromDirection(Direction);
+        Rotation = MathUtil.RotationFromDirection(Direction);
         break;
       case Input.Rotation:
-        Angle = MathUtil.MathUtil.AngleFromRotation(Rotation);
-        Direction = MathUtil.MathUtil.DirectionFromRotation(Rotation);
+        Angle = MathUtil.AngleFromRotation(Rotation);
+        Direction = MathUtil.DirectionFromRotation(Rotation);
         break;
     }
 

@@ -128,6 +128,6 @@ public class SpineTest : MonoBehaviour
       return new string[] { };
     }
 
-    return SkeletonAnimation.SkeletonDataAsset.GetSkeletonData(false).Animations.ToArray().Select(a => a.Name);
+    return SkeletonAnimation.SkeletonDataAsset.GetSkeletonData(false).Animations.ToArray().Select(a => a.Name).ToArray();
   }
 }

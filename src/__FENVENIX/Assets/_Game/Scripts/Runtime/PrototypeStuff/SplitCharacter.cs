@@ -11,7 +11,7 @@ public class SplitCharacter : MonoBehaviour
 
   void Update()
   {
-    if(Input.GetKeyDown(KeyCode.S))
+    if(UnityEngine.Input.GetKeyDown(KeyCode.S))
     {
       var mesh = GetComponent<MeshFilter>().mesh;
       var materials = GetComponent<MeshRenderer>().sharedMaterials;

@@ -200,7 +200,7 @@ public class PauseOverlay : MonoBehaviour, IState
             Game.Current.IsNavigatingBack = true;
             Game.Current.PauseState.NavigationStack.Clear();
             Game.Current.PauseState.NextGameStates.Clear();
-            Game.Current.InternalChangeGameState(Game.Current.PauseState, EGameState.None, stopExitTransition: true);
+            Game.Current.InternalChangeGameState(Game.Current.PauseState, EGameState.None, true, false);
 
             Game.Current.NextFramePauseOverlayActive = false;
             Game.Current.IsNavigatingBack = false;
@@ -222,14 +222,14 @@ public class PauseOverlay : MonoBehaviour, IState
         ResetOverlayState();
     }
 
-    public static void OnPausePressed(Player player)
+    public static void OnPausePressed(Rewired.Player player)
     {
         Type = PauseType.Pause;
         Game.Current.ActiveOverlayPlayer = player;
         OpenStartPage();
     }
 
-    public static void OnControllerDisconnected(Player player, string name)
+    public static void OnControllerDisconnected(Rewired.Player player, string name)
     {
         Type = PauseType.ControllerDisconnect;
         ActivePlayerName = name;

@@ -20,7 +20,7 @@ public class PlayerSelectionButton : UIButton
     private Texture2D _avatarTexture;
     private bool IsSelected;
 
-    public void Init(CSteamID lobbyID, CSteamID playerID, bool isSelected)
+    public void Init(CSteamID lobbyID, CSteamID playerID, bool isSelected = false)
     {
         IsSelected = isSelected;
         if (PlayerID != playerID)

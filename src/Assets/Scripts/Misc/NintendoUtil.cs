@@ -1,0 +1,11 @@
+public static class NintendoUtil
+{
+	public static void Init()
+	{
+	}
+
+	public static bool HasWordProfanity(string word)
+	{
+		return false;
+	}
+}

@@ -1,0 +1,9 @@
+public enum ENetworkAction {
+    Idle,
+    ConnectToPhotonAndGoToOnlineMenu,
+    JoinRoom,
+    SearchRoom,
+    AssembleRoom,
+    CreateRoom,
+    RejoinNewRoom,
+}

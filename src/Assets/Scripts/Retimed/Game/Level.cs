@@ -1,0 +1,134 @@
+using Quantum;
+using Quantum.Retimed.Assets;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public class Level
+{
+    public RoundSettings Settings;
+    public Camera Camera;
+    public ReplayFile ReplayFile;
+    public LevelInfo Info;
+    public LevelReferences References;
+    public QuantumWorld World;
+
+    public static Level CreateLevel(RoundSettings settings, Camera camera, ReplayFile replayFile = null)
+    {
+        Level level = new Level
+        {
+            Settings = settings,
+            Camera = camera,
+            ReplayFile = replayFile,
+            Info = Game.Assets.LevelSettings.Levels[settings.LevelIndex]
+        };
+
+        SceneManager.LoadScene(level.Info.LevelName, LoadSceneMode.Additive);
+        level.TryCreateWorld();
+        return level;
+    }
+
+    private bool TryCreateWorld()
+    {
+        if (World != null)
+        {
+            return true;
+        }
+
+        if (References == null)
+        {
+            Scene scene = SceneManager.GetSceneByName(Info.LevelName);
+            if (!scene.isLoaded)
+            {
+                return false;
+            }
+
+            foreach (GameObject root in scene.GetRootGameObjects())
+            {
+                References = root.GetComponentInChildren<LevelReferences>(true);
+                if (References != null)
+                {
+                    break;
+                }
+            }
+
+            if (References == null)
+            {
+                return false;
+            }
+        }
+
+        CreateWorld();
+        return true;
+    }
+
+    private void CreateWorld()
+    {
+        IngameUI ui = Game.Assets.IngameUI != null ? Object.Instantiate(Game.Assets.IngameUI) : null;
+        MapLink map = new MapLink { Guid = Info.GUID };
+        World = new QuantumWorld(Settings, References, map, Camera, ui, ReplayFile);
+        Game.Current.ActiveWorld = World;
+    }
+
+    private void DestroyWorld()
+    {
+        if (World == null)
+        {
+            return;
+        }
+
+        World.Destroy();
+        if (Game.Current.ActiveWorld == World)
+        {
+            Game.Current.ActiveWorld = null;
+        }
+
+        World = null;
+    }
+
+    public void Update(UIInput input, float speed = 1)
+    {
+        if (TryCreateWorld())
+        {
+            World.Update(speed);
+        }
+    }
+
+    public void Reload()
+    {
+        DestroyWorld();
+        TryCreateWorld();
+    }
+
+    public void Destroy()
+    {
+        DestroyWorld();
+        References = null;
+        SceneManager.UnloadSceneAsync(Info.LevelName);
+    }
+
+    public bool TrySettingNewReplayPosition(float time)
+    {
+        if (World?.Session == null)
+        {
+            return false;
+        }
+
+        return TrySettingReplayFrame(Mathf.FloorToInt(time * World.Session.SessionConfig.UpdateFPS));
+    }
+
+    public bool TrySettingReplayFrame(int frame)
+    {
+        if (World?.Session == null || frame < World.Session.FrameVerified.Number)
+        {
+            return false;
+        }
+
+        while (World.Session.FrameVerified.Number < frame && !World.Session.IsReplayFinished)
+        {
+            World.Session.Update(1f / World.Session.SessionConfig.UpdateFPS);
+        }
+
+        return true;
+    }
+}

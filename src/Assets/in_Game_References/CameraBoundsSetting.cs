@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CameraBoundsSetting
+{
+	public Bounds2D MaxBounds;
+}

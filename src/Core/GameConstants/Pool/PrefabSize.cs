@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct PrefabSize
+{
+    public string GUID;
+    public string Name;
+    public int Size;
+}

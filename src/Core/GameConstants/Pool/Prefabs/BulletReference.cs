@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BulletReference : MonoBehaviour
+{
+    public SpriteRenderer Renderer;
+    public LineRenderer[] LineRenderers;
+}

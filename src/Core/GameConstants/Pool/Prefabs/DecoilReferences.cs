@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DecoilReferences : MonoBehaviour
+{
+    public SpriteRenderer Background;
+    public SpriteRenderer Foreground;
+}

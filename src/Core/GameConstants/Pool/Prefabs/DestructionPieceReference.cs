@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DestructionPieceReference : MonoBehaviour
+{
+    public MeshFilter Filter;
+    public MeshRenderer Renderer;
+}

@@ -1,0 +1,6 @@
+public enum EForeActiveElement
+{
+    Never,
+    ControllerOnly,
+    Allways,
+}

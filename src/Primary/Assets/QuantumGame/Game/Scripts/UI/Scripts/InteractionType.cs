@@ -1,0 +1,6 @@
+public enum InteractionType
+{
+    All,
+    ControllerOnly,
+    MouseOnly,
+}

@@ -1,0 +1,7 @@
+public enum NavigationDirection
+{
+    Right,
+    Left,
+    Up,
+    Down,
+}

@@ -1,0 +1,6 @@
+public enum NavigationMode
+{
+    Automatic,
+    Explicit,
+    None,
+}

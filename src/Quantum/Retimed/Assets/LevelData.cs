@@ -1,0 +1,5 @@
+namespace Quantum.Retimed.Assets {
+    public class LevelData : AssetObject {
+        public CameraPosition DefaultPosition;
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Quantum.Retimed.Assets {
+    [Serializable]
+    public class ModifierSetting {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quantum.Retimed.Assets {
+    public enum TeamMode : byte {
+        None,
+        Duel,
+        Team
+    }
+}

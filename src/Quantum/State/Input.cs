@@ -1,0 +1,8 @@
+namespace Quantum
+{
+    public struct Input
+    {
+        public ulong GameData;
+        public ulong UIData;
+    }
+}

@@ -1,0 +1,5 @@
+public enum InputActionCategory
+{
+    Action = 0,
+    UI = 1,
+}

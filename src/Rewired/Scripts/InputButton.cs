@@ -1,0 +1,5 @@
+public enum InputButton
+{
+    Join = 7,
+    Invite = 19,
+}

@@ -1,0 +1,7 @@
+public enum InputType
+{
+    None,
+    Mouse,
+    Keyboard,
+    Controller,
+}

@@ -1,0 +1,7 @@
+using Quantum;
+
+public class BulletSettingAsset : AssetBase {
+    public int SortingLayer;
+    public int SortOrder;
+    public float TrailWidth;
+}

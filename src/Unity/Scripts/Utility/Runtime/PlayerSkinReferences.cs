@@ -1,0 +1,6 @@
+public class PlayerSkinReferences
+{
+    public CharacterSkin BaseSkin;
+    public Subskin Subskin;
+    public ColorSkin Color;
+}
