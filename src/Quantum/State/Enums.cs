@@ -16,10 +16,10 @@ namespace Quantum
 
     public enum DeathState : byte
     {
+        Alive,
         BornTwo,
         BornOne,
         Retired,
-        Alive,
         Dying,
         Dead
     }

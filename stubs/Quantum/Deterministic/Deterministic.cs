@@ -90,20 +90,6 @@ namespace Photon.Deterministic
 
 	public static class DeterministicLog
 	{
-		static Action<string> _info = Console.WriteLine, _warn = Console.WriteLine, _error = Console.Error.WriteLine;
-		static Action<Exception> _exception = e => Console.Error.WriteLine(e);
-
-		public static void Init(Action<string> info, Action<string> warn, Action<string> error, Action<Exception> exception)
-		{
-			_info = info;
-			_warn = warn;
-			_error = error;
-			_exception = exception;
-		}
-
-		public static void Info(object message) => _info?.Invoke(message?.ToString());
-		public static void Warn(object message) => _warn?.Invoke(message?.ToString());
-		public static void Error(object message) => _error?.Invoke(message?.ToString());
-		public static void Exception(Exception exception) => _exception?.Invoke(exception);
+		public static void Init(Action<string> info, Action<string> warn, Action<string> error, Action<Exception> exception) => Quantum.Log.Init(info, warn, error, exception);
 	}
 }

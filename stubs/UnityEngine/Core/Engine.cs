@@ -403,6 +403,24 @@ namespace UnityEngine
 			return s_fields[type] = l.ToArray();
 		}
 
+		internal static void InitSerializedFields(object obj, int depth = 0)
+		{
+			foreach (var f in Fields(obj.GetType()))
+			{
+				var t = f.FieldType;
+				if (CopyAll(f.DeclaringType) || f.GetValue(obj) != null || depth > 7) continue;
+				if (t == typeof(string)) f.SetValue(obj, "");
+				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+				else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && (t.Attributes & TypeAttributes.Serializable) != 0 && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					var v = Activator.CreateInstance(t);
+					InitSerializedFields(v, depth + 1);
+					f.SetValue(obj, v);
+				}
+			}
+		}
+
 		static bool Serializable(Type t)
 		{
 			if (t.IsArray) return Serializable(t.GetElementType());

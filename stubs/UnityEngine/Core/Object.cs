@@ -127,6 +127,7 @@ namespace UnityEngine
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { r.m_Type0, r.m_Type1 }) if (t != null && GetComponent(t) == null) AddComponent(t);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Engine.InitSerializedFields(c);
 			c.m_go = this;
 			m_comps.Add(c);
 			Engine.Refresh(c);
@@ -217,6 +218,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Engine.InitSerializedFields(so);
 			Engine.CallMessage(so, "Awake");
 			Engine.CallMessage(so, "OnEnable");
 			return so;
