@@ -67,6 +67,7 @@ public class UIInput
         HoldNavigateRight = HoldNavigateLeft = HoldNavigateUp = HoldNavigateDown = false;
         NavigateHorizontal = NavigateVertical = 0;
         MouseDown = MouseUp = Mouse = false;
+        AnyInput = AnyButton = false;
     }
 
     public void ResetMouse()

@@ -1,0 +1,13 @@
+using UnityEngine.SceneManagement;
+
+public static class ProjectScenes
+{
+	public const string Bootstrap = "Bootstrap";
+	public const string Main = "Main";
+
+	public static void Register()
+	{
+		SceneManager.RegisterScene(Bootstrap, BootstrapScene.Build);
+		SceneManager.RegisterScene(Main, MainScene.Build);
+	}
+}
