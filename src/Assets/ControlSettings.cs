@@ -21,7 +21,7 @@ public class ControlSettings : MonoBehaviour, IState
 	{
 		MouseSensitivity.Value    = Mathf.RoundToInt(UserSettings.MouseSensitivity * 100.0f);
 		DashInAimDirection.Value  = UserSettings.DashInAimDirection;
-		ResetRemappingButton.Inactive = ControllerButtonRemap.AreCurrentMapsDefault();
+		ResetRemappingButton.Inactive = ButtonRemap.AreCurrentMapsDefault();
 	}
 
 	public void StateEnter(EGameState previousState, EGameState currentState)
@@ -64,10 +64,10 @@ public class ControlSettings : MonoBehaviour, IState
 
 	public void ResetControlRemapping()
 	{
-		ControllerButtonRemap.Player0.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Keyboard);
-		ControllerButtonRemap.Player0.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Mouse);
+		ButtonRemap.KeyboardPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Keyboard);
+		ButtonRemap.KeyboardPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Mouse);
 		Rewired.ReInput.userDataStore.Save();
-		ResetRemappingButton.Inactive = ControllerButtonRemap.AreCurrentMapsDefault();
+		ResetRemappingButton.Inactive = ButtonRemap.AreCurrentMapsDefault();
 	}
 
 	public void Init()

@@ -16,5 +16,6 @@ public static class MainScene
 		Transform canvas = SceneBuilder.Child(root.transform, "Canvas").transform;
 		canvas.localScale = Vector3.one * SceneBuilder.UI_SCALE;
 		MenuScreens.Build(canvas);
+		RemapScreens.Build(canvas);
 	}
 }

@@ -1,3 +1,4 @@
+using Quantum.Retimed.Assets;
 using TMPro;
 using UnityEngine;
 using static SceneBuilder;
@@ -19,15 +20,72 @@ public static class MenuScreens
 
 		CharacterOverlay overlay = Screen<CharacterOverlay>(canvas);
 		overlay.Background = (RectTransform)Child(overlay.transform, "Background").transform;
-		overlay.ActiveStates = new[] { EGameState.MainMenu, EGameState.LevelModeSelection, EGameState.Controls, EGameState.AudioSettings,
+		overlay.ActiveStates = new[] { EGameState.MainMenu, EGameState.LevelModeSelection, EGameState.TeamModeSelectionFreeForAll,
+			EGameState.RoundModeSelection, EGameState.BOxSelection, EGameState.Controls, EGameState.AudioSettings,
 			EGameState.ButtonRemap, EGameState.ControllerButtonRemap, EGameState.ReplaySelection };
 
-		Transform mainMenu = Panel(canvas, "MainMenu", EGameState.MainMenu).transform;
+		Transform mainMenu = Panel(overlay.transform, "MainMenu", EGameState.MainMenu).transform;
 		StateButton(mainMenu, "Menu/Play", EGameState.LevelModeSelection);
 		StateButton(mainMenu, "Menu/Replays", EGameState.ReplaySelection);
 		StateButton(mainMenu, "Menu/Controls", EGameState.Controls);
 		StateButton(mainMenu, "Menu/Audio", EGameState.AudioSettings);
 		Element<BackButton>(mainMenu, "Menu/Back");
+
+		Transform levelMode = Panel(overlay.transform, "LevelModeSelection", EGameState.LevelModeSelection).transform;
+		RoundSettingsButton(levelMode, "Menu/Story", EGameState.CharacterSelection, c =>
+		{
+			c.ChangeLevelMode = c.ChangeRoundMode = c.ChangeTeamMode = true;
+			c.LevelMode = LevelMode.Story;
+			c.RoundMode = RoundMode.StoryPreparation;
+		});
+		RoundSettingsButton(levelMode, "Menu/Versus", EGameState.TeamModeSelectionFreeForAll, c =>
+		{
+			c.ChangeLevelMode = true;
+			c.LevelMode = LevelMode.Versus;
+		});
+		RoundSettingsButton(levelMode, "Menu/Online", EGameState.OnlineModeSelection, c =>
+		{
+			c.ChangeLevelMode = true;
+			c.LevelMode = LevelMode.Online;
+		});
+		Element<BackButton>(levelMode, "Menu/Back");
+
+		Transform teamMode = Panel(overlay.transform, "TeamModeSelection", EGameState.TeamModeSelectionFreeForAll).transform;
+		RoundSettingsButton(teamMode, "Menu/FreeForAll", EGameState.RoundModeSelection, c => c.ChangeTeamMode = true);
+		RoundSettingsButton(teamMode, "Menu/Teams", EGameState.RoundModeSelection, c =>
+		{
+			c.ChangeTeamMode = true;
+			c.TeamMode = TeamMode.Team;
+		});
+		Element<BackButton>(teamMode, "Menu/Back");
+
+		RoundModeSelectionState roundModeState = Screen<RoundModeSelectionState>(overlay.transform);
+		Transform roundMode = Panel(roundModeState.transform, "Panel", EGameState.RoundModeSelection).transform;
+		RoundSettingsButton(roundMode, "Menu/SingleRound", EGameState.CharacterSelection, c => c.ChangeRoundMode = true);
+		RoundSettingsButton(roundMode, "Menu/BestOf", EGameState.BOxSelection, c =>
+		{
+			c.ChangeRoundMode = true;
+			c.RoundMode = RoundMode.BestOf;
+		});
+		UIButton championship = RoundSettingsButton(roundMode, "Menu/Championship", EGameState.CharacterSelection, c =>
+		{
+			c.ChangeRoundMode = true;
+			c.RoundMode = RoundMode.Championship;
+		});
+		roundModeState.SinglePlayerButtons = new[] { championship.gameObject };
+		Element<BackButton>(roundMode, "Menu/Back");
+
+		Transform bestOf = Panel(overlay.transform, "BOxSelection", EGameState.BOxSelection).transform;
+		for (int wins = 2; wins <= 4; wins++)
+		{
+			int targetWins = wins;
+			RoundSettingsButton(bestOf, "Menu/BestOf" + (wins * 2 - 1), EGameState.CharacterSelection, c =>
+			{
+				c.ChangeBOxTargetRoundWins = true;
+				c.BOxTargetRoundWins = targetWins;
+			});
+		}
+		Element<BackButton>(bestOf, "Menu/Back");
 
 		AudioSettings audio = Screen<AudioSettings>(canvas);
 		audio.Collection = Panel(audio.transform, "Panel", EGameState.AudioSettings, EGameState.IngameAudioSettings);

@@ -12,6 +12,9 @@ public static class ProjectAssets
 		assets.PoolSizes.AudioSources = 16;
 		assets.AudioSettings = CreateSoundEffectSettings();
 		assets.AudioSourcePrefab = Engine.Prefab(() => new GameObject("AudioSource").AddComponent<AudioSource>());
+		assets.UISettings.ControllerButtons = new Sprite[32];
+		for (int i = 0; i < assets.UISettings.ControllerButtons.Length; i++)
+			assets.UISettings.ControllerButtons[i] = SceneBuilder.BlankSprite("ControllerButton " + i);
 		assets.LevelSettings.Levels = new[] { new LevelInfo { GUID = "Level_Rooftops", LevelName = "Rooftops", DisplayName = "Rooftops" } };
 		return assets;
 	}

@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class ProjectScenes
@@ -7,6 +8,7 @@ public static class ProjectScenes
 
 	public static void Register()
 	{
+		Engine.ScriptExecutionOrder[typeof(Game)] = -100;
 		SceneManager.RegisterScene(Bootstrap, BootstrapScene.Build);
 		SceneManager.RegisterScene(Main, MainScene.Build);
 	}

@@ -43,7 +43,39 @@ public static class SceneBuilder
 		rect.sizeDelta = new Vector2(600, 100);
 		rect.localPosition = new Vector3(0, 300 - index * 120, 0);
 		element.Label = Text(element.transform, label);
+		Child(element.transform, "Background").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<ElementStyle>().Style = ButtonStyle;
+		if (element is BackButton)
+			Child(element.transform, "Glyph").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<ButtonDisplay>().Type = ButtonType.Abort;
 		return element;
+	}
+
+	static UIStyle _buttonStyle;
+
+	static UIStyle ButtonStyle
+	{
+		get
+		{
+			if (_buttonStyle == null)
+			{
+				_buttonStyle = Asset<UIStyle>("ButtonStyle");
+				_buttonStyle.Elements = new[]
+				{
+					new UIStyle.ElementStyleSettings
+					{
+						Type = UIStyle.ValueType.Color,
+						Color = new UIStyle.ElementColor { Default = Color.white, Hover = Color.yellow, Press = Color.gray, Inactive = Color.black }
+					}
+				};
+			}
+			return _buttonStyle;
+		}
+	}
+
+	public static Sprite BlankSprite(string name)
+	{
+		Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+		sprite.name = name;
+		return sprite;
 	}
 
 	public static UIButton Button(Transform parent, string label, UnityAction onClick)
@@ -59,6 +91,17 @@ public static class SceneBuilder
 		ChangeGameState change = button.gameObject.AddComponent<ChangeGameState>();
 		change.State = state;
 		button.OnButtonClick.AddListener(change.Execute);
+		return button;
+	}
+
+	public static UIButton RoundSettingsButton(Transform parent, string label, EGameState state, Action<ChangeRoundSettings> configure)
+	{
+		UIButton button = StateButton(parent, label, state);
+		ChangeRoundSettings change = button.gameObject.AddComponent<ChangeRoundSettings>();
+		configure(change);
+		button.OnButtonClick.RemoveAllListeners();
+		button.OnButtonClick.AddListener(change.Execute);
+		button.OnButtonClick.AddListener(button.GetComponent<ChangeGameState>().Execute);
 		return button;
 	}
 

@@ -160,17 +160,18 @@ namespace UnityEngine
 			}
 		}
 
+		public static readonly Dictionary<Type, int> ScriptExecutionOrder = new Dictionary<Type, int>();
+
 		static void Broadcast(string message)
 		{
+			var calls = new List<Component>();
 			foreach (var go in s_all.ToArray())
 			{
 				if (go.m_destroyed || !go.activeInHierarchy) continue;
-				for (int i = 0; i < go.m_comps.Count; i++)
-				{
-					var c = go.m_comps[i];
-					if (c.m_live && c.m_started && !c.m_destroyed && FindMessage(c.GetType(), message) != null) CallMessage(c, message);
-				}
+				foreach (var c in go.m_comps) if (FindMessage(c.GetType(), message) != null) calls.Add(c);
 			}
+			foreach (var c in ScriptExecutionOrder.Count == 0 ? (IEnumerable<Component>)calls : System.Linq.Enumerable.OrderBy(calls, c => ScriptExecutionOrder.TryGetValue(c.GetType(), out var o) ? o : 0))
+				if (c.m_live && c.m_started && !c.m_destroyed && c.m_go.activeInHierarchy) CallMessage(c, message);
 		}
 
 		internal static void BroadcastAll(string message, object arg = null)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI, UnityEngine.EventSystems and Canvas: holders of what the code sets; sliders clamp and fire onValueChanged.
+// Stand-in for UnityEngine.UI, UnityEngine.EventSystems and Canvas: holders of what the code sets; sliders clamp and fire onValueChanged; a vertical layout group stacks its children.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -175,5 +175,21 @@ namespace UnityEngine.UI
 	{
 		public bool ignoreLayout;
 		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+	}
+
+	public class VerticalLayoutGroup : UIBehaviour
+	{
+		public float spacing;
+
+		private void LateUpdate()
+		{
+			float y = ((RectTransform)transform).rect.yMax;
+			foreach (Transform child in transform)
+			{
+				if (!child.gameObject.activeSelf || !(child is RectTransform rect)) continue;
+				rect.localPosition = new Vector3(rect.localPosition.x, y - rect.sizeDelta.y * 0.5f, rect.localPosition.z);
+				y -= rect.sizeDelta.y + spacing;
+			}
+		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,88 +15,53 @@ namespace Retimed.Tests
 
 		public GameStateTests()
 		{
-			ResetStatics();
-			SceneManager.RegisterScene("Main", BuildMainScene);
-			SceneManager.LoadScene("Main");
-			for (int i = 0; i < 3; i++)
-				Engine.RunFrame(0.02f);
+			GameRun.Boot();
+			Game.Current.NavigateBack();
 			Assert.Equal(0, Engine.ExceptionCount);
+			_start = GameRun.Find<Startscreen>();
+			_roundMode = GameRun.Find<RoundModeSelectionState>();
+			_attraction = GameRun.Find<AttractionScreen>();
+			_autoReset = GameRun.Find<AutoReset>();
 			UserSettings.ExhibitionMode = true;
 		}
 
 		public void Dispose()
 		{
-			ResetStatics();
+			GameRun.Reset();
 			UserSettings.ExhibitionMode = false;
-		}
-
-		static void ResetStatics()
-		{
-			Engine.Reset();
-			Game.Current = null;
-			Game.Assets = null;
-			Game.Initiated = Game.StaticsInitiated = false;
-			LoadMainScene.BootstrapSceneActive = false;
-		}
-
-		void BuildMainScene()
-		{
-			GameObject root = new GameObject("Game");
-			Game game = root.AddComponent<Game>();
-			AssetsReferences assets = ScriptableObject.CreateInstance<AssetsReferences>();
-			assets.PoolSizes = ScriptableObject.CreateInstance<PoolSizes>();
-			assets.PoolSizes.Components = new int[0];
-			assets.LevelSettings = ScriptableObject.CreateInstance<LevelSettings>();
-			assets.LevelSettings.Levels = new[] { new LevelInfo { GUID = "level" } };
-			assets.AudioSettings = ScriptableObject.CreateInstance<SoundEffectSettings>();
-			GameSettingsScriptableObject settings = ScriptableObject.CreateInstance<GameSettingsScriptableObject>();
-			foreach (FieldInfo field in typeof(GameSettingsScriptableObject).GetFields())
-			{
-				if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
-					field.SetValue(settings, ScriptableObject.CreateInstance(field.FieldType));
-				else if (field.FieldType.IsArray)
-					field.SetValue(settings, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-			}
-			SetPrivate(game, "_assetsInspector", assets);
-			SetPrivate(game, "_gameSettings", settings);
-			game.References = root.AddComponent<MainSceneReferences>();
-			game.References.Camera = new GameObject("Camera").AddComponent<Camera>();
-			_start = AddScreen<Startscreen>(root);
-			_roundMode = AddScreen<RoundModeSelectionState>(root);
-			_roundMode.SinglePlayerButtons = new GameObject[0];
-			_attraction = AddScreen<AttractionScreen>(root);
-			_autoReset = AddScreen<AutoReset>(root);
-			_autoReset.ResetMessage = new GameObject("ResetMessage");
-			_autoReset.MaxInactiveDurationToReset = 5f;
-		}
-
-		static void SetPrivate(object target, string name, object value) =>
-			target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-
-		static T AddScreen<T>(GameObject root) where T : Component
-		{
-			GameObject screen = new GameObject(typeof(T).Name);
-			screen.transform.SetParent(root.transform);
-			screen.SetActive(false);
-			return screen.AddComponent<T>();
 		}
 
 		static StateData Main => Game.Current.MainState;
 
 		[Fact]
-		public void StartEntersTheStartScreenAndAConfirmPressLeavesItForTheMainMenu()
+		public void BootWaitsForAKeyThenBackLeadsToTheTitleAndVToTheAttractScreen()
 		{
+			GameRun.Boot(false);
+			_start = GameRun.Find<Startscreen>();
+			_attraction = GameRun.Find<AttractionScreen>();
+			UserSettings.ExhibitionMode = true;
 			Assert.Equal(EGameState.StartScreen, Game.Current.State);
-			Assert.True(_start.gameObject.activeSelf);
-			Assert.False(_roundMode.gameObject.activeSelf);
+			Assert.False(_start.gameObject.activeSelf);
+			Assert.True(LoadMainScene.BootstrapSceneActive);
 			Assert.Empty(Main.NavigationStack);
 
-			UnityEngine.Input.PressKey(KeyCode.Return);
-			Engine.RunFrame(0.02f);
+			GameRun.Press(KeyCode.Return);
 
 			Assert.Equal(EGameState.MainMenu, Game.Current.State);
-			Assert.False(_start.gameObject.activeSelf);
+			Assert.False(LoadMainScene.BootstrapSceneActive);
+			Assert.False(SceneManager.GetSceneByName(ProjectScenes.Bootstrap).isLoaded);
 			Assert.Equal(new[] { EGameState.StartScreen }, Main.NavigationStack);
+
+			GameRun.Frames(15);
+			GameRun.Press(KeyCode.Escape);
+			Assert.Equal(EGameState.StartScreen, Game.Current.State);
+			Assert.True(_start.gameObject.activeSelf);
+
+			GameRun.Press(KeyCode.V);
+			Assert.Equal(EGameState.AttractionScreen, Game.Current.State);
+			Assert.True(_attraction.gameObject.activeSelf);
+			GameRun.Press(KeyCode.Return);
+			Assert.Equal(EGameState.MainMenu, Game.Current.State);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -131,7 +95,7 @@ namespace Retimed.Tests
 		public void AChangeRequestedWhileChangingIsQueuedAndAppliedAfterwards()
 		{
 			Game.ChangeMainGameState(EGameState.PauseResume);
-			Engine.RunFrame(20f);
+			Engine.RunFrame(_autoReset.MaxInactiveDurationToReset + 20f);
 			Assert.Equal(EGameState.PauseResume, Game.Current.State);
 
 			// AutoReset is entered by this change, sees the idle time and asks for the start screen mid-change.
