@@ -92,7 +92,7 @@ public static class MenuScreens
 		audio.MasterVolume = Slider(audio.Collection.transform, "Settings/MasterVolume", audio.OnMasterVolumeChange);
 		audio.MusicVolume = Slider(audio.Collection.transform, "Settings/MusicVolume", audio.OnMusicVolumeChange);
 		audio.SFXVolume = Slider(audio.Collection.transform, "Settings/SFXVolume", audio.OnSFXVolumeChange);
-		Element<BackButton>(audio.Collection.transform, "Menu/Back");
+		Glyph(Element<BackButton>(audio.Collection.transform, "Menu/Back").transform, ButtonType.Abort);
 
 		ControlSettings controls = Screen<ControlSettings>(canvas);
 		Transform controlsPanel = Panel(controls.transform, "Panel", EGameState.Controls, EGameState.IngameControls).transform;
@@ -102,6 +102,6 @@ public static class MenuScreens
 		Button(controlsPanel, "Settings/Controls/Keyboard", controls.OpenControlRemapping);
 		Button(controlsPanel, "Settings/Controls/Controller", controls.OpenControllerControlRemapping);
 		controls.ResetRemappingButton = Button(controlsPanel, "Settings/Controls/Reset", controls.ResetControlRemapping);
-		Element<BackButton>(controlsPanel, "Menu/Back");
+		Glyph(Element<BackButton>(controlsPanel, "Menu/Back").transform, ButtonType.Abort);
 	}
 }

@@ -44,9 +44,14 @@ public static class SceneBuilder
 		rect.localPosition = new Vector3(0, 300 - index * 120, 0);
 		element.Label = Text(element.transform, label);
 		Child(element.transform, "Background").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<ElementStyle>().Style = ButtonStyle;
-		if (element is BackButton)
-			Child(element.transform, "Glyph").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<ButtonDisplay>().Type = ButtonType.Abort;
 		return element;
+	}
+
+	public static ButtonDisplay Glyph(Transform parent, ButtonType type)
+	{
+		ButtonDisplay glyph = Child(parent, "Glyph").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<ButtonDisplay>();
+		glyph.Type = type;
+		return glyph;
 	}
 
 	static UIStyle _buttonStyle;

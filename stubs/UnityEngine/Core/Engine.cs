@@ -83,6 +83,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
+			SceneManager.CompleteActivated();
 			ProcessDestroys();
 		}
 

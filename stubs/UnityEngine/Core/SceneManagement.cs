@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement: scenes registered by name with a builder, loaded singly or additively on the next frame.
+// Stand-in for UnityEngine.SceneManagement: scenes registered by name with a builder, loaded singly or additively on the next frame; an async load is done at the end of the frame after its scene was activated.
 using System;
 using System.Collections.Generic;
 
@@ -44,6 +44,7 @@ namespace UnityEngine.SceneManagement
 		static readonly List<KeyValuePair<string, Action>> s_registry = new List<KeyValuePair<string, Action>>();
 		static readonly List<SceneData> s_loaded = new List<SceneData>();
 		static readonly List<Pending> s_pending = new List<Pending>();
+		static readonly List<KeyValuePair<AsyncOperation, int>> s_activated = new List<KeyValuePair<AsyncOperation, int>>();
 		static SceneData s_active, s_building;
 		internal static readonly SceneData DontDestroy = new SceneData { name = "DontDestroyOnLoad", isLoaded = true };
 
@@ -131,8 +132,14 @@ namespace UnityEngine.SceneManagement
 				catch (Exception e) { Debug.LogException(e); }
 				finally { s_building = null; p.Data.isLoaded = true; Engine.EndDefer(); }
 				if (s_active == null) s_active = p.Data;
-				p.Op.Complete();
+				s_activated.Add(new KeyValuePair<AsyncOperation, int>(p.Op, Time.frameCount));
 			}
+		}
+
+		internal static void CompleteActivated()
+		{
+			foreach (var op in s_activated.ToArray())
+				if (op.Value < Time.frameCount) { op.Key.Complete(); s_activated.Remove(op); }
 		}
 
 		static void Unload(SceneData d)
@@ -146,7 +153,7 @@ namespace UnityEngine.SceneManagement
 
 		internal static void ResetAll()
 		{
-			s_loaded.Clear(); s_pending.Clear();
+			s_loaded.Clear(); s_pending.Clear(); s_activated.Clear();
 			s_active = s_building = null;
 		}
 	}

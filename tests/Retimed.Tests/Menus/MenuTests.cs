@@ -62,17 +62,17 @@ namespace Retimed.Tests
 		public void TheMouseHoversAndClicksAndTheGlyphsFollowTheInputDevice()
 		{
 			UIButton audio = Button("Menu/Audio");
-			Image glyph = Button("Menu/Back", "MainMenu").transform.Find("Glyph").GetComponent<Image>();
-			Assert.Same(Game.Assets.UISettings.ControllerButtons[(int)ButtonType.Abort + 16], glyph.sprite);
-
 			UnityEngine.Input.SetMousePosition(Game.Current.References.Camera.WorldToScreenPoint(audio.transform.position));
 			GameRun.Frames(2);
 			Assert.Equal(InputType.Mouse, Game.Current.UIInput.InputType);
 			Assert.Equal(Color.yellow, Background(audio));
-			Assert.Same(Game.Assets.UISettings.ControllerButtons[(int)ButtonType.Abort + 24], glyph.sprite);
 
 			GameRun.Press(KeyCode.Mouse0);
 			Assert.Equal(EGameState.AudioSettings, Game.Current.State);
+			Image glyph = GameRun.Find<AudioSettings>().Collection.GetComponentInChildren<BackButton>().transform.Find("Glyph").GetComponent<Image>();
+			Assert.Same(Game.Assets.UISettings.ControllerButtons[(int)ButtonType.Abort + 24], glyph.sprite);
+			GameRun.Press(KeyCode.DownArrow);
+			Assert.Same(Game.Assets.UISettings.ControllerButtons[(int)ButtonType.Abort + 16], glyph.sprite);
 		}
 
 		[Fact]
