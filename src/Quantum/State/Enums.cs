@@ -2,11 +2,11 @@ namespace Quantum
 {
     public enum RoundState : byte
     {
-        Started,
         AllPlayersReady,
         IntroTextActive,
         Running,
         RoundRunning = Running,
+        Started = Running,
         Transition,
         TransitionGameOver,
         OutroActive,
