@@ -6,8 +6,9 @@ public static class MainScene
 	{
 		GameObject root = new GameObject("Game");
 		Game game = root.AddComponent<Game>();
-		SceneBuilder.SetSerialized(game, "_assetsInspector", ProjectAssets.CreateAssets());
-		SceneBuilder.SetSerialized(game, "_gameSettings", ProjectAssets.CreateGameSettings());
+		ProjectAssets.Create(out AssetsReferences assets, out GameSettingsScriptableObject settings);
+		SceneBuilder.SetSerialized(game, "_assetsInspector", assets);
+		SceneBuilder.SetSerialized(game, "_gameSettings", settings);
 
 		game.References = root.AddComponent<MainSceneReferences>();
 		game.References.Camera = new GameObject("Camera").AddComponent<Camera>();
@@ -16,6 +17,9 @@ public static class MainScene
 		Transform canvas = SceneBuilder.Child(root.transform, "Canvas").transform;
 		canvas.localScale = Vector3.one * SceneBuilder.UI_SCALE;
 		MenuScreens.Build(canvas);
+		MatchScreens.Build(root.transform, canvas);
+		LevelSelectionScreen.Build(root.transform, canvas);
+		PlayScreens.Build(root.transform, canvas);
 		RemapScreens.Build(canvas);
 	}
 }

@@ -5,7 +5,14 @@ using UnityEngine.Audio;
 
 public static class ProjectAssets
 {
-	public static AssetsReferences CreateAssets()
+	public static void Create(out AssetsReferences assets, out GameSettingsScriptableObject settings)
+	{
+		assets = CreateAssets();
+		settings = CreateGameSettings();
+		PlayContent.Fill(assets, settings);
+	}
+
+	static AssetsReferences CreateAssets()
 	{
 		AssetsReferences assets = SceneBuilder.Asset<AssetsReferences>("AssetsReferences");
 		FillBlank(assets);
@@ -19,7 +26,7 @@ public static class ProjectAssets
 		return assets;
 	}
 
-	public static GameSettingsScriptableObject CreateGameSettings()
+	static GameSettingsScriptableObject CreateGameSettings()
 	{
 		GameSettingsScriptableObject settings = SceneBuilder.Asset<GameSettingsScriptableObject>("GameSettings");
 		FillBlank(settings);

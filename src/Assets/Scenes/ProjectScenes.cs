@@ -11,5 +11,6 @@ public static class ProjectScenes
 		Engine.ScriptExecutionOrder[typeof(Game)] = -100;
 		SceneManager.RegisterScene(Bootstrap, BootstrapScene.Build);
 		SceneManager.RegisterScene(Main, MainScene.Build);
+		LevelScenes.Register();
 	}
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class LevelScenes
+{
+	public static void Register()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class PlayContent
+{
+	public static void Fill(AssetsReferences assets, GameSettingsScriptableObject settings)
+	{
+	}
+}
