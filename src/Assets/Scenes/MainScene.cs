@@ -20,6 +20,7 @@ public static class MainScene
 		MatchScreens.Build(root.transform, canvas);
 		LevelSelectionScreen.Build(root.transform, canvas);
 		PlayScreens.Build(root.transform, canvas);
+		ReplayScreens.Build(root.transform, canvas);
 		RemapScreens.Build(canvas);
 	}
 }
