@@ -21,6 +21,8 @@ public static class MainScene
 		LevelSelectionScreen.Build(root.transform, canvas);
 		PlayScreens.Build(root.transform, canvas);
 		ReplayScreens.Build(root.transform, canvas);
+		OnlineScreens.Build(root.transform, canvas);
+		LobbyScreens.Build(root.transform, canvas);
 		RemapScreens.Build(canvas);
 	}
 }

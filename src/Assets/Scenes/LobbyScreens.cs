@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class LobbyScreens
+{
+	public static void Build(Transform root, Transform canvas)
+	{
+	}
+}

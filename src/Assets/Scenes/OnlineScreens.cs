@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class OnlineScreens
+{
+	public static void Build(Transform root, Transform canvas)
+	{
+	}
+}
