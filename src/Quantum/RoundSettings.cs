@@ -31,7 +31,7 @@ namespace DepricatedRetimed {
         public bool SkippUI;
         public bool AutoSkippLoadinscreen;
         public int NumberOfRoundsPlayed;
-        public const int SAVE_SIZE = 30;
+        public const int SAVE_SIZE = 150;
 
         public void SetLevelIndex(int index) {
             LevelIndex = index;

@@ -100,7 +100,7 @@ namespace Rewired.Data.Mapping
 			(0, 2, KeyCode.Space, Pole.Positive), (0, 4, KeyCode.LeftShift, Pole.Positive), (0, 8, KeyCode.LeftControl, Pole.Positive),
 			(0, 23, KeyCode.Alpha1, Pole.Positive), (0, 21, KeyCode.Alpha2, Pole.Positive), (0, 22, KeyCode.Alpha3, Pole.Positive), (0, 24, KeyCode.Alpha4, Pole.Positive),
 			(1, 9, KeyCode.RightArrow, Pole.Positive), (1, 9, KeyCode.LeftArrow, Pole.Negative), (1, 13, KeyCode.UpArrow, Pole.Positive), (1, 13, KeyCode.DownArrow, Pole.Negative),
-			(1, 7, KeyCode.Return, Pole.Positive), (1, 7, KeyCode.KeypadEnter, Pole.Positive), (1, 10, KeyCode.Escape, Pole.Positive), (1, 5, KeyCode.Escape, Pole.Positive),
+			(1, 7, KeyCode.Return, Pole.Positive), (1, 7, KeyCode.KeypadEnter, Pole.Positive), (1, 10, KeyCode.Escape, Pole.Positive), (1, 5, KeyCode.P, Pole.Positive),
 			(1, 14, KeyCode.Tab, Pole.Positive),
 			(4, 9, KeyCode.D, Pole.Positive), (4, 9, KeyCode.A, Pole.Negative), (4, 13, KeyCode.W, Pole.Positive), (4, 13, KeyCode.S, Pole.Negative),
 			(4, 7, KeyCode.Space, Pole.Positive), (4, 6, KeyCode.Backspace, Pole.Positive), (4, 19, KeyCode.Q, Pole.Positive), (4, 20, KeyCode.E, Pole.Positive),

@@ -1,4 +1,4 @@
-// Stand-in for spine-unity: SkeletonDataAsset, SkeletonRenderer/SkeletonAnimation (skeleton + AnimationState driven per frame), SkeletonUtility, SkeletonGhost, SkeletonPartsRenderer.
+// Stand-in for spine-unity: SkeletonDataAsset, SkeletonRenderer/SkeletonAnimation (skeleton + AnimationState driven per frame), SkeletonUtility (its utility bones follow their bones each frame), SkeletonGhost, SkeletonPartsRenderer.
 using System.Collections.Generic;
 using Photon.Deterministic;
 using UnityEngine;
@@ -83,7 +83,20 @@ namespace Spine.Unity
 
 	public class SkeletonUtility : MonoBehaviour
 	{
+		public SkeletonRenderer skeletonRenderer;
 		public List<SkeletonUtilityBone> utilityBones = new List<SkeletonUtilityBone>();
+
+		void Update()
+		{
+			if (skeletonRenderer == null) skeletonRenderer = GetComponent<SkeletonRenderer>();
+			foreach (var b in utilityBones)
+			{
+				if (b.bone == null) b.bone = skeletonRenderer.Skeleton.FindBone(b.boneName);
+				if (b.bone == null || b.mode != SkeletonUtilityBone.Mode.Follow) continue;
+				b.transform.localPosition = new Vector3(b.bone.X, b.bone.Y, 0);
+				b.transform.localRotation = Quaternion.Euler(0, 0, b.bone.Rotation);
+			}
+		}
 	}
 
 	public class SkeletonUtilityBone : MonoBehaviour
@@ -91,7 +104,13 @@ namespace Spine.Unity
 		public enum Mode { Follow, Override }
 		public Mode mode;
 		public string boneName;
-		public Bone bone;
+		[System.NonSerialized] public Bone bone;
+
+		void OnEnable()
+		{
+			var hierarchy = GetComponentInParent<SkeletonUtility>();
+			if (hierarchy != null && !hierarchy.utilityBones.Contains(this)) hierarchy.utilityBones.Add(this);
+		}
 	}
 }
 

@@ -6,8 +6,27 @@ namespace Steamworks
 {
 	public static class SteamAPI
 	{
-		public static bool StandInLoggedIn { get; set; }
+		private static bool _loggedIn;
 		internal static bool Ready { get; private set; }
+
+		public static bool StandInLoggedIn
+		{
+			get => _loggedIn;
+			set
+			{
+				_loggedIn = value;
+				Shutdown();
+				SteamMatchmaking.Clear();
+				SteamUserStats.Clear();
+			}
+		}
+
+		public static void StandInAs(CSteamID user, Action steamCalls)
+		{
+			SteamUser.Local = user;
+			try { steamCalls(); }
+			finally { SteamUser.Local = SteamUser.Self; }
+		}
 
 		public static bool Init() => Ready = StandInLoggedIn;
 		public static void RunCallbacks() { if (Ready) Dispatcher.Run(); }
@@ -21,7 +40,8 @@ namespace Steamworks
 
 	public static class SteamUser
 	{
-		internal static readonly CSteamID Local = new CSteamID(0x0110000100000001UL);
+		internal static readonly CSteamID Self = new CSteamID(0x0110000100000001UL);
+		internal static CSteamID Local = Self;
 		internal const string LocalName = "Player";
 
 		public static CSteamID GetSteamID() => SteamAPI.Ready ? Local : CSteamID.Nil;
@@ -30,13 +50,24 @@ namespace Steamworks
 	public static class SteamFriends
 	{
 		public static string GetPersonaName() => SteamAPI.Ready ? SteamUser.LocalName : "";
-		public static string GetFriendPersonaName(CSteamID steamIDFriend) => !SteamAPI.Ready ? "" : steamIDFriend == SteamUser.Local ? SteamUser.LocalName : "[unknown]";
+		public static string GetFriendPersonaName(CSteamID steamIDFriend) => !SteamAPI.Ready ? "" : steamIDFriend == SteamUser.Self ? SteamUser.LocalName : "Friend " + (steamIDFriend.m_SteamID & 0xFFFFFFFF);
 		public static int GetSmallFriendAvatar(CSteamID steamIDFriend) => Avatar(steamIDFriend, 1);
 		public static int GetMediumFriendAvatar(CSteamID steamIDFriend) => Avatar(steamIDFriend, 2);
 		public static int GetLargeFriendAvatar(CSteamID steamIDFriend) => Avatar(steamIDFriend, 3);
-		public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby) { }
 
-		private static int Avatar(CSteamID user, int image) => SteamAPI.Ready && user == SteamUser.Local ? image : 0;
+		public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
+		{
+			if (!SteamAPI.Ready) return;
+			if (SteamUser.Local != SteamUser.Self)
+			{
+				Dispatcher.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = steamIDLobby, m_steamIDFriend = SteamUser.Local });
+				return;
+			}
+			Dispatcher.Post(new GameOverlayActivated_t { m_bActive = 1 });
+			Dispatcher.Post(new GameOverlayActivated_t { m_bActive = 0 });
+		}
+
+		private static int Avatar(CSteamID user, int image) => SteamAPI.Ready && user == SteamUser.Self ? image : 0;
 	}
 
 	public static class SteamUtils
@@ -60,13 +91,23 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool ShowGamepadTextInput(EGamepadTextInputMode eInputMode, EGamepadTextInputLineMode eLineInputMode, string pchDescription, uint unCharMax, string pchExistingText) => false;
-		public static uint GetEnteredGamepadTextLength() => 0;
+		public static string StandInGamepadText;
+		private static string _enteredText = "";
+
+		public static bool ShowGamepadTextInput(EGamepadTextInputMode eInputMode, EGamepadTextInputLineMode eLineInputMode, string pchDescription, uint unCharMax, string pchExistingText)
+		{
+			if (!SteamAPI.Ready || StandInGamepadText == null) return false;
+			_enteredText = StandInGamepadText.Length > unCharMax ? StandInGamepadText.Substring(0, (int)unCharMax) : StandInGamepadText;
+			Dispatcher.Post(new GamepadTextInputDismissed_t { m_bSubmitted = true, m_unSubmittedText = (uint)_enteredText.Length });
+			return true;
+		}
+
+		public static uint GetEnteredGamepadTextLength() => (uint)_enteredText.Length;
 
 		public static bool GetEnteredGamepadTextInput(out string pchText, uint cchText)
 		{
-			pchText = "";
-			return false;
+			pchText = _enteredText.Length > cchText ? _enteredText.Substring(0, (int)cchText) : _enteredText;
+			return SteamAPI.Ready;
 		}
 	}
 
@@ -89,6 +130,19 @@ namespace Steamworks
 		private static readonly List<(string key, string value, ELobbyComparison comparison)> Filters = new List<(string, string, ELobbyComparison)>();
 		private static readonly List<CSteamID> Found = new List<CSteamID>();
 		private static ulong _nextLobby;
+
+		internal static void Clear()
+		{
+			Lobbies.Clear();
+			Filters.Clear();
+			Found.Clear();
+		}
+
+		private static void MemberChanged(Lobby lobby, EChatMemberStateChange change)
+		{
+			if (SteamUser.Local != SteamUser.Self)
+				Dispatcher.Post(new LobbyChatUpdate_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_ulSteamIDUserChanged = SteamUser.Local.m_SteamID, m_ulSteamIDMakingChange = SteamUser.Local.m_SteamID, m_rgfChatMemberStateChange = (uint)change });
+		}
 
 		private static Lobby Get(CSteamID id) => SteamAPI.Ready && Lobbies.TryGetValue(id.m_SteamID, out var lobby) ? lobby : null;
 		private static Lobby Joined(CSteamID id) => Get(id) is { } lobby && lobby.Members.Contains(SteamUser.Local) ? lobby : null;
@@ -121,7 +175,11 @@ namespace Steamworks
 			var response = lobby == null ? EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist
 				: !lobby.Members.Contains(SteamUser.Local) && lobby.Members.Count >= lobby.MaxMembers ? EChatRoomEnterResponse.k_EChatRoomEnterResponseFull
 				: EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
-			if (response == EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess && !lobby.Members.Contains(SteamUser.Local)) lobby.Members.Add(SteamUser.Local);
+			if (response == EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess && !lobby.Members.Contains(SteamUser.Local))
+			{
+				lobby.Members.Add(SteamUser.Local);
+				MemberChanged(lobby, EChatMemberStateChange.k_EChatMemberStateChangeEntered);
+			}
 			return Dispatcher.Call(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response });
 		}
 
@@ -131,6 +189,7 @@ namespace Steamworks
 			if (lobby == null) return;
 			lobby.Members.Remove(SteamUser.Local);
 			lobby.MemberData.Remove(SteamUser.Local);
+			MemberChanged(lobby, EChatMemberStateChange.k_EChatMemberStateChangeLeft);
 			if (lobby.Members.Count == 0) Lobbies.Remove(lobby.Id.m_SteamID);
 			else if (lobby.Owner == SteamUser.Local) lobby.Owner = lobby.Members[0];
 		}
@@ -259,6 +318,17 @@ namespace Steamworks
 		private static readonly List<LeaderboardEntry_t[]> Downloads = new List<LeaderboardEntry_t[]>();
 		private static bool _received;
 
+		internal static void Clear()
+		{
+			IntStats.Clear();
+			FloatStats.Clear();
+			Achievements.Clear();
+			Leaderboards.Clear();
+			Scores.Clear();
+			Downloads.Clear();
+			_received = false;
+		}
+
 		public static bool RequestCurrentStats()
 		{
 			if (!SteamAPI.Ready) return false;
@@ -296,6 +366,12 @@ namespace Steamworks
 		}
 
 		public static bool SetAchievement(string pchName) => Available && (Achievements.Add(pchName) || true);
+
+		public static bool GetAchievement(string pchName, out bool pbAchieved)
+		{
+			pbAchieved = Available && Achievements.Contains(pchName);
+			return Available;
+		}
 
 		public static bool ResetAllStats(bool bAchievementsToo)
 		{

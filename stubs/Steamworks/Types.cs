@@ -56,6 +56,7 @@ namespace Steamworks
 	public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseNotAllowed = 3, k_EChatRoomEnterResponseFull = 4, k_EChatRoomEnterResponseError = 5 }
 	public enum ELobbyType { k_ELobbyTypePrivate = 0, k_ELobbyTypeFriendsOnly = 1, k_ELobbyTypePublic = 2, k_ELobbyTypeInvisible = 3 }
 	public enum ELobbyComparison { k_ELobbyComparisonEqual = 0, k_ELobbyComparisonNotEqual = 3 }
+	[Flags] public enum EChatMemberStateChange { k_EChatMemberStateChangeEntered = 0x0001, k_EChatMemberStateChangeLeft = 0x0002 }
 	public enum EChatEntryType { k_EChatEntryTypeInvalid = 0, k_EChatEntryTypeChatMsg = 1 }
 	[Flags] public enum EPersonaChange { k_EPersonaChangeName = 0x0001, k_EPersonaChangeAvatar = 0x0040 }
 	public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal = 0, k_ELeaderboardDataRequestGlobalAroundUser = 1, k_ELeaderboardDataRequestFriends = 2 }
@@ -121,7 +122,11 @@ namespace Steamworks
 
 		internal static void Raise(T data)
 		{
-			foreach (var callback in Registered.ToArray()) callback._func?.Invoke(data);
+			foreach (var callback in Registered.ToArray())
+			{
+				if (callback._func?.Target is UnityEngine.Object owner && owner == null) Registered.Remove(callback);
+				else callback._func?.Invoke(data);
+			}
 		}
 	}
 

@@ -43,11 +43,7 @@ public static class MenuScreens
 			c.ChangeLevelMode = true;
 			c.LevelMode = LevelMode.Versus;
 		});
-		RoundSettingsButton(levelMode, "Menu/Online", EGameState.OnlineModeSelection, c =>
-		{
-			c.ChangeLevelMode = true;
-			c.LevelMode = LevelMode.Online;
-		});
+		Button(levelMode, "Menu/Online", () => Game.Current.References.QuantumRoom.EnsureConnectedAndGoToOnlineMenu());
 		Element<BackButton>(levelMode, "Menu/Back");
 
 		Transform teamMode = Panel(overlay.transform, "TeamModeSelection", EGameState.TeamModeSelectionFreeForAll).transform;

@@ -1,8 +1,28 @@
+using Quantum.Retimed.Assets;
 using UnityEngine;
+using static SceneBuilder;
 
 public static class OnlineScreens
 {
 	public static void Build(Transform root, Transform canvas)
 	{
+		Transform onlineMode = Panel(canvas, "OnlineModeSelection", EGameState.OnlineModeSelection).transform;
+		StateButton(onlineMode, "Menu/QuickPlay", EGameState.QuickPlay);
+		RoundSettingsButton(onlineMode, "Menu/PrivateMatch", EGameState.TeamModeSelectionFreeForAll, c =>
+		{
+			c.ChangeLevelMode = true;
+			c.LevelMode = LevelMode.Online;
+		});
+		Element<BackButton>(onlineMode, "Menu/Back");
+
+		QuickPlay quickPlay = Child(canvas, "QuickPlay").AddComponent<QuickPlay>();
+		Transform panel = Panel(quickPlay.transform, "Panel", EGameState.QuickPlay).transform;
+		quickPlay.DuelButton = Button(panel, "Menu/Duel", quickPlay.ToggleDuelButton);
+		quickPlay.FreeForAllButton = Button(panel, "Menu/FreeForAll", quickPlay.ToggleFreeForAllButton);
+		quickPlay.SearchButton = Button(panel, "Menu/Search", quickPlay.ToggleSearching);
+		quickPlay.SearchButtonLabel = quickPlay.SearchButton.Label.gameObject.AddComponent<I2.Loc.Localize>();
+		quickPlay.SearchDescription = Child(panel, "SearchDescription").AddComponent<I2.Loc.Localize>();
+		quickPlay.BackButton = Element<BackButton>(panel, "Menu/Back").gameObject;
+		quickPlay.SinglePlayerButton = Child(panel, "SinglePlayer");
 	}
 }

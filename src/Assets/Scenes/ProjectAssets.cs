@@ -10,6 +10,8 @@ public static class ProjectAssets
 		assets = CreateAssets();
 		settings = CreateGameSettings();
 		PlayContent.Fill(assets, settings);
+		MatchScreens.FillAssets(assets);
+		MatchLevels(assets.LevelSettings, settings.LevelSettings.Value);
 	}
 
 	static AssetsReferences CreateAssets()
@@ -22,8 +24,20 @@ public static class ProjectAssets
 		assets.UISettings.ControllerButtons = new Sprite[32];
 		for (int i = 0; i < assets.UISettings.ControllerButtons.Length; i++)
 			assets.UISettings.ControllerButtons[i] = SceneBuilder.BlankSprite("ControllerButton " + i);
-		assets.LevelSettings.Levels = new[] { new LevelInfo { GUID = "Level_Rooftops", LevelName = "Rooftops", DisplayName = "Rooftops" } };
+		assets.LevelSettings.Levels = LevelScenes.CreateLevels();
+		assets.LevelSettings.FirstStoryLevel = 3;
 		return assets;
+	}
+
+	static void MatchLevels(LevelSettings infos, Quantum.Retimed.Assets.LevelSettings levels)
+	{
+		levels.FirstStoryLevel = infos.FirstStoryLevel;
+		Array.Resize(ref levels.Levels, infos.Levels.Length);
+		for (int i = 0; i < levels.Levels.Length; i++)
+		{
+			levels.Levels[i] = levels.Levels[i] ?? new Quantum.Retimed.Assets.Level();
+			levels.Levels[i].StoryModeMap = infos.Levels[i].StoryModeMap;
+		}
 	}
 
 	static GameSettingsScriptableObject CreateGameSettings()

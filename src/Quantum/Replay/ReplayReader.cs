@@ -25,12 +25,12 @@ namespace DepricatedRetimed {
 
         public static bool OpenReplayStream(string path, ref RoundSettings settings) {
             var replayReader = new ReplayReader {
-                Path = path,
-                Handle = FileHandle.OpenReadFile(path)
+                Path = path
             };
 
             try {
-                replayReader.CompressedBuffer.WriteBytes(replayReader.Handle, 66);
+                replayReader.Handle = FileHandle.OpenReadFile(path);
+                replayReader.CompressedBuffer.WriteBytes(replayReader.Handle, ReplayHeader.HEADER_SIZE + RoundSettings.SAVE_SIZE + 1);
                 replayReader.CompressedBuffer.Clear();
                 replayReader.Header = ReplayHeader.Read(replayReader.CompressedBuffer);
                 RoundSettings.Read(replayReader.CompressedBuffer, ref settings);
@@ -65,6 +65,7 @@ namespace DepricatedRetimed {
                 settings.ReplayReader = replayReader;
             } catch (System.Exception e) {
                 Debug.LogError(e);
+                replayReader.Handle?.Close();
                 return false;
             }
 

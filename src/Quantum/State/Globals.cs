@@ -45,6 +45,7 @@ namespace Quantum
         public int CurrentDifficultySelection;
         public int ActiveTeam;
         public bool Banning;
+        public int BannedLevels;
         public bool CountdownEnabled;
         public FP Countdown;
     }

@@ -96,6 +96,7 @@ namespace Quantum
 			if (selection->Banning)
 			{
 				state.Banned.Add(level);
+				selection->BannedLevels |= 1 << level;
 				selection->Banning = CHAMPIONSHIP_LEVELS - state.Banned.Count > 2;
 				selection->ActiveTeam = NextTeam(f, selection->ActiveTeam);
 				selection->CurrentSelection = Next(settings, state, level, 1);

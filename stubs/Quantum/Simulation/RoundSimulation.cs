@@ -1,4 +1,4 @@
-// Stand-in for the game's Quantum round system: countdown and intro to a running round, players moving, the round ending by the round timer or kill cap, then transition, outro and level over; pause and resume by command.
+// Stand-in for the game's Quantum round system: the camera from the map's level data, countdown and intro to a running round, players moving, the round ending by the round timer or kill cap, then transition, outro and level over leading on to level selection; pause and resume by command.
 using Photon.Deterministic;
 using Quantum.Retimed.Assets;
 
@@ -8,7 +8,12 @@ namespace Quantum
 	{
 		private static readonly FP CountdownEnd = 2, IntroEnd = 3, TransitionDuration = 3, OutroDuration = 2, ResumeDuration = 3;
 
-		public static void Start(Frame f) => f.Global->Round.State = RoundState.AllPlayersReady;
+		public static void Start(Frame f)
+		{
+			f.Global->Round.State = RoundState.AllPlayersReady;
+			if (f.RuntimeConfig.Map.Instance?.UserAsset.Instance is LevelData level)
+				f.Global->CameraMovement.DefaultPosition.CameraPosition = f.Global->CameraMovement.CurrentPosition.CameraPosition = level.DefaultPosition;
+		}
 
 		public static void Update(Frame f, SimulationState state)
 		{
@@ -34,6 +39,7 @@ namespace Quantum
 					break;
 				case RoundState.Running:
 					PlayerSimulation.Move(f);
+					if (!f.RuntimeConfig.RoundSettings.StationaryCam) Retimed.Systems.CameraSystem.UpdateCameraPositionAndVelocity(f, &f.Global->CameraMovement, f.RuntimeConfig.RoundSettings.FollowFirstPlayer, f.Global->Time.DeltaTime);
 					if (IsOver(f)) SetState(f, state, RoundState.Transition, TransitionDuration);
 					break;
 				case RoundState.Transition:
@@ -42,6 +48,7 @@ namespace Quantum
 				case RoundState.OutroActive:
 					if (time < state.PhaseEnd) break;
 					round->State = RoundState.LevelOver;
+					LevelSelectionSimulation.Start(f, state);
 					f.Events.Add(new EventOnGameStateChange { NewState = EGameState.LevelSelection });
 					break;
 			}

@@ -51,8 +51,8 @@ namespace Quantum
 
 			for (int player = 0; player < f.PlayerCount; player++) Answer(f, state, player, f.GetPlayerCommand(player));
 
-			if (!settings.CharacterSelection) RoundSimulation.Update(f, state);
-			else if (f.Global->Round.LevelSelection) LevelSelectionSimulation.Update(f, state);
+			if (f.Global->Round.LevelSelection) LevelSelectionSimulation.Update(f, state);
+			else if (!settings.CharacterSelection) RoundSimulation.Update(f, state);
 			else CharacterSelectionSimulation.Update(f, state);
 
 			for (int player = 0; player < f.PlayerCount; player++) state.PreviousUI[player] = f.GetPlayerInput(player)->UIData;
@@ -82,6 +82,7 @@ namespace Quantum
 					f.Events.Add(new EventOnGameStateChange { NewState = EGameState.CharacterSelection });
 					break;
 				case GoBackToLevelSelectionCommand _:
+					LevelSelectionSimulation.Start(f, state);
 					f.Events.Add(new EventOnGameStateChange { NewState = EGameState.LevelSelection });
 					break;
 			}

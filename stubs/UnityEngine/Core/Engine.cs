@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop: frame loop, message dispatch, coroutines, Instantiate cloning, deferred Destroy.
+// Stand-in for the Unity player loop: frame loop (with OnGUI), the editor's gizmo pass (DrawGizmos), message dispatch, coroutines, Instantiate cloning, deferred Destroy.
 #pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
@@ -82,6 +82,7 @@ namespace UnityEngine
 			Broadcast("Update");
 			RunCoroutines(false);
 			Broadcast("LateUpdate");
+			Broadcast("OnGUI");
 			RunCoroutines(true);
 			SceneManager.CompleteActivated();
 			ProcessDestroys();
@@ -98,6 +99,8 @@ namespace UnityEngine
 			Input.ResetAll();
 			Time.ResetAll();
 		}
+
+		public static void DrawGizmos() => Broadcast("OnDrawGizmos");
 
 		public static T Prefab<T>(Func<T> build)
 		{

@@ -133,6 +133,14 @@ namespace UnityEngine
 			Engine.Refresh(c);
 			return c;
 		}
+		public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			bool received = false;
+			if (activeInHierarchy)
+				foreach (var c in m_comps.ToArray())
+					if (c is MonoBehaviour && !c.m_destroyed && Engine.FindMethod(c.GetType(), methodName, false) != null) { received = true; Engine.CallMessage(c, methodName); }
+			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
+		}
 		internal static bool Match(Component c, Type t) => !c.m_destroyed && t.IsInstanceOfType(c);
 		public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t && !c.m_destroyed) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in m_comps) if (Match(c, type)) return c; return null; }
@@ -185,7 +193,10 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(List<T> result) => m_go.GetComponentsInChildren(result);
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_go.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
+		public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessage(methodName, options);
 	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Behaviour : Component
 	{

@@ -206,7 +206,7 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+		public Mesh mesh { get => sharedMesh ?? (sharedMesh = new Mesh()); set => sharedMesh = value; }
 	}
 
 	public class Sprite : Object

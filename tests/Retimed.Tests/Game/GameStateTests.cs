@@ -94,15 +94,15 @@ namespace Retimed.Tests
 		[Fact]
 		public void AChangeRequestedWhileChangingIsQueuedAndAppliedAfterwards()
 		{
-			Game.ChangeMainGameState(EGameState.PauseResume);
+			Game.ChangeMainGameState(EGameState.IngameHowToPlay);
 			Engine.RunFrame(_autoReset.MaxInactiveDurationToReset + 20f);
-			Assert.Equal(EGameState.PauseResume, Game.Current.State);
+			Assert.Equal(EGameState.IngameHowToPlay, Game.Current.State);
 
 			// AutoReset is entered by this change, sees the idle time and asks for the start screen mid-change.
 			Game.ChangeMainGameState(EGameState.RoundModeSelection);
 
 			Assert.Equal(EGameState.StartScreen, Game.Current.State);
-			Assert.Equal(new[] { EGameState.StartScreen, EGameState.PauseResume, EGameState.RoundModeSelection }, Main.NavigationStack);
+			Assert.Equal(new[] { EGameState.StartScreen, EGameState.IngameHowToPlay, EGameState.RoundModeSelection }, Main.NavigationStack);
 			Assert.Empty(Main.NextGameStates);
 			Assert.False(Main.StateChanging);
 			Assert.True(_start.gameObject.activeSelf);

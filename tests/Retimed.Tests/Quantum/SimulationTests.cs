@@ -210,6 +210,7 @@ namespace Retimed.Tests
 		public unsafe void StoryModeAsksForAnUnlockedDifficultyBeforePlay()
 		{
 			SaveData.UnlockStatus = new[] { 0, 0 };
+			foreach (Quantum.Retimed.Assets.Level level in GameSettings.Instance.LevelSettings.Levels) level.StoryModeMap = true;
 			Frame f = ToLevelSelection(new RoundSettings { RoundMode = RoundMode.StoryPreparation });
 
 			Click(0);

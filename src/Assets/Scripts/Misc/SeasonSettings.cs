@@ -5,7 +5,7 @@ public static class SeasonSettings {
   public static readonly SeasonSetting[] Seasons     = new[]
   {
     new SeasonSetting {Season = Season.Named_Christmas, Range = new DateRange(1, 12, 6, 1), },
-    new SeasonSetting {Season = Season.Named_Halloween, Range = new DateRange(23, 1, 6, 2), },
+    new SeasonSetting {Season = Season.Named_Halloween, Range = new DateRange(23, 10, 6, 11), },
   };
   public static readonly Season        CurrentSeason;
 

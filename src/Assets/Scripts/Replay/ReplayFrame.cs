@@ -53,8 +53,7 @@ public class ReplayFrame
 		equals &= Entities.Count == other.Entities.Count;
 		foreach (var kvp in Entities)
 		{
-			equals &= other.Entities.ContainsKey(kvp.Key);
-			equals &= other.Entities[kvp.Key].Equal(kvp.Value);
+			equals &= other.Entities.TryGetValue(kvp.Key, out var region) && region.Equal(kvp.Value);
 			equals &= kvp.Value.Buffer == Buffer;
 		}
 

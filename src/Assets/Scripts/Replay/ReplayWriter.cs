@@ -56,7 +56,7 @@ public class ReplayWriter : Replay
 			string path = IOUtil.CreateUniquePath(FileLocations.ReplayDirectory, "Replay", true, ".rp");
 			FileHandle handle = FileHandle.CreateWriteFile(path);
 			
-			handle.Position = 65;
+			handle.Position = ReplayHeader.HEADER_SIZE + DepricatedRetimed.RoundSettings.SAVE_SIZE;
 			
 			// Marker for watching that indicates more frames are available
 			if (!handle.TryWriteByte(1))
@@ -93,6 +93,8 @@ public class ReplayWriter : Replay
 			FrameChunk.Clear();
 			WriteToDiskIfNecessary();
 		}
+		if (FrameIndex % KEY_FRAME_INTERVAL == 0)
+			CurrenFrameChunkTime = time;
 		
 		FrameChunk.WriteSingle(time);
 		FrameChunk.WriteRegion(buffer);
@@ -125,6 +127,8 @@ public class ReplayWriter : Replay
 	
 	public void Finalize(DepricatedRetimed.RoundSettings settings, float duration)
 	{
+		CompressedBuffer.WriteSingle(CurrenFrameChunkTime);
+		CompressedBuffer.WriteRegion(FrameChunk);
 		WriteToDisk();
 		
 		try

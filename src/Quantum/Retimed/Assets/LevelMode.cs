@@ -1,13 +1,13 @@
 namespace Quantum.Retimed.Assets {
     public enum LevelMode : byte {
-        Default,
         Stage,
-        Controller,
-        LocalMatch,
-        WiFiMatch,
+        Default = Stage,
+        Versus,
+        LocalMatch = Versus,
+        WiFiMatch = Versus,
+        Controller = Versus,
         Online,
         Story,
-        Versus,
         ReplayFile,
         Replay
     }

@@ -29,7 +29,7 @@ namespace Quantum.Retimed.Assets {
         public int[] PlayedLevels = new int[6];
         public int[] BannedAndSelectedLevels = new int[10];
 
-        public bool StoryMode => LevelMode == LevelMode.Story || RoundMode == RoundMode.Story;
+        public bool StoryMode => LevelMode == LevelMode.Story || RoundMode == RoundMode.Story || RoundMode == RoundMode.StoryPreparation;
         public bool Online => OnlineMatchmaking || LevelMode == LevelMode.Online;
         public int MaxSlots => OnlineMatchmaking ? (RoundMode == RoundMode.BestOf ? 2 : 4) : 5;
         public bool AllowSubskinSelection => TeamMode == TeamMode.None;

@@ -8,7 +8,7 @@ namespace Quantum.Retimed.Systems {
                 return false;
             }
             if (settings.RoundMode == RoundMode.Championship) {
-                return System.Array.IndexOf(settings.PlayedLevels, levelIndex) >= 0;
+                return System.Array.IndexOf(settings.PlayedLevels, levelIndex, 0, System.Math.Min(3, settings.PlayedLevels.Length)) >= 0;
             }
             return levels[levelIndex].StoryModeMap == settings.StoryMode;
         }

@@ -10,8 +10,10 @@ public static class Extensions
 
 	public static Mesh GetSubmesh(this Mesh mesh, int index)
 	{
-		Mesh submesh = new Mesh { vertices = mesh.vertices, uv = mesh.uv };
-		submesh.SetTriangles(mesh.GetTriangles(index), 0);
+		int[] triangles = mesh.GetTriangles(index);
+		int[] used = triangles.Distinct().ToArray();
+		Mesh submesh = new Mesh { vertices = used.Select(i => mesh.vertices[i]).ToArray(), uv = mesh.uv.Length == 0 ? mesh.uv : used.Select(i => mesh.uv[i]).ToArray() };
+		submesh.SetTriangles(triangles.Select(i => System.Array.IndexOf(used, i)).ToArray(), 0);
 		submesh.RecalculateBounds();
 		return submesh;
 	}

@@ -1,3 +1,4 @@
+using Photon.Deterministic;
 using Quantum;
 using Quantum.Retimed.Assets;
 using UnityEngine;
@@ -12,6 +13,8 @@ public class Level
     public LevelInfo Info;
     public LevelReferences References;
     public QuantumWorld World;
+
+    private EGameState _nextState;
 
     public static Level CreateLevel(RoundSettings settings, Camera camera, ReplayFile replayFile = null)
     {
@@ -68,12 +71,29 @@ public class Level
         MapLink map = new MapLink { Guid = Info.GUID };
         World = new QuantumWorld(Settings, References, map, Camera, ui, ReplayFile);
         Game.Current.ActiveWorld = World;
+        _nextState = EGameState.None;
+        EventOnGameStateChange.OnRaisedFromGame += OnGameStateChange;
+    }
+
+    private void OnGameStateChange(EventOnGameStateChange gameStateChange, IDeterministicGame game)
+    {
+        if (World != null && World.QuantumGame == game && Settings.LevelMode != LevelMode.ReplayFile)
+        {
+            _nextState = gameStateChange.NewState;
+        }
     }
 
     private void DestroyWorld()
     {
         if (World == null)
         {
+            return;
+        }
+
+        EventOnGameStateChange.OnRaisedFromGame -= OnGameStateChange;
+        if (Game.Current.MainState.State == EGameState.LevelSelection && Game.Current.ActiveWorld == World)
+        {
+            World = null;
             return;
         }
 
@@ -91,6 +111,10 @@ public class Level
         if (TryCreateWorld())
         {
             World.Update(speed);
+            if (_nextState != EGameState.None)
+            {
+                Game.ChangeMainGameState(_nextState);
+            }
         }
     }
 

@@ -136,7 +136,7 @@ public class QuantumWorld
                 Map = map,
                 SimulationConfig =
                     new SimulationConfigLink {Guid = simulationSettings.Guid},
-                RecordingFlags = RecordingFlags.None,
+                RecordingFlags = RecordingFlags.Input,
             };
 
             Debug.Log($"seed {runtimeConfig.Seed}");

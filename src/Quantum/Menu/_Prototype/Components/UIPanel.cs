@@ -34,6 +34,7 @@ public class UIPanel : MonoBehaviour, IState
 			_stateEnter = Time.unscaledTime;
 			Elements.ResetSelection(Game.Current.UIInput.InputType != InputType.Mouse);
 		}
+		SendMessage("OnStateEnter", SendMessageOptions.DontRequireReceiver);
 	}
 
 	public void StateUpdate(UIInput uiInput)
@@ -49,6 +50,7 @@ public class UIPanel : MonoBehaviour, IState
 
 	public void StateExit(EGameState previouseState, EGameState currentState)
 	{
+		SendMessage("OnStateExit", SendMessageOptions.DontRequireReceiver);
 	}
 
 	public void StateChange(EGameState previouseState, EGameState currentState)

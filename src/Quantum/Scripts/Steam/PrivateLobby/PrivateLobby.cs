@@ -262,7 +262,7 @@ public class PrivateLobby : MonoBehaviour, IPrivateLobby, IState
 		else
 		{
 			VersionMissmatch = incompatible;
-			OwnVersionMissmatch = incompatible;
+			OwnVersionMissmatch = ownNeedsUpdating;
 			UndecidedVersionMissmatch = false;
 			NextVersionDecision = float.MaxValue;
 		}

@@ -43,7 +43,11 @@ public class ReplaySelection : MonoBehaviour, IState {
   }
 
   public void StateUpdate(UIInput uiInput) {
-    ButtonCollection.StateUpdate(uiInput);
+    var index = ButtonCollection.StateUpdate(uiInput);
+    if (index >= 0 && ButtonCollection.Elements[index] != BackButton) {
+      Game.Current.References.Replay.SelectedReplay = index;
+      Game.ChangeGameState(EGameState.Replay);
+    }
   }
 
   public void StateExit(EGameState previouseState, EGameState currentState) {

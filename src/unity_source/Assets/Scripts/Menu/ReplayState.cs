@@ -124,6 +124,8 @@ public class ReplayState : MonoBehaviour, IState {
     ReplayUIRoot.SetActive(!HideReplayUI);
 
     this.ReplayReader = roundSettings.ReplayReader;
+    var replayFile = ReplayRecorder.Load(ReplayReader, roundSettings);
+    Level = Level.CreateLevel(replayFile.RuntimeConfig.RoundSettings, Game.Current.References.Camera, replayFile);
   }
 
   public void StateUpdate(UIInput uiInput) {
@@ -256,8 +258,10 @@ public class ReplayState : MonoBehaviour, IState {
   }
 
   public void StateExit(EGameState previouseState, EGameState currentState) {
-    ReplayReader.Close();
-    Level.Destroy();
+    ReplayReader?.Close();
+    Level?.Destroy();
+    ReplayReader = null;
+    Level = null;
     Canvas.gameObject.SetActive(false);
     ShowHeatmap = false;
   }
