@@ -58,6 +58,7 @@ public static class PhotonNetwork
 		if (connectionState == ConnectionState.Disconnected) return;
 		connectionState = ConnectionState.Disconnecting;
 		s_transition = true;
+		s_pending.Clear();
 		Schedule(() =>
 		{
 			bool wasInRoom = s_room != null;
@@ -72,7 +73,7 @@ public static class PhotonNetwork
 
 	public static bool LeaveRoom(bool becomeInactive = true)
 	{
-		if (!inRoom || s_transition) { Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room."); return false; }
+		if (!inRoom) { Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room."); return false; }
 		s_transition = true;
 		Schedule(() =>
 		{

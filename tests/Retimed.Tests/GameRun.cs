@@ -1,10 +1,14 @@
+using System;
+using System.Reflection;
+using Quantum.Networking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Retimed.Tests
 {
-	// Boots the game's own scenes as the start does and drives the frame loop by key presses.
+	// Boots the game's own scenes as the start does and drives the frame loop by key presses; a reset leaves nothing
+	// of the last game behind (as a new process would), Photon callbacks and the Quantum asset database included.
 	static class GameRun
 	{
 		public const float FRAME = 1f / 60f;
@@ -14,7 +18,7 @@ namespace Retimed.Tests
 			Reset();
 			ProjectScenes.Register();
 			SceneManager.LoadScene(ProjectScenes.Bootstrap);
-			Frames(5);
+			Frames(10);
 			if (toMainMenu)
 			{
 				Press(KeyCode.Return);
@@ -26,6 +30,16 @@ namespace Retimed.Tests
 		public static void Reset()
 		{
 			Engine.Reset();
+			if (PhotonNetwork.connectionState != ConnectionState.Disconnected)
+			{
+				PhotonNetwork.Disconnect();
+				Frames(2);
+				Engine.Reset();
+			}
+			foreach (FieldInfo field in typeof(PhotonCallbacks).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+					field.SetValue(null, null);
+			typeof(Quantum.UnityDB).GetField("_initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			Game.Current = null;
 			Game.Assets = null;
 			Game.Initiated = Game.StaticsInitiated = false;

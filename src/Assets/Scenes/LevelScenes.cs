@@ -24,16 +24,18 @@ public static class LevelScenes
 		{
 			string name = level.LevelName;
 			SceneManager.RegisterScene(name, () => Build(name));
-			RegisterMap(level);
+			RegisterMap(level.GUID, level.LevelName);
 		}
+		RegisterMap(MatchScreens.CHARACTER_SELECTION_MAP, "CharacterSelection");
+		RegisterMap(OnlineScreens.ONLINE_LOBBY_MAP, "OnlineLobby");
 	}
 
-	static void RegisterMap(LevelInfo level)
+	static void RegisterMap(string guid, string name)
 	{
-		AssetBase data = SceneBuilder.Asset<AssetBase>(level.LevelName + " LevelData");
-		data.AssetObject = new LevelData { Guid = level.GUID + "_LevelData", DefaultPosition = new Quantum.CameraPosition { Position = new FPVector2(0, 4), OrthographicSize = 9 } };
-		MapAsset map = SceneBuilder.Asset<MapAsset>(level.LevelName + " Map");
-		map.Settings = new Map { Guid = level.GUID, UserAsset = new AssetObjectLink { Guid = data.AssetObject.Guid } };
+		AssetBase data = SceneBuilder.Asset<AssetBase>(name + " LevelData");
+		data.AssetObject = new LevelData { Guid = guid + "_LevelData", DefaultPosition = new Quantum.CameraPosition { Position = new FPVector2(0, 4), OrthographicSize = 9 } };
+		MapAsset map = SceneBuilder.Asset<MapAsset>(name + " Map");
+		map.Settings = new Map { Guid = guid, UserAsset = new AssetObjectLink { Guid = data.AssetObject.Guid } };
 		Resources.Register(QuantumEditorSettings.Instance.DatabasePathInResources + "/Levels/" + data.name, data);
 		Resources.Register(QuantumEditorSettings.Instance.DatabasePathInResources + "/Levels/" + map.name, map);
 	}

@@ -7,6 +7,7 @@ using static SceneBuilder;
 public static class MatchScreens
 {
 	public const int ROOM_COUNT = 5;
+	public const string CHARACTER_SELECTION_MAP = "Map_CharacterSelection";
 
 	public static void Build(Transform root, Transform canvas)
 	{
@@ -36,6 +37,7 @@ public static class MatchScreens
 			CharacterSelection selection = Screen<CharacterSelection>(root, "CharacterSelection " + teamMode);
 			selection.TeamMode = teamMode;
 			selection.Shared = shared;
+			selection.Map = new Quantum.MapLink { Guid = CHARACTER_SELECTION_MAP };
 		}
 	}
 

@@ -4,6 +4,8 @@ using static SceneBuilder;
 
 public static class OnlineScreens
 {
+	public const string ONLINE_LOBBY_MAP = "44dafec9-c2b9-4754-9d08-15052725e115";
+
 	public static void Build(Transform root, Transform canvas)
 	{
 		Transform onlineMode = Panel(canvas, "OnlineModeSelection", EGameState.OnlineModeSelection).transform;
@@ -24,5 +26,9 @@ public static class OnlineScreens
 		quickPlay.SearchDescription = Child(panel, "SearchDescription").AddComponent<I2.Loc.Localize>();
 		quickPlay.BackButton = Element<BackButton>(panel, "Menu/Back").gameObject;
 		quickPlay.SinglePlayerButton = Child(panel, "SinglePlayer");
+
+		QuantumMultiplayer lobby = Child(root, "QuantumMultiplayer").AddComponent<QuantumMultiplayer>();
+		lobby.LevelReferences = Child(lobby.transform, "Level", false).AddComponent<LevelReferences>();
+		lobby.Roots = new[] { Child(canvas, "OnlineLobby") };
 	}
 }

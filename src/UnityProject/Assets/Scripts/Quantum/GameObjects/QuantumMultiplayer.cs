@@ -419,7 +419,7 @@ public class QuantumMultiplayer : MonoBehaviour, IState
     {
         if (_started) return;
 
-        if (TryGetRoomProperty<bool>("START", out var start))
+        if (TryGetRoomProperty<bool>(QuantumRoom.START_GAME, out var start))
         {
             if (start)
             {
