@@ -17,7 +17,7 @@ public static class ReplayScreens
 		ReplaySelection selection = Child(canvas, "ReplaySelection").AddComponent<ReplaySelection>();
 		selection.Canvas = Child(selection.transform, "Canvas", false).AddComponent<Canvas>();
 		selection.Root = Child(selection.Canvas.transform, "Replays").AddComponent<VerticalLayoutGroup>().transform;
-		selection.BackButton = Element<BackButton>(selection.Canvas.transform, "Menu/Back");
+		selection.BackButton = Button(selection.Canvas.transform, "Menu/Back", () => Game.Current.NavigateBack());
 		selection.SelectionButtonPrefab = Engine.Prefab(() =>
 		{
 			UIButton button = Element<UIButton>(new GameObject("ReplayButtons").transform, "Replay");

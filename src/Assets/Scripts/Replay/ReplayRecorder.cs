@@ -11,7 +11,7 @@ public class ReplayRecorder : MonoBehaviour
 
 	void LateUpdate()
 	{
-		QuantumWorld world = Game.Current.ActiveWorld;
+		QuantumWorld world = Game.Current?.ActiveWorld;
 		bool playing = world?.QuantumGame?.RecordedInputs != null && Game.Current.MainState.State == EGameState.Play && world.Settings.LevelMode != LevelMode.ReplayFile;
 		if (_game != null && (!playing || world.QuantumGame != _game))
 		{
@@ -103,7 +103,7 @@ public class ReplayRecorder : MonoBehaviour
 		foreach (var field in from.GetType().GetFields())
 		{
 			var target = to.GetType().GetField(field.Name);
-			if (target != null && target.FieldType == field.FieldType && !field.IsLiteral)
+			if (target != null && target.FieldType == field.FieldType && !field.IsStatic)
 				target.SetValue(to, field.GetValue(from));
 		}
 	}
