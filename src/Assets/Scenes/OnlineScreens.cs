@@ -10,11 +10,12 @@ public static class OnlineScreens
 	{
 		Transform onlineMode = Panel(canvas, "OnlineModeSelection", EGameState.OnlineModeSelection).transform;
 		StateButton(onlineMode, "Menu/QuickPlay", EGameState.QuickPlay);
-		RoundSettingsButton(onlineMode, "Menu/PrivateMatch", EGameState.TeamModeSelectionFreeForAll, c =>
+		RoundSettingsButton(onlineMode, "Menu/PrivateMatch", EGameState.TeamModeSelectionDuel, c =>
 		{
 			c.ChangeLevelMode = true;
 			c.LevelMode = LevelMode.Online;
 		});
+		StateButton(onlineMode, "Menu/CommunityEvent", EGameState.CommunityEventEnter);
 		Element<BackButton>(onlineMode, "Menu/Back");
 
 		QuickPlay quickPlay = Child(canvas, "QuickPlay").AddComponent<QuickPlay>();

@@ -20,5 +20,6 @@ public class MainSceneReferences : MonoBehaviour
 		{
 			gameObject.AddComponent<PhotonCallbacks>();
 		}
+		CommunityEvent.Init();
 	}
 }

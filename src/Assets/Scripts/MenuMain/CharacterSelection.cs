@@ -125,7 +125,7 @@ public partial class CharacterSelection : MonoBehaviour, IState
 		Quantum.Networking.PhotonCallbacks.RoomUsersChanged += OnRoomUsersChanged;
 		
 		OnRoomUsersChanged();		
-		if (roundSettings.LevelMode == LevelMode.Story && !roundSettings.OnlineMatchmaking)
+		if (roundSettings.LevelMode == LevelMode.Online && !roundSettings.OnlineMatchmaking)
 		{
 			CommunityEvent communityEvent = Game.Current.References.CommunityEvent;
 			PrivateLobby privateLobby = Game.Current.References.PrivateLobby;

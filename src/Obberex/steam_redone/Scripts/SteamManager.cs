@@ -25,6 +25,7 @@ public class SteamManager : MonoBehaviour {
 			return;
 		}
 		s_instance = this;
+		DontDestroyOnLoad(gameObject);
 
 		m_bInitialized = SteamAPI.Init();
 		if (!m_bInitialized) {

@@ -165,7 +165,13 @@ public class CommunityEventState : MonoBehaviour, IState
         _pageIndex = Mathf.Clamp(_pageIndex + change, 0, _pageCount);
     }
 
-    public void StartPlay(){ }
+    public void StartPlay()
+    {
+        var selected = System.Array.FindAll(Game.Current.References.CommunityEvent.SelectedPlayers, p => p.IsValid());
+        Game.Current.References.QuantumRoom.TryAssemblingRoom(TARGET_PLAYER_COUNT,
+            () => System.Array.ConvertAll(selected, p => p.m_SteamID.ToString()),
+            () => GetMultiplePlayers(1)?[0].m_SteamID.ToString());
+    }
 
     public CSteamID[] GetMultiplePlayers(int count)
     {

@@ -1,0 +1,83 @@
+using Photon.Deterministic;
+using Quantum.Retimed.Assets;
+using Steam;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+namespace Retimed.Tests
+{
+	[Collection("Engine")]
+	public class PrivateLobbyTests : SteamOn
+	{
+		[Fact]
+		public void TheHostInvitesAddsALocalPlayerChecksVersionsKicksAndStartsCharacterSelectionForTheLobby()
+		{
+			PrivateLobby lobby = Game.Current.References.PrivateLobby;
+			PrivateLobbyState screen = GameRun.Find<PrivateLobbyState>();
+			bool overlayOpened = false;
+			Callback<GameOverlayActivated_t>.Create(_ => overlayOpened |= SteamWrapper.OverlayActivated);
+			Game.Current.References.QuantumRoom.EnsureConnectedAndGoToOnlineMenu();
+			GameRun.Frames(20);
+			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
+
+			GameRun.Press(KeyCode.Return, KeyCode.Q);
+			Assert.Equal("Player", lobby.Players[0].Name);
+			Assert.Equal(184, lobby.Players[0].Avatar.width);
+			Assert.True(lobby.RemoteLobbyOwner());
+			Assert.True(overlayOpened);
+			Assert.False(SteamWrapper.OverlayActivated);
+			CSteamID id = lobby.CurrentLobby;
+
+			lobby.JoinLocalPlayer(0, false);
+			GameRun.Frames(2);
+			Assert.True(lobby.Players[1].IsAppendix);
+			Assert.NotEqual("", SteamMatchmaking.GetLobbyData(id, PrivateLobby.APPENDIX_PLAYER_KEY));
+
+			SteamAPI.StandInAs(Friend, () =>
+			{
+				SteamMatchmaking.JoinLobby(id);
+				SteamMatchmaking.SetLobbyMemberData(id, PrivateLobby.VERSION_KEY, "2.0.0");
+			});
+			GameRun.Frames(2);
+			JoinedPlayer friend = lobby.Players.Find(p => p.SteamID == Friend.m_SteamID);
+			Assert.Equal("Friend 2", friend.Name);
+			Assert.Equal(3, lobby.Players.Count);
+			Assert.True(lobby.VersionMissmatch && lobby.OwnVersionMissmatch);
+			Assert.True(screen.OwnVersionMissmatch.activeInHierarchy);
+			Assert.True(screen.ContinueButtons[0].Inactive);
+
+			SteamAPI.StandInAs(Friend, () => SteamMatchmaking.SetLobbyMemberData(id, PrivateLobby.VERSION_KEY, "0.9.0"));
+			GameRun.Frames(2);
+			Assert.False(lobby.OwnVersionMissmatch);
+			Assert.True(screen.AnyVersionMissmatch.activeInHierarchy);
+			SteamAPI.StandInAs(Friend, () => SteamMatchmaking.SetLobbyMemberData(id, PrivateLobby.VERSION_KEY, Application.version));
+			GameRun.Frames(2);
+			Assert.False(lobby.VersionMissmatch);
+			Assert.False(screen.ContinueButtons[0].Inactive);
+			Game.ChangeMainGameState(EGameState.TeamModeSelectionDuel);
+			GameRun.Frames(2);
+			Assert.True(GameRun.Find<TeamModeSelectionDuel>().Duel.Inactive);
+			Game.Current.NavigateBack();
+			GameRun.Frames(2);
+
+			GameRun.Find<PrivateLobbyUI>().PlayerUIs[lobby.Players.IndexOf(friend)].Button.OnButtonClick.Invoke();
+			GameRun.Frames(2);
+			BitStream kick = LastMessage(id);
+			Assert.Equal(MessageType.Kick, (MessageType)kick.ReadByte());
+			Assert.Equal(Friend.m_SteamID, kick.ReadULong());
+			SteamAPI.StandInAs(Friend, () => SteamMatchmaking.LeaveLobby(id));
+			GameRun.Frames(2);
+			Assert.Equal(2, lobby.Players.Count);
+
+			Game.Current.PlayRoundSettings.LevelMode = LevelMode.Online;
+			Game.ChangeMainGameState(EGameState.CharacterSelection);
+			GameRun.Frames(10);
+			BitStream start = LastMessage(id);
+			Assert.Equal(MessageType.StartCharacterSelection, (MessageType)start.ReadByte());
+			Assert.Equal(PhotonNetwork.CloudRegion, (CloudRegionCode)start.ReadByte());
+			Assert.Equal(PhotonNetwork.room.Name, start.ReadString());
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+	}
+}
