@@ -56,6 +56,12 @@ namespace Retimed.Tests
 			Assert.True(f.GetPlayer(0)->EntityRef != EntityRef.None);
 			Assert.False(replay.PlayIcon.activeSelf);
 
+			int last = replay.Level.ReplayFile.InputHistory.Last().Tick;
+			replay.Timeline.value = 0.25f;
+			Assert.Equal(last / 4, replay.Level.World.QuantumGame.Frames.Verified.Number);
+			replay.Timeline.value = 0.75f;
+			Assert.Equal(last * 3 / 4, replay.Level.World.QuantumGame.Frames.Verified.Number);
+
 			replay.StartGifRecording();
 			GameRun.Frames(120);
 			Assert.Equal(ReplayState.State.Play, replay.CurrentState);

@@ -131,24 +131,29 @@ public class Level
         SceneManager.UnloadSceneAsync(Info.LevelName);
     }
 
-    public bool TrySettingNewReplayPosition(float time)
+    public bool TrySettingNewReplayPosition(float position)
     {
-        if (World?.Session == null)
+        if (World?.Session == null || ReplayFile?.InputHistory == null || ReplayFile.InputHistory.Length == 0)
         {
             return false;
         }
 
-        return TrySettingReplayFrame(Mathf.FloorToInt(time * World.Session.SessionConfig.UpdateFPS));
+        return TrySettingReplayFrame(Mathf.FloorToInt(position * ReplayFile.InputHistory[ReplayFile.InputHistory.Length - 1].Tick));
     }
 
     public bool TrySettingReplayFrame(int frame)
     {
-        if (World?.Session == null || frame < World.Session.FrameVerified.Number)
+        if (World?.Session == null || frame < 0)
         {
             return false;
         }
 
-        while (World.Session.FrameVerified.Number < frame && !World.Session.IsReplayFinished)
+        if (World.Session.FrameVerified != null && frame < World.Session.FrameVerified.Number)
+        {
+            Reload();
+        }
+
+        while ((World.Session.FrameVerified == null || World.Session.FrameVerified.Number < frame) && !World.Session.IsReplayFinished)
         {
             World.Session.Update(1f / World.Session.SessionConfig.UpdateFPS);
         }
