@@ -81,6 +81,12 @@ namespace Retimed.Tests
 			Assert.True(_screen.gameObject.activeSelf);
 			Assert.False(_screen.StoryModeLines.activeSelf);
 			Assert.True(_screen.Buttons[GLACIER].Inactive);
+			Assert.Equal(9f, Game.Current.References.Camera.orthographicSize);
+			UnityEngine.Input.SetMousePosition(Game.Current.References.Camera.WorldToScreenPoint(_screen.Buttons[2].transform.position));
+			GameRun.Frames(3);
+			Assert.Equal(2, selection->CurrentSelection);
+			UnityEngine.Input.SetMousePosition(Game.Current.References.Camera.WorldToScreenPoint(_screen.Buttons[0].transform.position));
+			GameRun.Frames(3);
 
 			GameRun.Press(KeyCode.RightArrow);
 			Assert.Equal(1, selection->CurrentSelection);
