@@ -57,16 +57,21 @@ public static class MenuScreens
 
 		RoundModeSelectionState roundModeState = Screen<RoundModeSelectionState>(overlay.transform);
 		Transform roundMode = Panel(roundModeState.transform, "Panel", EGameState.RoundModeSelection).transform;
-		RoundSettingsButton(roundMode, "Menu/SingleRound", EGameState.CharacterSelection, c => c.ChangeRoundMode = true);
+		RoundSettingsButton(roundMode, "Menu/SingleRound", EGameState.CharacterSelection, c => c.ChangeRoundMode = c.ChangeTournamentRules = true);
 		RoundSettingsButton(roundMode, "Menu/BestOf", EGameState.BOxSelection, c =>
 		{
-			c.ChangeRoundMode = true;
+			c.ChangeRoundMode = c.ChangeTournamentRules = true;
 			c.RoundMode = RoundMode.BestOf;
 		});
 		UIButton championship = RoundSettingsButton(roundMode, "Menu/Championship", EGameState.CharacterSelection, c =>
 		{
-			c.ChangeRoundMode = true;
+			c.ChangeRoundMode = c.ChangeTournamentRules = true;
 			c.RoundMode = RoundMode.Championship;
+		});
+		RoundSettingsButton(roundMode, "Menu/ProFeatures", EGameState.CharacterSelection, c =>
+		{
+			c.ChangeRoundMode = c.ChangeTournamentRules = c.TournamentRules = true;
+			c.RoundMode = RoundMode.ProFeatures;
 		});
 		roundModeState.SinglePlayerButtons = new[] { championship.gameObject };
 		Element<BackButton>(roundMode, "Menu/Back");
