@@ -1,6 +1,5 @@
 // Stand-in for the game's Quantum character selection system: gives connecting players their rooms, keeps each player's choice (skin, sub-skin, colour, team) as a player entity, and once all joined players are ready opens the gates and moves on to level selection.
 using Photon.Deterministic;
-using Quantum.Retimed.Assets;
 using Quantum.Retimed.Commands;
 
 namespace Quantum
@@ -13,8 +12,6 @@ namespace Quantum
 		{
 			f.Global->Round.State = RoundState.CharacterSelection;
 			f.Global->CharacterSelection.State = SelectionState.Selecting;
-			if (f.RuntimeConfig.Map.Instance?.UserAsset.Instance is LevelData level)
-				f.Global->CameraMovement.DefaultPosition.CameraPosition = f.Global->CameraMovement.CurrentPosition.CameraPosition = level.DefaultPosition;
 		}
 
 		public static void Connect(Frame f, SimulationState state, CharacterSelectionConnectedCommand command)

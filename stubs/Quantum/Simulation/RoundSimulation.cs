@@ -1,4 +1,4 @@
-// Stand-in for the game's Quantum round system: the camera from the map's level data, countdown and intro to a running round, players moving, the round ending by the round timer or kill cap, then transition, outro and level over leading on to level selection; pause and resume by command.
+// Stand-in for the game's Quantum round system: countdown and intro to a running round, players moving, the round ending by the round timer or kill cap, then transition, outro and level over leading on to level selection; pause and resume by command.
 using Photon.Deterministic;
 using Quantum.Retimed.Assets;
 
@@ -11,8 +11,6 @@ namespace Quantum
 		public static void Start(Frame f)
 		{
 			f.Global->Round.State = RoundState.AllPlayersReady;
-			if (f.RuntimeConfig.Map.Instance?.UserAsset.Instance is LevelData level)
-				f.Global->CameraMovement.DefaultPosition.CameraPosition = f.Global->CameraMovement.CurrentPosition.CameraPosition = level.DefaultPosition;
 		}
 
 		public static void Update(Frame f, SimulationState state)

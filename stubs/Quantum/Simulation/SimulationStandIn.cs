@@ -1,4 +1,4 @@
-// Stand-in for the game's Quantum simulation (its systems are not in the first commit): runs each tick from the session, answers the commands the Unity side sends and hands the rest to the round, character and level selection stand-ins.
+// Stand-in for the game's Quantum simulation (its systems are not in the first commit): runs each tick from the session, starts the camera from the map's level data, answers the commands the Unity side sends and hands the rest to the round, character and level selection stand-ins.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Photon.Deterministic;
@@ -45,6 +45,8 @@ namespace Quantum
 			{
 				state.Started = true;
 				f.Global->Modifier = settings.Modifiers;
+				if (f.RuntimeConfig.Map.Instance?.UserAsset.Instance is LevelData level)
+					f.Global->CameraMovement.DefaultPosition.CameraPosition = f.Global->CameraMovement.CurrentPosition.CameraPosition = level.DefaultPosition;
 				if (settings.CharacterSelection) CharacterSelectionSimulation.Start(f);
 				else RoundSimulation.Start(f);
 			}

@@ -54,15 +54,6 @@ namespace Retimed.Tests
 		{
 			Game.Current.PlayRoundSettings = settings;
 			LevelReferences references = new GameObject("Level").AddComponent<LevelReferences>();
-			references.Backgrounds = new LevelBackground[0];
-			references.Clouds = new Cloud[0];
-			references.EffectRegions = new global::EffectRegion[0];
-			references.Icicles = new IcicleReferences[0];
-			references.SimpleGrasRoots = new LevelReferences.SimpleGrassRoot[0];
-			references.DynamicGrasRoots = new Transform[0];
-			references.SlomotionMaterials = new Renderer[0];
-			references.Animations = new LevelReferences.SimpleAnimation[0];
-			references.UnityAnimations = new UnityEngine.Animation[0];
 			_world = new QuantumWorld(settings, references, default, new GameObject("Camera").AddComponent<Camera>());
 			_world.Callbacks.OnUpdateView -= _world.OnUpdateView;
 			_world.Session.Update(0);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -12,8 +13,11 @@ public static class Extensions
 	{
 		int[] triangles = mesh.GetTriangles(index);
 		int[] used = triangles.Distinct().ToArray();
-		Mesh submesh = new Mesh { vertices = used.Select(i => mesh.vertices[i]).ToArray(), uv = mesh.uv.Length == 0 ? mesh.uv : used.Select(i => mesh.uv[i]).ToArray() };
-		submesh.SetTriangles(triangles.Select(i => System.Array.IndexOf(used, i)).ToArray(), 0);
+		Vector3[] vertices = mesh.vertices;
+		Vector2[] uv = mesh.uv;
+		Dictionary<int, int> newIndex = used.Select((vertex, i) => (vertex, i)).ToDictionary(p => p.vertex, p => p.i);
+		Mesh submesh = new Mesh { vertices = used.Select(i => vertices[i]).ToArray(), uv = uv.Length == 0 ? uv : used.Select(i => uv[i]).ToArray() };
+		submesh.SetTriangles(triangles.Select(i => newIndex[i]).ToArray(), 0);
 		submesh.RecalculateBounds();
 		return submesh;
 	}
