@@ -14,6 +14,7 @@ public static class OnlineScreens
 		{
 			c.ChangeLevelMode = true;
 			c.LevelMode = LevelMode.Online;
+			c.ChangeOnlineMatchmaking = true;
 		});
 		StateButton(onlineMode, "Menu/CommunityEvent", EGameState.CommunityEventEnter);
 		Element<BackButton>(onlineMode, "Menu/Back");

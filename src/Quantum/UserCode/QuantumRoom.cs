@@ -272,10 +272,12 @@ public class QuantumRoom : MonoBehaviour, IState
         }
 
         // special invitation handling in MainMenu, because MainMenu is only active after Steam 
-        if (InvitedLobby != 0)
+        if (InvitedLobby != 0 && Game.Current.MainState.State != EGameState.MainMenu)
         {
             Game.ChangeMainGameState(EGameState.MainMenu);
-
+        }
+        else if (InvitedLobby != 0)
+        {
             ulong invitedLobby = InvitedLobby;
             Game.Current.References.QuantumRoom.EnsureConnected(() =>
                 Game.Current.References.PrivateLobby.JoinRemoteLobby(invitedLobby));

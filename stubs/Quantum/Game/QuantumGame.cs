@@ -29,6 +29,7 @@ namespace Quantum
 
         private readonly Dictionary<int, RuntimePlayer> _playerData = new Dictionary<int, RuntimePlayer>();
         private Dictionary<int, ulong> _expectedChecksums;
+        private int _stoppedAtFrame;
 
         public QuantumGame(QuantumGameCallbacks callbacks)
         {
@@ -80,6 +81,7 @@ namespace Quantum
         internal void Stop()
         {
             Frame frame = Frames.Current;
+            _stoppedAtFrame = Frames.Verified?.Number ?? _stoppedAtFrame;
             Frames.Current = Frames.Verified = Frames.Predicted = null;
             frame?.Dispose();
             Callbacks.Dispose();
@@ -92,7 +94,7 @@ namespace Quantum
                 DeterministicConfig = game.Session.SessionConfig,
                 RuntimeConfig = game.Session.RuntimeConfig,
                 InputHistory = game.RecordedInputs?.ExportToList() ?? new DeterministicTickInput[0],
-                Length = game.Frames.Verified?.Number ?? 0
+                Length = game.Frames.Verified?.Number ?? game._stoppedAtFrame
             });
         }
 

@@ -18,11 +18,7 @@ namespace Quantum
 			if (state.ResumeIn > 0)
 			{
 				state.ResumeIn -= f.Global->Time.DeltaTime;
-				if (state.ResumeIn <= 0)
-				{
-					f.Global->Time.TimeScale = FP._1;
-					f.Events.Add(new EventPause { Type = PauseType.UnPause });
-				}
+				if (state.ResumeIn <= 0) UnPause(f, state);
 			}
 
 			RoundGlobals* round = &f.Global->Round;
@@ -65,6 +61,13 @@ namespace Quantum
 				state.ResumeIn = ResumeDuration;
 				f.Events.Add(new EventPause { Type = PauseType.Resume });
 			}
+		}
+
+		public static void UnPause(Frame f, SimulationState state)
+		{
+			state.ResumeIn = FP._0;
+			f.Global->Time.TimeScale = FP._1;
+			f.Events.Add(new EventPause { Type = PauseType.UnPause });
 		}
 
 		private static bool IsOver(Frame f)

@@ -43,6 +43,14 @@ namespace Retimed.Tests
 			GameRun.Press(KeyCode.Return);
 			Assert.Equal(CharacterSelectionState.Selected, room.State);
 			Assert.Equal(4, room.Setting.DeviceIndex);
+			GameRun.Press(KeyCode.P);
+			GameRun.Frames(15);
+			Assert.Equal(EGameState.CharacterSelectionPause, Game.Current.PauseState.State);
+			GameRun.Press(KeyCode.RightArrow, KeyCode.Escape);
+			GameRun.Frames(2);
+			Assert.False(Game.Current.PauseOverlayActive);
+			Assert.Equal(CharacterSelectionState.Selected, room.State);
+			Assert.Equal(0, room.Setting.BaseSkinID);
 			GameRun.Press(KeyCode.RightArrow, KeyCode.Q);
 			Assert.Equal(1, room.Setting.BaseSkinID);
 			int colour = (Game.Assets.CharacterSkins[1].DefaultColorSkinID + 1) % Game.Assets.ColorSkins.Length;

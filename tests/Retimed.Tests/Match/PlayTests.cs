@@ -92,6 +92,23 @@ namespace Retimed.Tests
 		}
 
 		[Fact]
+		public void LevelSelectionFromThePauseMenuResumesTimeThere()
+		{
+			GameRun.Frames(240);
+			QuantumWorld world = World;
+			GameRun.Press(KeyCode.P);
+			GameRun.Frames(15);
+			Assert.Equal(0f, Time.timeScale);
+			GameRun.Press(KeyCode.DownArrow, KeyCode.Return);
+			GameRun.Frames(15);
+			Assert.Equal(EGameState.LevelSelection, Game.Current.State);
+			Assert.False(Game.Current.PauseOverlayActive);
+			Assert.False(world.Paused);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
 		public unsafe void TheRoundEndsByItsDurationAndLeadsOnToLevelSelectionInItsWorld()
 		{
 			Game.Current.CurrentModifier = new Modifier { Enabled = true, RoundDuration = Modifier_DefaultOneToTenUnlimited.One };

@@ -87,6 +87,9 @@ namespace Retimed.Tests
 		[Fact]
 		public void AudioSlidersApplyTheVolumesAndLeavingWritesTheSettingsFile()
 		{
+			File.WriteAllText(FileLocations.IniPath, "MasterVolume=abc\nExhibitionMode=1\nMusicVolume=0.5\n");
+			GameRun.Boot();
+			Assert.Equal(0.5f, UserSettings.MusicVolume);
 			GameRun.Press(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
 			Assert.Equal(EGameState.AudioSettings, Game.Current.State);
 			GameRun.Frames(15);
@@ -95,15 +98,15 @@ namespace Retimed.Tests
 			Assert.Equal(0.98f, AudioListener.volume, 3);
 
 			GameRun.Press(KeyCode.DownArrow, KeyCode.LeftArrow);
-			Assert.Equal(0.99f, UserSettings.MusicVolume, 3);
+			Assert.Equal(0.49f, UserSettings.MusicVolume, 3);
 			Game.Assets.AudioSettings.MusicGroup.audioMixer.GetFloat("MusicVolume", out float decibel);
-			Assert.Equal(20f * Mathf.Log10(0.99f), decibel, 3);
+			Assert.Equal(20f * Mathf.Log10(0.49f), decibel, 3);
 
 			GameRun.Press(KeyCode.Escape);
 			Assert.Equal(EGameState.MainMenu, Game.Current.State);
 			string ini = File.ReadAllText(FileLocations.IniPath);
 			Assert.Contains("MasterVolume=0.98\n", ini);
-			Assert.Contains("MusicVolume=0.99\n", ini);
+			Assert.Contains("MusicVolume=0.49\n", ini);
 		}
 
 		[Fact]

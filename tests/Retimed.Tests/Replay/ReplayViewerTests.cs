@@ -61,6 +61,15 @@ namespace Retimed.Tests
 			Assert.Equal(last / 4, replay.Level.World.QuantumGame.Frames.Verified.Number);
 			replay.Timeline.value = 0.75f;
 			Assert.Equal(last * 3 / 4, replay.Level.World.QuantumGame.Frames.Verified.Number);
+			replay.TogglePlay();
+			GameRun.Frames(2);
+			int shown = replay.Level.World.QuantumGame.Frames.Verified.Number;
+			replay.JumpToNextFrame();
+			Assert.Equal(shown + 1, replay.Level.World.QuantumGame.Frames.Verified.Number);
+			replay.JumpToPreviouseFrame();
+			replay.JumpToPreviouseFrame();
+			GameRun.Frames(5);
+			Assert.Equal(shown - 1, replay.Level.World.QuantumGame.Frames.Verified.Number);
 
 			replay.StartGifRecording();
 			GameRun.Frames(120);
@@ -90,6 +99,7 @@ namespace Retimed.Tests
 			state.StateEnter(EGameState.MainMenu, EGameState.Replay);
 			GameRun.Frames(2);
 			state.StateUpdate(Game.Current.UIInput);
+			Assert.Equal(state.Level.ReplayFile.InputHistory.Last().Tick, state.Level.ReplayFile.Length);
 			state.InternalJumpToFrame(200);
 			Assert.Equal(200, state.CurrentFrame());
 			Assert.True(state.Level.World.QuantumGame.Frames.Current.GetPlayer(0)->EntityRef != EntityRef.None);

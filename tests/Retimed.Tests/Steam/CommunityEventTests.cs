@@ -58,6 +58,12 @@ namespace Retimed.Tests
 			GameRun.Frames(2);
 			Assert.True(Game.Current.References.QuantumRoom.IsAssemblingRoom());
 			Assert.Equal("Menu/Searching", Game.Current.References.NetworkMessages.Text.Term);
+			GameRun.Frames(5);
+			string room = PhotonNetwork.room.Name;
+			screen.SearchButton.OnButtonClick.Invoke();
+			GameRun.Frames(5);
+			Assert.Equal(room, PhotonNetwork.room?.Name);
+			Assert.True(Game.Current.References.QuantumRoom.IsAssemblingRoom());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

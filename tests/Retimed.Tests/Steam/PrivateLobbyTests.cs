@@ -1,3 +1,4 @@
+using System.Linq;
 using Photon.Deterministic;
 using Quantum.Retimed.Assets;
 using Steam;
@@ -70,13 +71,34 @@ namespace Retimed.Tests
 			GameRun.Frames(2);
 			Assert.Equal(2, lobby.Players.Count);
 
-			Game.Current.PlayRoundSettings.LevelMode = LevelMode.Online;
+			Game.Current.PlayRoundSettings.OnlineMatchmaking = true;
+			Game.ChangeMainGameState(EGameState.OnlineModeSelection);
+			GameRun.Frames(2);
+			Game.Current.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "Menu/PrivateMatch").OnButtonClick.Invoke();
+			Assert.Equal(LevelMode.Online, Game.Current.PlayRoundSettings.LevelMode);
 			Game.ChangeMainGameState(EGameState.CharacterSelection);
 			GameRun.Frames(10);
 			BitStream start = LastMessage(id);
 			Assert.Equal(MessageType.StartCharacterSelection, (MessageType)start.ReadByte());
 			Assert.Equal(PhotonNetwork.CloudRegion, (CloudRegionCode)start.ReadByte());
 			Assert.Equal(PhotonNetwork.room.Name, start.ReadString());
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void AnInviteOnTheCommandLineJoinsTheFriendsLobbyFromTheMainMenu()
+		{
+			ulong invited = 0;
+			CallResult<LobbyCreated_t> created = CallResult<LobbyCreated_t>.Create((result, failed) => invited = result.m_ulSteamIDLobby);
+			SteamAPI.StandInAs(Friend, () => created.Set(SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, 4)));
+			SteamAPI.RunCallbacks();
+			QuantumRoom.InvitedLobby = invited;
+			NewProcess();
+			GameRun.Boot(false);
+			GameRun.Frames(30);
+			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
+			Assert.Equal(new[] { EGameState.StartScreen, EGameState.MainMenu }, Game.Current.MainState.NavigationStack);
+			Assert.Equal(invited, Game.Current.References.PrivateLobby.CurrentLobby.m_SteamID);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

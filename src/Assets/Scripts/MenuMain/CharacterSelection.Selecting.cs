@@ -16,19 +16,22 @@ public partial class CharacterSelection
 			return;
 		}
 
-		for (int i = 0; i < PlayerSelections.Length; i++)
+		if (!Game.Current.PauseOverlayActive)
 		{
-			var selection = PlayerSelections[i];
-			if (!selection.IsLocal || selection.Setting.DeviceIndex < 0 || selection.IsSendindCharacterSelectedCommand)
+			for (int i = 0; i < PlayerSelections.Length; i++)
 			{
-				continue;
+				var selection = PlayerSelections[i];
+				if (!selection.IsLocal || selection.Setting.DeviceIndex < 0 || selection.IsSendindCharacterSelectedCommand)
+				{
+					continue;
+				}
+
+				InputHandler.GetInput(ref _tmpInput, selection.Setting.DeviceIndex, Time.unscaledDeltaTime);
+				UpdateRoomSelection(f, i, _tmpInput);
 			}
 
-			InputHandler.GetInput(ref _tmpInput, selection.Setting.DeviceIndex, Time.unscaledDeltaTime);
-			UpdateRoomSelection(f, i, _tmpInput);
+			JoinFreeDevices(f);
 		}
-
-		JoinFreeDevices(f);
 		UpdateGates(f);
 	}
 

@@ -111,6 +111,7 @@ public class Level
         if (TryCreateWorld())
         {
             World.Update(speed);
+            KeepReplayReaderInStep();
             if (_nextState != EGameState.None)
             {
                 Game.ChangeMainGameState(_nextState);
@@ -150,7 +151,12 @@ public class Level
 
         if (World.Session.FrameVerified != null && frame < World.Session.FrameVerified.Number)
         {
+            bool paused = World.Paused;
             Reload();
+            if (paused)
+            {
+                World.Pause();
+            }
         }
 
         while ((World.Session.FrameVerified == null || World.Session.FrameVerified.Number < frame) && !World.Session.IsReplayFinished)
@@ -158,6 +164,16 @@ public class Level
             World.Session.Update(1f / World.Session.SessionConfig.UpdateFPS);
         }
 
+        KeepReplayReaderInStep();
         return true;
+    }
+
+    private void KeepReplayReaderInStep()
+    {
+        ReplayState replay = Game.Current.References.Replay;
+        if (replay != null && replay.Level == this && replay.ReplayReader != null && World?.Session?.FrameVerified != null)
+        {
+            replay.ReplayReader.FrameIndex = World.Session.FrameVerified.Number;
+        }
     }
 }

@@ -167,6 +167,7 @@ public class CommunityEventState : MonoBehaviour, IState
 
     public void StartPlay()
     {
+        if (Game.Current.References.QuantumRoom.NetworkAction != ENetworkAction.Idle) return;
         var selected = System.Array.FindAll(Game.Current.References.CommunityEvent.SelectedPlayers, p => p.IsValid());
         Game.Current.References.QuantumRoom.TryAssemblingRoom(TARGET_PLAYER_COUNT,
             () => System.Array.ConvertAll(selected, p => p.m_SteamID.ToString()),

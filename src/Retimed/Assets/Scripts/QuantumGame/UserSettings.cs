@@ -45,10 +45,14 @@ public static class UserSettings {
       if (field == null)
         continue;
       string value = line.Substring(separator + 1).Trim();
-      if (field.FieldType.IsEnum)
-        field.SetValue(null, Enum.ToObject(field.FieldType, long.Parse(value, CultureInfo.InvariantCulture)));
-      else
-        field.SetValue(null, Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture));
+      try {
+        if (field.FieldType.IsEnum)
+          field.SetValue(null, Enum.ToObject(field.FieldType, long.Parse(value, CultureInfo.InvariantCulture)));
+        else
+          field.SetValue(null, Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture));
+      } catch (Exception e) when (e is FormatException || e is OverflowException) {
+        Debug.LogWarning($"Skipped '{line}' in {FileLocations.IniPath}: {e.Message}");
+      }
     }
   }
 
