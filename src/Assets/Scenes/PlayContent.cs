@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Photon.Deterministic;
 using Quantum.Retimed.Assets;
+using Spine;
 using Spine.Unity;
 using Spine.Unity.Modules;
 using TMPro;
@@ -14,6 +15,7 @@ public static class PlayContent
 	public const int SCORE_COUNT = 5;
 
 	static readonly string[] SkinNames = { "Reaper", "Pirate", "Samurai", "Ninja" };
+	static readonly string[] AnimationNames = System.Array.ConvertAll(System.Enum.GetNames(typeof(Quantum.CharacterAnimationType)), n => n.ToLowerInvariant());
 	static readonly Color[] Colors = { new Color(0.3f, 0.8f, 0.3f), new Color(1f, 0.85f, 0.2f), new Color(0.9f, 0.25f, 0.25f), new Color(0.25f, 0.5f, 1f), new Color(0.8f, 0.4f, 0.9f), new Color(1f, 0.55f, 0.2f) };
 
 	public static void Fill(AssetsReferences assets, GameSettingsScriptableObject settings)
@@ -84,16 +86,17 @@ public static class PlayContent
 			subskin.HeadAliveWithoutBorder = BlankSprite(subskin.name + " Head");
 			skin.Subskins[i] = subskin;
 		}
+		foreach (string animation in AnimationNames)
+			skin.AnimationSettings.Animations.Add(new AnimationData { Name = animation, Loop = true, Speed = 1 });
 		skin.CharacterPrefab = Engine.Prefab(() => Character(name));
 		return skin;
 	}
 
 	static CharacterAnimationSettings.AnimationData[] AnimationData()
 	{
-		string[] names = System.Enum.GetNames(typeof(Quantum.CharacterAnimationType));
-		CharacterAnimationSettings.AnimationData[] animations = new CharacterAnimationSettings.AnimationData[names.Length];
-		for (int i = 0; i < names.Length; i++)
-			animations[i] = new CharacterAnimationSettings.AnimationData { Name = names[i].ToLowerInvariant(), Duration = 1, Loop = true, Speed = 1 };
+		CharacterAnimationSettings.AnimationData[] animations = new CharacterAnimationSettings.AnimationData[AnimationNames.Length];
+		for (int i = 0; i < AnimationNames.Length; i++)
+			animations[i] = new CharacterAnimationSettings.AnimationData { Name = AnimationNames[i], Duration = 1, Loop = true, Speed = 1 };
 		return animations;
 	}
 
@@ -104,13 +107,28 @@ public static class PlayContent
 		character.SkeletonAnimation = new GameObject("Skeleton").AddComponent<SkeletonAnimation>();
 		character.SkeletonAnimation.transform.SetParent(t, false);
 		character.SkeletonAnimation.skeletonDataAsset = Asset<SkeletonDataAsset>(name + " SkeletonData");
+		SkeletonData data = character.SkeletonAnimation.skeletonDataAsset.GetSkeletonData(false);
+		data.Bones.Add(new BoneData { Index = 1, Name = "body", Y = 1 });
+		data.Bones.Add(new BoneData { Index = 2, Name = "arm", Y = 1.5f });
+		foreach (string animation in AnimationNames)
+			data.Animations.Add(new Spine.Animation(animation, 1));
+		character.gameObject.AddComponent<SkeletonUtility>().skeletonRenderer = character.SkeletonAnimation;
 		character.Ghosts = new[] { character.SkeletonAnimation.gameObject.AddComponent<SkeletonGhost>() };
 		character.Parts = new[] { World(t, "Part").AddComponent<MeshFilter>() };
 		character.RenderParts = new[] { character.Parts[0].gameObject.AddComponent<MeshRenderer>() };
-		character.ArmRoot = World(t, "ArmRoot").transform;
+		character.HitBoxes = new[] { UtilityBone(t, "Body", "body").gameObject.AddComponent<PolygonCollider2D>() };
+		character.HitBoxes[0].points = new[] { new Vector2(-0.5f, -1), new Vector2(0.5f, -1), new Vector2(0.5f, 1), new Vector2(-0.5f, 1) };
+		character.ArmRoot = UtilityBone(t, "ArmRoot", "arm");
 		character.IKArm = World(character.ArmRoot, "IKArm").transform;
 		character.IKHand = World(character.IKArm, "IKHand").transform;
 		return character;
+	}
+
+	static Transform UtilityBone(Transform parent, string name, string boneName)
+	{
+		SkeletonUtilityBone bone = World(parent, name).AddComponent<SkeletonUtilityBone>();
+		bone.boneName = boneName;
+		return bone.transform;
 	}
 
 	static PlayerReferences Player()

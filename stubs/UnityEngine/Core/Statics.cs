@@ -57,6 +57,9 @@ namespace UnityEngine
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void Logged(string condition, LogType type) => logMessageReceived?.Invoke(condition, "", type);
 		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static void Quit(int exitCode = 0)
 		{
@@ -72,6 +75,7 @@ namespace UnityEngine
 		{
 			var pre = t == LogType.Log ? "" : t == LogType.Warning ? "Warning: " : t == LogType.Exception ? "Exception: " : "Error: ";
 			lock (s_lock) Console.Out.WriteLine(pre + msg);
+			Application.Logged(msg, t);
 		}
 		public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null");
 		public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
