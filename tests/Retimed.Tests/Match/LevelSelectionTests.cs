@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Quantum;
 using Quantum.Retimed.Assets;
-using Quantum.Retimed.Commands;
 using UnityEngine;
 using Xunit;
 
@@ -31,40 +30,12 @@ namespace Retimed.Tests
 			GameRun.Reset();
 		}
 
-		static PlayerStartSetting Keyboard(int teamID) => new PlayerStartSetting { DeviceIndex = 4, TeamID = teamID, BaseSkinID = 0, ColorID = 0 };
+		static readonly KeyCode[] Play = { KeyCode.Return }, Story = { KeyCode.Return }, Versus = { KeyCode.DownArrow, KeyCode.Return },
+			FreeForAll = { KeyCode.Return }, SingleRound = { KeyCode.Return }, Championship = { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return };
 
-		static unsafe LevelSelectionGlobals* EnterLevelSelection(RoundMode roundMode, params PlayerStartSetting[] players)
+		static unsafe LevelSelectionGlobals* EnterLevelSelection(params KeyCode[][] menu)
 		{
-			RoundSettings settings = Game.Current.PlayRoundSettings;
-			settings.LevelMode = LevelMode.Versus;
-			settings.RoundMode = roundMode;
-			settings.CharacterSelection = true;
-			if (roundMode == RoundMode.Championship) LevelSelection.GenerateRandomChampionshipLevels(settings);
-			QuantumWorld world = new QuantumWorld(settings, new GameObject("Level").AddComponent<LevelReferences>(), default, Game.Current.References.Camera);
-			Game.Current.ActiveWorld = world;
-			world.Update();
-			int[] indices = world.Session.LocalPlayerIndices;
-			world.QuantumGame.SendCommand(indices[0], new CharacterSelectionConnectedCommand("Tester", indices));
-			GameRun.Frames(1);
-			world.Update();
-			for (int i = 0; i < players.Length; i++)
-				world.QuantumGame.SendCommand(indices[i], new CharacterSelectionChange(CharacterSelectionState.Ready, players[i]));
-			Game.Current.LocalPlayers.AddRange(players);
-			for (int i = 0; i < 600 && !world.QuantumGame.Frames.Current.Global->Round.LevelSelection; i++)
-			{
-				GameRun.Frames(1);
-				world.Update();
-			}
-			Game.ChangeMainGameState(EGameState.LevelSelection);
-			GameRun.Frames(2);
-			Assert.Equal(EGameState.LevelSelection, Game.Current.State);
-			return &world.QuantumGame.Frames.Current.Global->LevelSelection;
-		}
-
-		[Fact]
-		public unsafe void CharacterSelectionHandsItsWorldOnAndTheKeyboardPlayerClicksALevelIntoPlay()
-		{
-			foreach (KeyCode[] keys in new[] { new[] { KeyCode.Return }, new[] { KeyCode.DownArrow, KeyCode.Return }, new[] { KeyCode.Return }, new[] { KeyCode.Return } })
+			foreach (KeyCode[] keys in menu)
 			{
 				GameRun.Press(keys);
 				GameRun.Frames(15);
@@ -76,7 +47,14 @@ namespace Retimed.Tests
 			GameRun.Frames(180);
 			Assert.Equal(EGameState.LevelSelection, Game.Current.State);
 			Assert.Same(world, Game.Current.ActiveWorld);
-			LevelSelectionGlobals* selection = &world.QuantumGame.Frames.Current.Global->LevelSelection;
+			return &world.QuantumGame.Frames.Current.Global->LevelSelection;
+		}
+
+		[Fact]
+		public unsafe void CharacterSelectionHandsItsWorldOnAndTheKeyboardPlayerClicksALevelIntoPlay()
+		{
+			LevelSelectionGlobals* selection = EnterLevelSelection(Play, Versus, FreeForAll, SingleRound);
+			QuantumWorld world = Game.Current.ActiveWorld;
 			Assert.Equal(0, selection->CurrentSelection);
 			Assert.True(_screen.gameObject.activeSelf);
 			Assert.False(_screen.StoryModeLines.activeSelf);
@@ -118,7 +96,7 @@ namespace Retimed.Tests
 			Assert.Equal(1, SaveData.UnlockStatus[OUTPOST]);
 			Assert.Equal(0, SaveData.UnlockStatus[GLACIER]);
 
-			LevelSelectionGlobals* selection = EnterLevelSelection(RoundMode.StoryPreparation, Keyboard(0));
+			LevelSelectionGlobals* selection = EnterLevelSelection(Play, Story);
 			Assert.Equal(OUTPOST, selection->CurrentSelection);
 			Assert.True(_screen.StoryModeRoot.activeSelf);
 			Assert.False(_screen.Buttons[GLACIER].Lock.activeSelf);
@@ -140,7 +118,7 @@ namespace Retimed.Tests
 		[Fact]
 		public unsafe void ALockedLevelCannotBeClicked()
 		{
-			LevelSelectionGlobals* selection = EnterLevelSelection(RoundMode.StoryPreparation, Keyboard(0));
+			LevelSelectionGlobals* selection = EnterLevelSelection(Play, Story);
 			Assert.True(_screen.Buttons[GLACIER].Lock.activeSelf);
 
 			GameRun.Press(KeyCode.RightArrow);
@@ -155,10 +133,9 @@ namespace Retimed.Tests
 		}
 
 		[Fact]
-		public unsafe void InAChampionshipTheFirstTeamBansALevelThenItIsTheOtherTeamsTurn()
+		public unsafe void InAChampionshipTheTeamBansALevelThenChoosesOneOfTheOthers()
 		{
-			PlayerStartSetting other = new PlayerStartSetting { DeviceIndex = 0, TeamID = 1, BaseSkinID = 1, ColorID = 1 };
-			LevelSelectionGlobals* selection = EnterLevelSelection(RoundMode.Championship, Keyboard(0), other);
+			LevelSelectionGlobals* selection = EnterLevelSelection(Play, Versus, FreeForAll, Championship);
 			int[] levels = Game.Current.PlayRoundSettings.PlayedLevels;
 			Assert.True(_screen.TurnBanner.activeSelf);
 			Assert.Equal("Menu/ChoseBan", _screen.TurnMessageLocalize.Term);
@@ -166,15 +143,16 @@ namespace Retimed.Tests
 
 			int banned = selection->CurrentSelection;
 			GameRun.Press(KeyCode.Return);
-			Assert.Equal(1, selection->ActiveTeam);
+			Assert.Equal(0, selection->ActiveTeam);
 			Assert.False(selection->Banning);
 			Assert.True(_screen.Buttons[banned].Inactive);
 			Assert.Equal("Menu/ChoseMap", _screen.TurnMessageLocalize.Term);
 
 			GameRun.Press(KeyCode.Return);
 			GameRun.Frames(2);
-			Assert.Equal(EGameState.LevelSelection, Game.Current.State);
-			Assert.Contains(banned, levels);
+			Assert.Equal(EGameState.Play, Game.Current.State);
+			Assert.NotEqual(banned, Game.Current.PlayRoundSettings.LevelIndex);
+			Assert.Contains(Game.Current.PlayRoundSettings.LevelIndex, levels);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

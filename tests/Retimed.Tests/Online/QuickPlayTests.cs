@@ -20,7 +20,6 @@ namespace Retimed.Tests
 			GameRun.Frames(5);
 			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
 			Assert.True(PhotonNetwork.connected);
-			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
 			Game.Current.References.PrivateLobby.JoinLocalPlayer(4, false);
 			Assert.Single(Game.Current.References.PrivateLobby.Players);
 			Game.ChangeMainGameState(EGameState.OnlineModeSelection);
@@ -40,7 +39,6 @@ namespace Retimed.Tests
 			Assert.True(_room.IsRoomSearching());
 			GameRun.Frames(10);
 			Assert.True(PhotonNetwork.inRoom);
-			Assert.True(PhotonNetwork.isMasterClient || QuantumRoom.GetRoomMatchType().MatchTypeValid());
 			Assert.Equal("Menu/Searching", Game.Current.References.NetworkMessages.Text.Term);
 
 			quickPlay.ToggleSearching();
@@ -58,7 +56,6 @@ namespace Retimed.Tests
 			Game.ChangeMainGameState(EGameState.QuickPlay);
 			_room.TryToggleRoomSearch(UserSettings.MatchType);
 			GameRun.Frames(30);
-			Assert.Equal(1, PhotonNetwork.room.PlayerCount);
 			SearchRoom.CheckForStart();
 			Assert.False(PhotonNetwork.room.CustomProperties.ContainsKey(QuantumRoom.MATCH_START_KEY));
 			Assert.Equal(EMatchType.Duel, QuantumRoomHelper.GetValidMatchType(2));

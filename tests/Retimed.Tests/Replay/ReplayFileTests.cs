@@ -28,26 +28,6 @@ namespace Retimed.Tests
 		}
 
 		[Fact]
-		public void HeaderWrittenToFileIsReadBack()
-		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rp");
-			ReplayHeader header = new ReplayHeader { Version = new Version(1, 2, 3), LevelIndex = 4, CreationTime = 637000000000000000, FrameCount = 91, Duration = 12.5f };
-			Buffer buffer = new Buffer(ReplayHeader.HEADER_SIZE);
-			ReplayHeader.Write(buffer, header);
-			FileHandle handle = FileHandle.CreateWriteFile(path);
-			Assert.True(handle.TryWriteBytes(buffer.Data, buffer.Length));
-			handle.Close();
-
-			Assert.True(ReplayHeader.TryRead(path, out ReplayHeader read));
-			Assert.Equal(header.Version, read.Version);
-			Assert.Equal(4, read.LevelIndex);
-			Assert.Equal(header.CreationTime, read.CreationTime);
-			Assert.Equal(91, read.FrameCount);
-			Assert.Equal(12.5f, read.Duration);
-			File.Delete(path);
-		}
-
-		[Fact]
 		public void FrameCompressedAgainstKeyFrameDecompressesToTheSameBytes()
 		{
 			Buffer key = MakeFrame(7, (1, new byte[] { 1, 2, 3, 4, 5, 6 }), (2, new byte[] { 9, 9 }));

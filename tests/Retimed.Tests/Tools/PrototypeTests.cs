@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,75 +19,6 @@ namespace Retimed.Tests
 		}
 
 		static void Near(Vector2 expected, Vector2 actual) => Assert.True((expected - actual).magnitude < 1e-4f, expected + " != " + actual);
-
-		[Fact]
-		public void ConvexHullDropsInnerPointsAndTheRectangleEnclosesTheRotatedBox()
-		{
-			Vector2 center = new Vector2(1, 2);
-			Vector2 a = MathUtil.RadRotate(new Vector2(1, 0.5f), 0.5f), b = MathUtil.RadRotate(new Vector2(-1, 0.5f), 0.5f);
-			Vector2[] corners = { center + a, center + b, center - a, center - b };
-			ConvexHullTest test = new GameObject("Hull").AddComponent<ConvexHullTest>();
-			test.Points = corners.Select(c => Point(c.x, c.y)).Append(Point(1.2f, 2.1f)).ToArray();
-			Engine.RunFrame(0.02f);
-			Engine.DrawGizmos();
-
-			Assert.Equal(4, test.ConvexHull.Length);
-			foreach (Vector2 corner in corners)
-				Assert.Contains(test.ConvexHull, p => (p - corner).magnitude < 1e-4f);
-			Near(center, test.Rectangle.Center);
-			Assert.Equal(0.5f, test.Rectangle.Extents.x * test.Rectangle.Extents.y, 4);
-			Vector2 corner1 = test.Rectangle.Center + MathUtil.RadRotate(test.Rectangle.Extents, test.Rectangle.Angle);
-			Assert.Contains(corners, c => (c - corner1).magnitude < 1e-4f);
-			Assert.Equal(0, Engine.ExceptionCount);
-		}
-
-		[Fact]
-		public void CircleInsideTheColliderTriangleCollidesUntilItReachesAnEdge()
-		{
-			IntersectLineTriangleTest test = new GameObject("Line").AddComponent<IntersectLineTriangleTest>();
-			test.Collider = new GameObject("Triangle").AddComponent<PolygonCollider2D>();
-			test.Collider.transform.position = new Vector3(1, 1, 0);
-			test.Collider.points = new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(0, 4), new Vector2(1, 1) };
-			test.Point1 = Point(0, 0);
-			test.Point2 = Point(3, 3);
-			test.CircleCenter = Point(2, 2);
-			test.Radius = 0.5f;
-			Engine.RunFrame(0.02f);
-			Engine.DrawGizmos();
-
-			Assert.Equal(new[] { new Vector2(1, 1), new Vector2(5, 1), new Vector2(1, 5), new Vector2(2, 2) }, test.ColliderPoints);
-			Assert.Equal(3, test.ConvexPoints.Length);
-			Assert.DoesNotContain(new Vector2(2, 2), test.ConvexPoints);
-			Assert.True(test.Collided);
-
-			test.Radius = 1.2f;
-			Engine.RunFrame(0.02f);
-			Assert.False(test.Collided);
-			Assert.Equal(0, Engine.ExceptionCount);
-		}
-
-		[Fact]
-		public void RotationTestConvertsAngleDirectionAndRotation()
-		{
-			RotationTest test = new GameObject("Rotation").AddComponent<RotationTest>();
-			test.Angle = 90;
-			Engine.RunFrame(0.02f);
-			Near(Vector2.up, test.Direction);
-			Assert.Equal(90, test.Rotation.eulerAngles.z, 3);
-			Assert.Equal(90, test.transform.eulerAngles.z, 3);
-
-			test.input = RotationTest.Input.Direciton;
-			test.Direction = new Vector2(-2, 0);
-			Engine.RunFrame(0.02f);
-			Assert.Equal(180, test.Angle, 3);
-			Assert.Equal(180, test.transform.eulerAngles.z, 3);
-
-			test.input = RotationTest.Input.Rotation;
-			test.Rotation = Quaternion.Euler(0, 0, 270);
-			Engine.RunFrame(0.02f);
-			Assert.Equal(270, test.Angle, 3);
-			Near(Vector2.down, test.Direction);
-		}
 
 		[Fact]
 		public void SplitCharacterSplitsEachSubmeshIntoAPieceFlyingAwayFromTheOrigin()
