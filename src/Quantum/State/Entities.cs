@@ -472,14 +472,6 @@ namespace Quantum
         public bool Next() { while (++_index < 56) if (_block[_index].Entity.Active) return true; return false; }
     }
 
-    public unsafe struct PlayerHitboxPartIterator
-    {
-        private readonly PlayerHitboxPart* _block; private int _index;
-        internal PlayerHitboxPartIterator(PlayerHitboxPart* block) { _block = block; _index = -1; }
-        public PlayerHitboxPart* Current => _block + _index;
-        public bool Next() { while (++_index < 56) if (_block[_index].Entity.Active) return true; return false; }
-    }
-
     public unsafe struct BulletRippleIterator
     {
         private readonly BulletRipple* _block; private int _index;
@@ -560,14 +552,6 @@ namespace Quantum
         public bool Next() { while (++_index < 9) if (_block[_index].Entity.Active) return true; return false; }
     }
 
-    public unsafe struct SpecialLevelColliderIterator
-    {
-        private readonly SpecialLevelCollider* _block; private int _index;
-        internal SpecialLevelColliderIterator(SpecialLevelCollider* block) { _block = block; _index = -1; }
-        public SpecialLevelCollider* Current => _block + _index;
-        public bool Next() { while (++_index < 4) if (_block[_index].Entity.Active) return true; return false; }
-    }
-
     public unsafe struct MovingPlatformIterator
     {
         private readonly MovingPlatform* _block; private int _index;
@@ -576,72 +560,25 @@ namespace Quantum
         public bool Next() { while (++_index < 5) if (_block[_index].Entity.Active) return true; return false; }
     }
 
-    public unsafe struct MovingPlatformColliderIterator
-    {
-        private readonly MovingPlatformCollider* _block; private int _index;
-        internal MovingPlatformColliderIterator(MovingPlatformCollider* block) { _block = block; _index = -1; }
-        public MovingPlatformCollider* Current => _block + _index;
-        public bool Next() { while (++_index < 10) if (_block[_index].Entity.Active) return true; return false; }
-    }
-
     public unsafe partial class Frame
     {
         public PlayerIterator GetAllPlayers(bool includeCulled = false) => new PlayerIterator(_entities->Player(0));
         public Player* GetPlayer(EntityRef entityRef) => entityRef.Type == EntityTypes.Player ? (Player*)GetEntity(entityRef) : null;
         public Player* CreatePlayer() { var e = (Player*)CreateEntity(EntityTypes.Player); if (e != null) e->Fields.Hash = e->Entity.EntityRef.Version; return e; }
         public BulletIterator GetAllBullets(bool includeCulled = false) => new BulletIterator(_entities->Bullet(0));
-        public Bullet* GetBullet(EntityRef entityRef) => entityRef.Type == EntityTypes.Bullet ? (Bullet*)GetEntity(entityRef) : null;
-        public Bullet* CreateBullet() { var e = (Bullet*)CreateEntity(EntityTypes.Bullet); if (e != null) e->Fields.Hash = e->Entity.EntityRef.Version; return e; }
         public TeleporterIterator GetAllTeleporters(bool includeCulled = false) => new TeleporterIterator(_entities->Teleporter(0));
-        public Teleporter* GetTeleporter(EntityRef entityRef) => entityRef.Type == EntityTypes.Teleporter ? (Teleporter*)GetEntity(entityRef) : null;
-        public Teleporter* CreateTeleporter() => (Teleporter*)CreateEntity(EntityTypes.Teleporter);
         public AmmunitionCrateIterator GetAllAmmunitionCrates(bool includeCulled = false) => new AmmunitionCrateIterator(_entities->AmmunitionCrate(0));
-        public AmmunitionCrate* GetAmmunitionCrate(EntityRef entityRef) => entityRef.Type == EntityTypes.AmmunitionCrate ? (AmmunitionCrate*)GetEntity(entityRef) : null;
-        public AmmunitionCrate* CreateAmmunitionCrate() => (AmmunitionCrate*)CreateEntity(EntityTypes.AmmunitionCrate);
         public DestructionPieceIterator GetAllDestructionPieces(bool includeCulled = false) => new DestructionPieceIterator(_entities->DestructionPiece(0));
-        public DestructionPiece* GetDestructionPiece(EntityRef entityRef) => entityRef.Type == EntityTypes.DestructionPiece ? (DestructionPiece*)GetEntity(entityRef) : null;
-        public DestructionPiece* CreateDestructionPiece() { var e = (DestructionPiece*)CreateEntity(EntityTypes.DestructionPiece); if (e != null) e->Fields.Hash = e->Entity.EntityRef.Version; return e; }
-        public PlayerHitboxPartIterator GetAllPlayerHitboxParts(bool includeCulled = false) => new PlayerHitboxPartIterator(_entities->PlayerHitboxPart(0));
-        public PlayerHitboxPart* GetPlayerHitboxPart(EntityRef entityRef) => entityRef.Type == EntityTypes.PlayerHitboxPart ? (PlayerHitboxPart*)GetEntity(entityRef) : null;
-        public PlayerHitboxPart* CreatePlayerHitboxPart() => (PlayerHitboxPart*)CreateEntity(EntityTypes.PlayerHitboxPart);
         public BulletRippleIterator GetAllBulletRipples(bool includeCulled = false) => new BulletRippleIterator(_entities->BulletRipple(0));
-        public BulletRipple* GetBulletRipple(EntityRef entityRef) => entityRef.Type == EntityTypes.BulletRipple ? (BulletRipple*)GetEntity(entityRef) : null;
-        public BulletRipple* CreateBulletRipple() => (BulletRipple*)CreateEntity(EntityTypes.BulletRipple);
         public SlowmotionSoundEffectIterator GetAllSlowmotionSoundEffects(bool includeCulled = false) => new SlowmotionSoundEffectIterator(_entities->SlowmotionSoundEffect(0));
-        public SlowmotionSoundEffect* GetSlowmotionSoundEffect(EntityRef entityRef) => entityRef.Type == EntityTypes.SlowmotionSoundEffect ? (SlowmotionSoundEffect*)GetEntity(entityRef) : null;
-        public SlowmotionSoundEffect* CreateSlowmotionSoundEffect() { var e = (SlowmotionSoundEffect*)CreateEntity(EntityTypes.SlowmotionSoundEffect); if (e != null) e->Fields.Hash = e->Entity.EntityRef.Version; return e; }
         public SlowmotionParticleEffectIterator GetAllSlowmotionParticleEffects(bool includeCulled = false) => new SlowmotionParticleEffectIterator(_entities->SlowmotionParticleEffect(0));
-        public SlowmotionParticleEffect* GetSlowmotionParticleEffect(EntityRef entityRef) => entityRef.Type == EntityTypes.SlowmotionParticleEffect ? (SlowmotionParticleEffect*)GetEntity(entityRef) : null;
-        public SlowmotionParticleEffect* CreateSlowmotionParticleEffect() { var e = (SlowmotionParticleEffect*)CreateEntity(EntityTypes.SlowmotionParticleEffect); if (e != null) e->Fields.Hash = e->Entity.EntityRef.Version; return e; }
         public DecoilIterator GetAllDecoils(bool includeCulled = false) => new DecoilIterator(_entities->Decoil(0));
-        public Decoil* GetDecoil(EntityRef entityRef) => entityRef.Type == EntityTypes.Decoil ? (Decoil*)GetEntity(entityRef) : null;
-        public Decoil* CreateDecoil() => (Decoil*)CreateEntity(EntityTypes.Decoil);
         public IcicleIterator GetAllIcicles(bool includeCulled = false) => new IcicleIterator(_entities->Icicle(0));
-        public Icicle* GetIcicle(EntityRef entityRef) => entityRef.Type == EntityTypes.Icicle ? (Icicle*)GetEntity(entityRef) : null;
-        public Icicle* CreateIcicle() => (Icicle*)CreateEntity(EntityTypes.Icicle);
         public FlyerIterator GetAllFlyers(bool includeCulled = false) => new FlyerIterator(_entities->Flyer(0));
-        public Flyer* GetFlyer(EntityRef entityRef) => entityRef.Type == EntityTypes.Flyer ? (Flyer*)GetEntity(entityRef) : null;
-        public Flyer* CreateFlyer() => (Flyer*)CreateEntity(EntityTypes.Flyer);
         public JumperIterator GetAllJumpers(bool includeCulled = false) => new JumperIterator(_entities->Jumper(0));
-        public Jumper* GetJumper(EntityRef entityRef) => entityRef.Type == EntityTypes.Jumper ? (Jumper*)GetEntity(entityRef) : null;
-        public Jumper* CreateJumper() => (Jumper*)CreateEntity(EntityTypes.Jumper);
         public BombIterator GetAllBombs(bool includeCulled = false) => new BombIterator(_entities->Bomb(0));
-        public Bomb* GetBomb(EntityRef entityRef) => entityRef.Type == EntityTypes.Bomb ? (Bomb*)GetEntity(entityRef) : null;
-        public Bomb* CreateBomb() => (Bomb*)CreateEntity(EntityTypes.Bomb);
         public WalkerIterator GetAllWalkers(bool includeCulled = false) => new WalkerIterator(_entities->Walker(0));
-        public Walker* GetWalker(EntityRef entityRef) => entityRef.Type == EntityTypes.Walker ? (Walker*)GetEntity(entityRef) : null;
-        public Walker* CreateWalker() => (Walker*)CreateEntity(EntityTypes.Walker);
         public EnemySpawnerIterator GetAllEnemySpawners(bool includeCulled = false) => new EnemySpawnerIterator(_entities->EnemySpawner(0));
-        public EnemySpawner* GetEnemySpawner(EntityRef entityRef) => entityRef.Type == EntityTypes.EnemySpawner ? (EnemySpawner*)GetEntity(entityRef) : null;
-        public EnemySpawner* CreateEnemySpawner() => (EnemySpawner*)CreateEntity(EntityTypes.EnemySpawner);
-        public SpecialLevelColliderIterator GetAllSpecialLevelColliders(bool includeCulled = false) => new SpecialLevelColliderIterator(_entities->SpecialLevelCollider(0));
-        public SpecialLevelCollider* GetSpecialLevelCollider(EntityRef entityRef) => entityRef.Type == EntityTypes.SpecialLevelCollider ? (SpecialLevelCollider*)GetEntity(entityRef) : null;
-        public SpecialLevelCollider* CreateSpecialLevelCollider() => (SpecialLevelCollider*)CreateEntity(EntityTypes.SpecialLevelCollider);
         public MovingPlatformIterator GetAllMovingPlatforms(bool includeCulled = false) => new MovingPlatformIterator(_entities->MovingPlatform(0));
-        public MovingPlatform* GetMovingPlatform(EntityRef entityRef) => entityRef.Type == EntityTypes.MovingPlatform ? (MovingPlatform*)GetEntity(entityRef) : null;
-        public MovingPlatform* CreateMovingPlatform() => (MovingPlatform*)CreateEntity(EntityTypes.MovingPlatform);
-        public MovingPlatformColliderIterator GetAllMovingPlatformColliders(bool includeCulled = false) => new MovingPlatformColliderIterator(_entities->MovingPlatformCollider(0));
-        public MovingPlatformCollider* GetMovingPlatformCollider(EntityRef entityRef) => entityRef.Type == EntityTypes.MovingPlatformCollider ? (MovingPlatformCollider*)GetEntity(entityRef) : null;
-        public MovingPlatformCollider* CreateMovingPlatformCollider() => (MovingPlatformCollider*)CreateEntity(EntityTypes.MovingPlatformCollider);
     }
 }

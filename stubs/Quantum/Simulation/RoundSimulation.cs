@@ -1,4 +1,4 @@
-// Stand-in for the game's Quantum round system: countdown and intro to a running round, players moving, the round ending by the round timer or kill cap, then transition, outro and level over leading on to level selection; pause and resume by command.
+// Stand-in for the game's Quantum round system: countdown and intro to a running round, players moving, the round ending by the round timer, then transition, outro and level over leading on to level selection; pause and resume by command.
 using Photon.Deterministic;
 using Quantum.Retimed.Assets;
 
@@ -74,15 +74,7 @@ namespace Quantum
 		{
 			RoundSettings settings = f.RuntimeConfig.RoundSettings;
 			FP limit = settings.RoundTimer ? settings.RoundTimerLength : (FP)(f.Global->Modifier.RoundDuration.Value() * 60);
-			if (!settings.StoryMode && limit > 0 && f.Global->Time.Time >= limit) return true;
-
-			int killCap = f.Global->Round.KillCap;
-			PlayerIterator it = f.GetAllPlayers();
-			while (it.Next())
-			{
-				if (killCap > 0 && it.Current->Fields.Score >= killCap) return true;
-			}
-			return false;
+			return !settings.StoryMode && limit > 0 && f.Global->Time.Time >= limit;
 		}
 
 		private static void SetState(Frame f, SimulationState state, RoundState next, FP duration)

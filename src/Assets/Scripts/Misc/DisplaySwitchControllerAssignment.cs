@@ -1,9 +1,7 @@
 using UnityEngine;
 
-public static class DisplaySwitchControllerAssignment
-{
-	public static void Show()
-	{
-		Debug.Log("Controller assignment is only shown on Nintendo Switch");
-	}
+public static class DisplaySwitchControllerAssignment {
+  public static void Show() {
+    Debug.Log("Controller assignment is only shown on Nintendo Switch");
+  }
 }

@@ -1,11 +1,7 @@
-public static class NintendoUtil
-{
-	public static void Init()
-	{
-	}
+public static class NintendoUtil {
+  public static void Init() { }
 
-	public static bool HasWordProfanity(string word)
-	{
-		return false;
-	}
+  public static bool HasWordProfanity(string word) {
+    return false;
+  }
 }

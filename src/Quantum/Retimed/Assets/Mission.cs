@@ -7,7 +7,6 @@ namespace Quantum.Retimed.Assets {
 
         [Serializable]
         public struct Phase {
-            public int EnemyCount;
         }
     }
 }

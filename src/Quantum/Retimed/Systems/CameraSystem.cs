@@ -5,7 +5,7 @@ namespace Quantum.Retimed.Systems {
 
     public static unsafe class CameraSystem {
         public static void UpdateCameraPositionAndVelocity(Frame f, CameraMovement* cameraMovement, bool followFirstPlayer, FP deltaTime) {
-            CameraSetting setting = GameSettings.Instance?.DefaultCameraSetting ?? new CameraSetting();
+            CameraSetting setting = GameSettings.Instance.DefaultCameraSetting;
             CameraPosition defaultPosition = cameraMovement->DefaultPosition.CameraPosition;
             CameraPosition target = defaultPosition;
 
