@@ -43,7 +43,6 @@ public class TypedLobby
 	public string Name = "";
 	public LobbyType Type = LobbyType.Default;
 	public TypedLobby() { }
-	public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
 	internal bool Same(TypedLobby other) => (Name ?? "") == ((other ?? Default).Name ?? "") && Type == (other ?? Default).Type;
 }
 
@@ -99,11 +98,7 @@ public class Room
 
 public class ServerSettings : ScriptableObject { }
 
-public class LoadBalancingPeer
-{
-	public int RoundTripTime { get; internal set; }
-	public int RoundTripTimeVariance { get; internal set; }
-}
+public class LoadBalancingPeer { }
 
 public class NetworkingPeer : LoadBalancingPeer
 {

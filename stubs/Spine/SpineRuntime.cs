@@ -30,11 +30,7 @@ namespace Spine
 		public override string ToString() => Name;
 	}
 
-	public class Event
-	{
-		public string Name;
-		public float Time;
-	}
+	public class Event { }
 
 	public enum MixBlend { Setup, First, Replace, Add }
 	public enum MixDirection { In, Out }
@@ -62,8 +58,6 @@ namespace Spine
 		public ExposedList<Animation> Animations { get; } = new ExposedList<Animation>();
 		public Skin DefaultSkin { get; set; }
 		public SkeletonData() { Bones.Add(new BoneData { Name = "root" }); DefaultSkin = new Skin("default"); Skins.Add(DefaultSkin); }
-		public BoneData FindBone(string boneName) => Bones.Find(b => b.Name == boneName);
-		public int FindBoneIndex(string boneName) => Bones.FindIndex(b => b.Name == boneName);
 		public Skin FindSkin(string skinName)
 		{
 			if (skinName == null) throw new ArgumentNullException(nameof(skinName));
@@ -127,8 +121,6 @@ namespace Spine
 		public event TrackEntryDelegate Start, End, Complete;
 
 		public Animation Animation => animation;
-		public int TrackIndex => trackIndex;
-		public bool Loop { get => loop; set => loop = value; }
 		public float TrackTime { get => trackTime; set => trackTime = value; }
 		public float TimeScale { get => timeScale; set => timeScale = value; }
 		public TrackEntry MixingFrom => mixingFrom;
@@ -164,33 +156,6 @@ namespace Spine
 			var entry = NewEntry(trackIndex, animation, loop, current);
 			SetCurrent(trackIndex, entry);
 			return entry;
-		}
-
-		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) => AddAnimation(trackIndex, Data.SkeletonData.FindAnimation(animationName), loop, delay);
-		public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
-		{
-			var last = GetCurrent(trackIndex);
-			if (last == null) { var first = SetAnimation(trackIndex, animation, loop); first.delay = Math.Max(0, delay); return first; }
-			while (last.next != null) last = last.next;
-			var entry = NewEntry(trackIndex, animation, loop, last);
-			if (delay <= 0)
-			{
-				float duration = last.animationEnd - last.animationStart;
-				if (duration != 0) delay += (last.loop ? duration * (1 + (int)(last.trackTime / duration)) : Math.Max(duration, last.trackTime)) - Data.GetMix(last.animation, animation);
-				else delay += last.trackTime;
-			}
-			entry.delay = delay;
-			last.next = entry;
-			return entry;
-		}
-
-		public void ClearTracks() { for (int i = 0; i < Tracks.Count; i++) ClearTrack(i); Tracks.Clear(); }
-		public void ClearTrack(int trackIndex)
-		{
-			var current = GetCurrent(trackIndex);
-			if (current == null) return;
-			Tracks[trackIndex] = null;
-			for (var e = current; e != null; e = e.mixingFrom) Ended(e);
 		}
 
 		public void Update(float delta)

@@ -46,18 +46,6 @@ namespace Spine.Unity
 		[SerializeField] string _animationName;
 		public AnimationState AnimationState { get { Initialize(false); return state; } }
 
-		public string AnimationName
-		{
-			get => valid ? state.GetCurrent(0)?.Animation.Name : _animationName;
-			set
-			{
-				_animationName = value;
-				if (!valid) return;
-				if (string.IsNullOrEmpty(value)) state.ClearTrack(0);
-				else state.SetAnimation(0, value, loop);
-			}
-		}
-
 		public override void Initialize(bool overwrite)
 		{
 			if (valid && !overwrite) return;

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028 }
-
 	public struct TMP_CharacterInfo
 	{
 		public char character;
@@ -36,16 +34,12 @@ namespace TMPro
 		bool _dirty = true;
 		TMP_TextInfo _textInfo = new TMP_TextInfo();
 		public bool richText = true;
-		public float fontSize = 36;
-		public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
 
 		public string text
 		{
 			get => _text;
 			set { _text = value ?? ""; _dirty = true; }
 		}
-
-		public void SetText(string text) => this.text = text;
 
 		public TMP_TextInfo textInfo
 		{

@@ -70,7 +70,6 @@ namespace Quantum
 	public struct SimulationConfigLink
 	{
 		public string Guid;
-		[Newtonsoft.Json.JsonIgnore] public SimulationConfig Instance => DB.FindAsset<SimulationConfig>(Guid);
 	}
 
 	public static class DB
@@ -100,7 +99,6 @@ namespace Quantum
 			_byGuid.Clear();
 		}
 
-		public static T FindAsset<T>(int id) where T : AssetObject => id > 0 && id < _assets.Count ? _assets[id] as T : null;
 		public static T FindAsset<T>(string guid) where T : AssetObject => guid != null && _byGuid.TryGetValue(guid, out AssetObject a) ? a as T : null;
 		public static T[] FindAllAssets<T>() where T : AssetObject => _assets.OfType<T>().ToArray();
 	}
@@ -111,8 +109,6 @@ namespace Quantum
 		static bool _initialized;
 
 		public static event Action<List<AssetObject>> OnAssetObjectsLoad;
-
-		public static IEnumerable<AssetBase> AllResources => _byId.Values;
 
 		public static void Init(bool force = false)
 		{
@@ -139,6 +135,5 @@ namespace Quantum
 
 		public static AssetBase FindAsset(int id) => _byId.TryGetValue(id, out AssetBase a) ? a : null;
 		public static T FindAsset<T>(int id) where T : AssetBase => FindAsset(id) as T;
-		public static T FindAsset<T>(string guid) where T : AssetBase => _byId.Values.FirstOrDefault(a => a.AssetObject?.Guid == guid) as T;
 	}
 }

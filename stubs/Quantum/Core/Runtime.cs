@@ -1,6 +1,5 @@
 // Stand-in for Photon Quantum 1.x runtime glue: Log, Draw, Native, Profiler, FileLoader, editor settings, map baking constants, FP<->Unity conversions.
 using System;
-using System.IO;
 using Photon.Deterministic;
 using UnityEngine;
 
@@ -8,22 +7,14 @@ namespace Quantum
 {
 	public static class Log
 	{
-		static Action<string> _info = Console.WriteLine, _warn = Console.WriteLine, _error = Console.Error.WriteLine;
-		static Action<Exception> _exception = e => Console.Error.WriteLine(e);
+		static Action<string> _error = Console.Error.WriteLine;
 
 		public static void Init(Action<string> info, Action<string> warn, Action<string> error, Action<Exception> exception)
 		{
-			_info = info;
-			_warn = warn;
 			_error = error;
-			_exception = exception;
 		}
 
-		public static void Debug(object message) => _info?.Invoke(message?.ToString());
-		public static void Info(object message) => _info?.Invoke(message?.ToString());
-		public static void Warn(object message) => _warn?.Invoke(message?.ToString());
 		public static void Error(object message) => _error?.Invoke(message?.ToString());
-		public static void Exception(Exception exception) => _exception?.Invoke(exception);
 	}
 
 	public static class Native
@@ -35,17 +26,7 @@ namespace Quantum
 
 	public static class Profiler
 	{
-		static Action<string> _start;
-		static Action _end;
-
-		public static void Init(Action<string> start, Action end)
-		{
-			_start = start;
-			_end = end;
-		}
-
-		public static void Start(string name) => _start?.Invoke(name);
-		public static void End() => _end?.Invoke();
+		public static void Init(Action<string> start, Action end) { }
 	}
 
 	public abstract class FileLoader
@@ -53,8 +34,6 @@ namespace Quantum
 		public static FileLoader Current { get; private set; }
 
 		public static void Init(FileLoader loader) => Current = loader;
-
-		public abstract byte[] Load(string path);
 	}
 }
 
@@ -62,31 +41,8 @@ namespace Quantum.Core
 {
 	public static class Draw
 	{
-		static Action<FPVector2, FPVector2> _ray, _line;
-		static Action<FPVector3, FPVector3> _ray3D, _line3D;
-		static Action<FPVector2, FP> _circle;
-		static Action<FPVector3, FP> _sphere;
-		static Action<FPVector2, FPVector2, FP> _rectangle;
-
 		public static void Init(Action<FPVector2, FPVector2> ray, Action<FPVector3, FPVector3> ray3D, Action<FPVector2, FPVector2> line, Action<FPVector3, FPVector3> line3D,
-			Action<FPVector2, FP> circle, Action<FPVector3, FP> sphere, Action<FPVector2, FPVector2, FP> rectangle)
-		{
-			_ray = ray;
-			_ray3D = ray3D;
-			_line = line;
-			_line3D = line3D;
-			_circle = circle;
-			_sphere = sphere;
-			_rectangle = rectangle;
-		}
-
-		public static void Ray(FPVector2 position, FPVector2 ray) => _ray?.Invoke(position, ray);
-		public static void Ray3D(FPVector3 position, FPVector3 ray) => _ray3D?.Invoke(position, ray);
-		public static void Line(FPVector2 start, FPVector2 end) => _line?.Invoke(start, end);
-		public static void Line3D(FPVector3 start, FPVector3 end) => _line3D?.Invoke(start, end);
-		public static void Circle(FPVector2 position, FP radius) => _circle?.Invoke(position, radius);
-		public static void Sphere(FPVector3 position, FP radius) => _sphere?.Invoke(position, radius);
-		public static void Rectangle(FPVector2 position, FPVector2 size, FP rotation) => _rectangle?.Invoke(position, size, rotation);
+			Action<FPVector2, FP> circle, Action<FPVector3, FP> sphere, Action<FPVector2, FPVector2, FP> rectangle) { }
 	}
 }
 
@@ -103,11 +59,7 @@ public static class DebugDraw
 
 public class UnityFileLoader : Quantum.FileLoader
 {
-	readonly string _basePath;
-
-	public UnityFileLoader(string basePath) { _basePath = basePath; }
-
-	public override byte[] Load(string path) => File.ReadAllBytes(Path.Combine(_basePath, path));
+	public UnityFileLoader(string basePath) { }
 }
 
 public class QuantumEditorSettings : ScriptableObject

@@ -18,15 +18,10 @@ namespace Quantum
 		public FPVector2 Extents;
 	}
 
-	public enum Shape2DType { None, Circle, Polygon, Box }
-
 	[Serializable]
 	public class Shape2DConfig
 	{
-		public Shape2DType ShapeType;
-		public FP CircleRadius;
 		public FPVector2 BoxExtents;
-		public FPVector2 PositionOffset;
 	}
 
 	[Serializable]
@@ -57,27 +52,6 @@ namespace Quantum
 
 	public static class Layers
 	{
-		static string[] _names = new string[0];
-		static int[] _matrix = new int[0];
-
-		public static void Init(string[] layers, int[] layerMatrix)
-		{
-			_names = layers ?? new string[0];
-			_matrix = layerMatrix ?? new int[0];
-		}
-
-		public static int NameToLayer(string name) => Array.IndexOf(_names, name);
-		public static int GetLayerMatrix(int layer) => layer >= 0 && layer < _matrix.Length ? _matrix[layer] : 0;
-
-		public static int GetLayerMask(params string[] names)
-		{
-			int mask = 0;
-			foreach (string n in names)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0) mask |= 1 << l;
-			}
-			return mask;
-		}
+		public static void Init(string[] layers, int[] layerMatrix) { }
 	}
 }

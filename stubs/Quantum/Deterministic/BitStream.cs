@@ -10,10 +10,8 @@ namespace Photon.Deterministic
 		int _ptr;
 
 		public BitStream() : this(new byte[64]) { }
-		public BitStream(int size) : this(new byte[size]) { }
 		public BitStream(byte[] data) { _data = data; }
 
-		public byte[] Data => _data;
 		public int Position { get => _ptr; set => _ptr = value; }
 		public bool Writing { get; set; }
 		public bool Reading { get => !Writing; set => Writing = !value; }
@@ -48,15 +46,10 @@ namespace Photon.Deterministic
 
 		public bool WriteBool(bool v) { WriteBits(v ? 1UL : 0UL, 1); return v; }
 		public void WriteByte(byte v) => WriteBits(v, 8);
-		public void WriteShort(short v) => WriteBits((ushort)v, 16);
-		public void WriteUShort(ushort v) => WriteBits(v, 16);
 		public void WriteInt(int v) => WriteBits((uint)v, 32);
-		public void WriteUInt(uint v) => WriteBits(v, 32);
 		public void WriteLong(long v) => WriteBits((ulong)v, 64);
 		public void WriteULong(ulong v) => WriteBits(v, 64);
-		public void WriteFloat(float v) => WriteBits(BitConverter.SingleToUInt32Bits(v), 32);
 		public void WriteFP(FP v) => WriteLong(v.RawValue);
-		public void WriteFPVector2(FPVector2 v) { WriteFP(v.X); WriteFP(v.Y); }
 
 		public void WriteByteArray(byte[] v)
 		{
@@ -68,15 +61,10 @@ namespace Photon.Deterministic
 
 		public bool ReadBool() => ReadBits(1) != 0;
 		public byte ReadByte() => (byte)ReadBits(8);
-		public short ReadShort() => (short)ReadBits(16);
-		public ushort ReadUShort() => (ushort)ReadBits(16);
 		public int ReadInt() => (int)(uint)ReadBits(32);
-		public uint ReadUInt() => (uint)ReadBits(32);
 		public long ReadLong() => (long)ReadBits(64);
 		public ulong ReadULong() => ReadBits(64);
-		public float ReadFloat() => BitConverter.UInt32BitsToSingle((uint)ReadBits(32));
 		public FP ReadFP() => FP.FromRaw(ReadLong());
-		public FPVector2 ReadFPVector2() => new FPVector2(ReadFP(), ReadFP());
 
 		public byte[] ReadByteArray()
 		{
@@ -95,17 +83,10 @@ namespace Photon.Deterministic
 
 		public void Serialize(ref bool v) { if (Writing) WriteBool(v); else v = ReadBool(); }
 		public void Serialize(ref byte v) { if (Writing) WriteByte(v); else v = ReadByte(); }
-		public void Serialize(ref short v) { if (Writing) WriteShort(v); else v = ReadShort(); }
-		public void Serialize(ref ushort v) { if (Writing) WriteUShort(v); else v = ReadUShort(); }
 		public void Serialize(ref int v) { if (Writing) WriteInt(v); else v = ReadInt(); }
-		public void Serialize(ref uint v) { if (Writing) WriteUInt(v); else v = ReadUInt(); }
-		public void Serialize(ref long v) { if (Writing) WriteLong(v); else v = ReadLong(); }
 		public void Serialize(ref ulong v) { if (Writing) WriteULong(v); else v = ReadULong(); }
-		public void Serialize(ref float v) { if (Writing) WriteFloat(v); else v = ReadFloat(); }
 		public void Serialize(ref FP v) { if (Writing) WriteFP(v); else v = ReadFP(); }
-		public void Serialize(ref FPVector2 v) { if (Writing) WriteFPVector2(v); else v = ReadFPVector2(); }
 		public void Serialize(ref string v) { if (Writing) WriteString(v); else v = ReadString(); }
-		public void Serialize(ref byte[] v) { if (Writing) WriteByteArray(v); else v = ReadByteArray(); }
 
 		public void Serialize(ref int[] v)
 		{

@@ -1,27 +1,20 @@
 // Stand-in for Photon Quantum 1.x Photon.Deterministic.FPMath: deterministic integer maths on FP (no floating point).
-using System;
-
 namespace Photon.Deterministic
 {
 	public static class FPMath
 	{
 		const long One30 = 1L << 30, Pi30 = 3373259426, TwoPi30 = 6746518852, HalfPi30 = 1686629713;
-		static readonly long[] SinK = { 110, 72, 42, 20, 6 }, AtanK = { 9, 7, 5, 3, 1 };
+		static readonly long[] SinK = { 110, 72, 42, 20, 6 };
 
 		public static FP Abs(FP v) => FP.FromRaw(v.RawValue < 0 ? -v.RawValue : v.RawValue);
-		public static int Sign(FP v) => v.RawValue < 0 ? -1 : 1;
 		public static FP Min(FP a, FP b) => a.RawValue < b.RawValue ? a : b;
 		public static FP Max(FP a, FP b) => a.RawValue > b.RawValue ? a : b;
 		public static FP Clamp(FP v, FP min, FP max) => v.RawValue < min.RawValue ? min : v.RawValue > max.RawValue ? max : v;
 		public static FP Clamp01(FP v) => Clamp(v, FP._0, FP._1);
-		public static FP Lerp(FP a, FP b, FP t) => LerpUnclamped(a, b, Clamp01(t));
 		public static FP LerpUnclamped(FP a, FP b, FP t) => a + (b - a) * t;
-		public static FP InverseLerp(FP a, FP b, FP v) => a == b ? FP._0 : Clamp01((v - a) / (b - a));
 		public static FP Floor(FP v) => FP.FromRaw(v.RawValue & ~(FP.RAW_ONE - 1));
-		public static FP Ceiling(FP v) => FP.FromRaw((v.RawValue + FP.RAW_ONE - 1) & ~(FP.RAW_ONE - 1));
 		public static FP Round(FP v) => Floor(FP.FromRaw(v.RawValue + FP.RAW_ONE / 2));
 		public static int FloorToInt(FP v) => Floor(v).AsInt;
-		public static int CeilToInt(FP v) => Ceiling(v).AsInt;
 		public static int RoundToInt(FP v) => Round(v).AsInt;
 
 		public static FP Sqrt(FP v) => v.RawValue <= 0 ? FP._0 : FP.FromRaw((long)ISqrt((ulong)v.RawValue << FP.Precision));
@@ -55,31 +48,5 @@ namespace Photon.Deterministic
 
 		public static FP Sin(FP rad) => From30(Sin30(rad.RawValue << 14));
 		public static FP Cos(FP rad) => From30(Sin30((rad.RawValue << 14) + HalfPi30));
-		public static FP Tan(FP rad) => Sin(rad) / Cos(rad);
-
-		static long Atan01(long z)
-		{
-			for (int i = 0; i < 2; i++)
-			{
-				long s = (long)ISqrt((ulong)(One30 + ((z * z) >> 30)) << 30);
-				z = (z << 30) / (One30 + s);
-			}
-			long u2 = (z * z) >> 30, t = One30 / 11;
-			foreach (long k in AtanK) t = One30 / k - ((u2 * t) >> 30);
-			return ((z * t) >> 30) * 4;
-		}
-
-		public static FP Atan2(FP y, FP x)
-		{
-			if (x.RawValue == 0 && y.RawValue == 0) return FP._0;
-			Int128 ax = x.RawValue < 0 ? -(Int128)x.RawValue : x.RawValue, ay = y.RawValue < 0 ? -(Int128)y.RawValue : y.RawValue;
-			long a = ay <= ax ? Atan01((long)((ay << 30) / ax)) : HalfPi30 - Atan01((long)((ax << 30) / ay));
-			if (x.RawValue < 0) a = Pi30 - a;
-			return From30(y.RawValue < 0 ? -a : a);
-		}
-
-		public static FP Atan(FP v) => Atan2(v, FP._1);
-		public static FP Asin(FP v) => Atan2(v, Sqrt(FP._1 - v * v));
-		public static FP Acos(FP v) => Atan2(Sqrt(FP._1 - v * v), v);
 	}
 }

@@ -50,8 +50,6 @@ namespace Quantum
 
         public void SendPlayerData(int player, RuntimePlayer data) => _playerData[player] = data;
 
-        public RuntimePlayer GetPlayerData(int player) => _playerData.TryGetValue(player, out RuntimePlayer data) ? data : null;
-
         public void StartVerifyingChecksums(ChecksumFile checksums)
         {
             _expectedChecksums = new Dictionary<int, ulong>();

@@ -42,11 +42,9 @@ namespace Quantum
 
     public sealed class QuantumGameCallback_DebugDraw : System.IDisposable
     {
-        private QuantumGameCallbacks _callbacks;
+        public QuantumGameCallback_DebugDraw(QuantumGameCallbacks callbacks) { }
 
-        public QuantumGameCallback_DebugDraw(QuantumGameCallbacks callbacks) => _callbacks = callbacks;
-
-        public void Dispose() => _callbacks = null;
+        public void Dispose() { }
     }
 
     public static class QuantumGameGizmos

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop: frame loop (with OnGUI), the editor's gizmo pass (DrawGizmos), message dispatch, coroutines, Instantiate cloning, deferred Destroy.
+// Stand-in for the Unity player loop: frame loop (with OnGUI), message dispatch, coroutines, Instantiate cloning, deferred Destroy.
 #pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
@@ -11,31 +11,6 @@ namespace UnityEngine
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float m_seconds; public WaitForSeconds(float seconds) => m_seconds = seconds; }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_until = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) => waitTime = time;
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_until < 0f) m_until = Time.realtimeSinceStartup + waitTime;
-				if (Time.realtimeSinceStartup < m_until) return true;
-				m_until = -1f;
-				return false;
-			}
-		}
-	}
-	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> m_p; public WaitUntil(Func<bool> predicate) => m_p = predicate; public override bool keepWaiting => !m_p(); }
-	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> m_p; public WaitWhile(Func<bool> predicate) => m_p = predicate; public override bool keepWaiting => m_p(); }
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
@@ -44,7 +19,6 @@ namespace UnityEngine
 		internal float m_until;
 		internal int m_frame;
 		internal bool m_done, m_stopped;
-		internal string m_method;
 	}
 	public class AsyncOperation : YieldInstruction
 	{
@@ -99,8 +73,6 @@ namespace UnityEngine
 			Input.ResetAll();
 			Time.ResetAll();
 		}
-
-		public static void DrawGizmos() => Broadcast("OnDrawGizmos");
 
 		public static T Prefab<T>(Func<T> build)
 		{
@@ -208,7 +180,7 @@ namespace UnityEngine
 		}
 
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (owner.m_go == null || !owner.m_go.activeInHierarchy)
@@ -216,7 +188,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_owner = owner, m_method = method };
+			var co = new Coroutine { m_owner = owner };
 			co.m_stack.Push(routine);
 			s_coroutines.Add(co);
 			Step(co);

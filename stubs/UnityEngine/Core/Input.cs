@@ -9,12 +9,10 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_pending = new HashSet<KeyCode>(), s_pressed = new HashSet<KeyCode>();
 		static HashSet<KeyCode> s_prev = new HashSet<KeyCode>(), s_now = new HashSet<KeyCode>();
 		static Vector3 s_mouse, s_lastMouse, s_mouseDelta;
-		static Vector2 s_scroll, s_pendingScroll;
 
 		public static void PressKey(KeyCode key) => s_pending.Add(key);
 		public static void SetKeyHeld(KeyCode key, bool held) { if (held) s_held.Add(key); else s_held.Remove(key); }
 		public static void SetMousePosition(Vector3 position) => s_mouse = position;
-		public static void SetMouseScroll(Vector2 delta) => s_pendingScroll += delta;
 
 		internal static void BeginFrame()
 		{
@@ -26,13 +24,11 @@ namespace UnityEngine
 			s_now.UnionWith(s_pressed);
 			s_mouseDelta = s_mouse - s_lastMouse;
 			s_lastMouse = s_mouse;
-			s_scroll = s_pendingScroll;
-			s_pendingScroll = Vector2.zero;
 		}
 		internal static void ResetAll()
 		{
 			s_held.Clear(); s_pending.Clear(); s_pressed.Clear(); s_prev.Clear(); s_now.Clear();
-			s_mouse = s_lastMouse = s_mouseDelta = Vector3.zero; s_scroll = s_pendingScroll = Vector2.zero;
+			s_mouse = s_lastMouse = s_mouseDelta = Vector3.zero;
 		}
 
 		public static bool GetKey(KeyCode key) => s_now.Contains(key);
@@ -41,24 +37,7 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static bool anyKey => s_now.Count > 0;
-		public static bool anyKeyDown { get { foreach (var k in s_now) if (GetKeyDown(k)) return true; return false; } }
 		public static Vector3 mousePosition => s_mouse;
-		public static Vector2 mouseScrollDelta => s_scroll;
-		public static string inputString
-		{
-			get
-			{
-				var s = "";
-				foreach (var k in s_pressed)
-				{
-					if (k == KeyCode.Backspace) s += "\b";
-					else if (k == KeyCode.Return || k == KeyCode.KeypadEnter) s += "\n";
-					else if ((int)k >= 32 && (int)k < 127) s += (GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift)) && k >= KeyCode.A && k <= KeyCode.Z ? char.ToUpperInvariant((char)k) : (char)k;
-				}
-				return s;
-			}
-		}
 
 		static float Axis(KeyCode neg, KeyCode pos, KeyCode neg2, KeyCode pos2) => (GetKey(pos) || GetKey(pos2) ? 1f : 0f) - (GetKey(neg) || GetKey(neg2) ? 1f : 0f);
 		public static float GetAxisRaw(string axisName)
@@ -69,7 +48,6 @@ namespace UnityEngine
 				case "vertical": return Axis(KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.S, KeyCode.W);
 				case "mouse x": return s_mouseDelta.x * 0.1f;
 				case "mouse y": return s_mouseDelta.y * 0.1f;
-				case "mouse scrollwheel": return s_scroll.y * 0.1f;
 				default: return GetButton(axisName) ? 1f : 0f;
 			}
 		}

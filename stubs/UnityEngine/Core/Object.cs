@@ -19,7 +19,6 @@ namespace UnityEngine
 		internal virtual string GetName() => m_name;
 		internal virtual void SetName(string v) => m_name = v;
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => m_id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => m_id;
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && m_destroyed;
@@ -41,16 +40,10 @@ namespace UnityEngine
 			go.m_scene = SceneManager.DontDestroy;
 		}
 
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, true, position, rotation);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
@@ -102,7 +95,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get => m_tag; set => m_tag = value; }
 		public bool CompareTag(string t) => m_tag == t;
-		public Scene scene => new Scene(m_tr.root.m_go.m_scene);
 		public void SetActive(bool value)
 		{
 			if (m_activeSelf == value) return;
@@ -146,13 +138,9 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { foreach (var c in m_comps) if (Match(c, type)) return c; return null; }
 		public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); foreach (var c in m_comps) if (c is T t && !c.m_destroyed) results.Add(t); }
-		public Component[] GetComponents(Type type) => m_comps.FindAll(c => Match(c, type)).ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(m_tr, includeInactive, l, true); return l.Count > 0 ? l[0] : default; }
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { var l = new List<Component>(); Collect(m_tr, includeInactive, l, true, type); return l.Count > 0 ? l[0] : null; }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(m_tr, includeInactive, l, false); return l.ToArray(); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); Collect(m_tr, includeInactive, result, false); }
-		public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { var l = new List<Component>(); Collect(m_tr, includeInactive, l, false, type); return l.ToArray(); }
 		public T GetComponentInParent<T>(bool includeInactive = false) { var a = GetComponentsInParent<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{
@@ -179,19 +167,10 @@ namespace UnityEngine
 		internal override void SetName(string v) { if (m_go != null) m_go.name = v; else m_name = v; }
 		public GameObject gameObject => m_go;
 		public Transform transform => m_go?.m_tr;
-		public string tag { get => m_go.tag; set => m_go.tag = value; }
 		public bool CompareTag(string t) => m_go.CompareTag(t);
 		public T GetComponent<T>() => m_go.GetComponent<T>();
-		public Component GetComponent(Type type) => m_go.GetComponent(type);
-		public T[] GetComponents<T>() => m_go.GetComponents<T>();
-		public void GetComponents<T>(List<T> results) => m_go.GetComponents(results);
-		public Component[] GetComponents(Type type) => m_go.GetComponents(type);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_go.GetComponentInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => m_go.GetComponentsInChildren(includeInactive, result);
-		public void GetComponentsInChildren<T>(List<T> result) => m_go.GetComponentsInChildren(result);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_go.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
 		public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessage(methodName, options);
 	}
@@ -212,15 +191,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			var m = Engine.FindMethod(GetType(), methodName, true);
-			return m == null ? null : Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null), methodName);
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_stopped = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.s_coroutines) if (c.m_owner == this && c.m_stack.Count > 0 && c.m_stack.ToArray()[^1] == routine) c.m_stopped = true; }
-		public void StopCoroutine(string methodName) { foreach (var c in Engine.s_coroutines) if (c.m_owner == this && c.m_method == methodName) c.m_stopped = true; }
-		public void StopAllCoroutines() { foreach (var c in Engine.s_coroutines) if (c.m_owner == this) c.m_stopped = true; }
 	}
 
 	public class ScriptableObject : Object

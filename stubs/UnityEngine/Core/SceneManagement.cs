@@ -31,8 +31,6 @@ namespace UnityEngine.SceneManagement
 			if (m_d == null) return;
 			foreach (var go in Engine.s_all) if (!go.m_destroyed && go.m_tr.m_parent == null && go.m_scene == m_d) roots.Add(go);
 		}
-		public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-		public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
 		public bool Equals(Scene o) => handle == o.handle;
 		public override bool Equals(object o) => o is Scene s && Equals(s);
 		public override int GetHashCode() => handle;
@@ -89,7 +87,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(s_registry.FindIndex(kv => kv.Key == sceneName), sceneName, mode, null);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode, null);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(s_registry.FindIndex(kv => kv.Key == sceneName), sceneName, mode, new AsyncOperation());
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode, new AsyncOperation());
 		static AsyncOperation Queue(int index, string label, LoadSceneMode mode, AsyncOperation op)
 		{
 			if (index < 0 || index >= s_registry.Count)

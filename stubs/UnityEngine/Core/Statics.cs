@@ -36,7 +36,6 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16, Switch = 32 }
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
 	public static class Application
@@ -51,8 +50,6 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		public static string version => "1.0.0";
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
@@ -112,8 +109,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_registry = new Dictionary<string, Object>();
 		public static void Register(string path, Object obj) => s_registry[path] = obj;
-		public static Object Load(string path) => s_registry.TryGetValue(path, out var o) && o ? o : null;
-		public static T Load<T>(string path) where T : Object => Load(path) as T;
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			var l = new List<T>();
@@ -130,18 +125,7 @@ namespace UnityEngine
 		static readonly string[] s_names = new string[32];
 		static LayerMask() { s_names[0] = "Default"; s_names[1] = "TransparentFX"; s_names[2] = "Ignore Raycast"; s_names[4] = "Water"; s_names[5] = "UI"; }
 		int m_Mask;
-		public int value { get => m_Mask; set => m_Mask = value; }
 		public static implicit operator int(LayerMask m) => m.m_Mask;
-		public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
 		public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] ?? "" : "";
-		public static int NameToLayer(string name)
-		{
-			int i = Array.IndexOf(s_names, name);
-			if (i >= 0 || string.IsNullOrEmpty(name)) return i;
-			i = Array.IndexOf(s_names, null, 8);
-			if (i >= 0) s_names[i] = name;
-			return i;
-		}
-		public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 }

@@ -77,8 +77,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public bool hasChanged { get; set; } = true;
 		public Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -118,7 +116,6 @@ namespace UnityEngine
 		}
 		public Vector2 anchorMin { get => m_anchorMin; set => m_anchorMin = value; }
 		public Vector2 anchorMax { get => m_anchorMax; set => m_anchorMax = value; }
-		public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
 		public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
 		public Rect rect
 		{

@@ -24,7 +24,6 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public static float volume = 1;
-		public static bool pause;
 	}
 
 	public class AudioSource : Behaviour
@@ -34,7 +33,6 @@ namespace UnityEngine
 		public float volume = 1;
 		public float pitch = 1;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public AudioMixerGroup outputAudioMixerGroup;
 
@@ -42,12 +40,6 @@ namespace UnityEngine
 		double Elapsed => ((double.IsNaN(_pausedAt) ? Now : _pausedAt) - _start) * Math.Abs(pitch);
 
 		public bool isPlaying => !double.IsNaN(_start) && double.IsNaN(_pausedAt) && clip != null && (loop || Elapsed < clip.length);
-
-		public float time
-		{
-			get => double.IsNaN(_start) || clip == null || clip.length <= 0 ? 0 : (float) (loop ? Math.Max(Elapsed, 0) % clip.length : Math.Clamp(Elapsed, 0, clip.length));
-			set { if (!double.IsNaN(_start)) _start = (double.IsNaN(_pausedAt) ? Now : _pausedAt) - value / Math.Max(Math.Abs(pitch), 1e-6); }
-		}
 
 		void OnEnable()
 		{

@@ -5,12 +5,10 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
 		public float depth;
-		public int cullingMask = -1;
 		public RenderTexture targetTexture;
 		float? _aspect;
 
@@ -32,16 +30,11 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth => (int) pixelRect.width;
-		public int pixelHeight => (int) pixelRect.height;
-
 		public float aspect
 		{
 			get => _aspect ?? (pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1);
 			set => _aspect = value;
 		}
-
-		public void ResetAspect() => _aspect = null;
 
 		public Vector3 ViewportToWorldPoint(Vector3 position) =>
 			transform.position + transform.rotation * new Vector3((position.x - 0.5f) * 2 * orthographicSize * aspect, (position.y - 0.5f) * 2 * orthographicSize, position.z);
@@ -90,10 +83,8 @@ namespace UnityEngine
 
 	public class GUIContent
 	{
-		public string text;
 		public string tooltip;
 		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
 	}
 
 	public static class GUI

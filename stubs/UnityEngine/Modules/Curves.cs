@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum GradientMode { Blend, Fixed }
-
 	public struct GradientColorKey
 	{
 		public Color color;
@@ -25,7 +23,6 @@ namespace UnityEngine
 	{
 		GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
 		GradientAlphaKey[] _alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-		public GradientMode mode = GradientMode.Blend;
 
 		public GradientColorKey[] colorKeys
 		{
@@ -38,37 +35,6 @@ namespace UnityEngine
 			get => (GradientAlphaKey[]) _alphaKeys.Clone();
 			set => _alphaKeys = value.OrderBy(k => k.time).ToArray();
 		}
-
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			this.colorKeys = colorKeys;
-			this.alphaKeys = alphaKeys;
-		}
-
-		float Blend(int count, Func<int, float> time, Func<int, float> value, float t)
-		{
-			if (count == 0) return 1;
-			if (t <= time(0)) return value(0);
-			for (int i = 1; i < count; i++)
-			{
-				if (t > time(i)) continue;
-				if (mode == GradientMode.Fixed) return value(i);
-				float span = time(i) - time(i - 1);
-				float f = span <= 0 ? 1 : (t - time(i - 1)) / span;
-				return value(i - 1) + (value(i) - value(i - 1)) * f;
-			}
-			return value(count - 1);
-		}
-
-		public Color Evaluate(float time)
-		{
-			var c = _colorKeys;
-			return new Color(
-				Blend(c.Length, i => c[i].time, i => c[i].color.r, time),
-				Blend(c.Length, i => c[i].time, i => c[i].color.g, time),
-				Blend(c.Length, i => c[i].time, i => c[i].color.b, time),
-				Blend(_alphaKeys.Length, i => _alphaKeys[i].time, i => _alphaKeys[i].alpha, time));
-		}
 	}
 
 	public struct Keyframe
@@ -77,8 +43,6 @@ namespace UnityEngine
 		public float value;
 		public float inTangent;
 		public float outTangent;
-
-		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
 
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
@@ -100,12 +64,6 @@ namespace UnityEngine
 		}
 
 		public int length => _keys.Length;
-
-		public int AddKey(float time, float value)
-		{
-			keys = _keys.Append(new Keyframe(time, value)).ToArray();
-			return Array.FindIndex(_keys, k => k.time == time);
-		}
 
 		public float Evaluate(float time)
 		{
@@ -129,8 +87,5 @@ namespace UnityEngine
 			float slope = timeEnd == timeStart ? 0 : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
 		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 	}
 }

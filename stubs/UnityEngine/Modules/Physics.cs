@@ -8,8 +8,6 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset;
-		public bool isTrigger;
-		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
 		protected abstract IEnumerable<Vector2> Outline();
 
@@ -54,14 +52,6 @@ namespace UnityEngine
 			set => _paths[0] = (Vector2[]) value.Clone();
 		}
 
-		public int pathCount
-		{
-			get => _paths.Count;
-			set { while (_paths.Count < value) _paths.Add(new Vector2[0]); if (value < _paths.Count) _paths.RemoveRange(value, _paths.Count - value); }
-		}
-
-		public Vector2[] GetPath(int index) => (Vector2[]) _paths[index].Clone();
-		public void SetPath(int index, Vector2[] points) => _paths[index] = (Vector2[]) points.Clone();
 		protected override IEnumerable<Vector2> Outline() => _paths.SelectMany(p => p);
 	}
 
@@ -71,11 +61,7 @@ namespace UnityEngine
 		public float angularVelocity;
 		public bool isKinematic;
 		public bool useFullKinematicContacts;
-		public bool simulated = true;
 		public float mass = 1;
-		public float gravityScale = 1;
-
-		public Vector2 position => transform.position;
 
 		public void MovePosition(Vector2 position) => transform.position = new Vector3(position.x, position.y, transform.position.z);
 
@@ -95,17 +81,9 @@ namespace UnityEngine
 		public Vector2 normal;
 		public float distance;
 		public float fraction;
-		public Transform transform => collider != null ? collider.transform : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
-	public struct ContactPoint2D
-	{
-		public Vector2 point;
-		public Vector2 normal;
-		public Collider2D collider;
-		public Collider2D otherCollider;
-	}
+	public struct ContactPoint2D { }
 
 	public struct ContactFilter2D
 	{
@@ -137,15 +115,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		static readonly HashSet<(Collider2D, Collider2D)> _ignored = new HashSet<(Collider2D, Collider2D)>();
-
-		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-		{
-			if (ignore) { _ignored.Add((collider1, collider2)); _ignored.Add((collider2, collider1)); }
-			else { _ignored.Remove((collider1, collider2)); _ignored.Remove((collider2, collider1)); }
-		}
-
-		public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => _ignored.Contains((collider1, collider2));
+		public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => false;
 
 		public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = -5)
 		{
@@ -179,7 +149,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		public abstract Bounds bounds { get; }
 		internal abstract bool Cast(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal);
 	}
@@ -232,7 +201,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public Vector3 normal;
 		public float distance;
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public static class Physics

@@ -26,31 +26,12 @@ namespace UnityEngine
 	[Serializable]
 	public class MaterialPropertyBlock
 	{
-		internal Dictionary<int, float> Floats = new Dictionary<int, float>();
-		internal Dictionary<int, Color> Colors = new Dictionary<int, Color>();
-
-		public bool isEmpty => Floats.Count == 0 && Colors.Count == 0;
-		public void SetFloat(string name, float value) => Floats[Shader.PropertyToID(name)] = value;
-		public void SetFloat(int id, float value) => Floats[id] = value;
-		public void SetColor(string name, Color value) => Colors[Shader.PropertyToID(name)] = value;
-		public void SetColor(int id, Color value) => Colors[id] = value;
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int id) => Floats.TryGetValue(id, out var v) ? v : 0;
-		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-		public Color GetColor(int id) => Colors.TryGetValue(id, out var v) ? v : default;
-		public void Clear() { Floats.Clear(); Colors.Clear(); }
-
-		internal void CopyTo(MaterialPropertyBlock other)
-		{
-			other.Floats = new Dictionary<int, float>(Floats);
-			other.Colors = new Dictionary<int, Color>(Colors);
-		}
+		public void SetFloat(string name, float value) { }
+		public void SetColor(string name, Color value) { }
 	}
 
 	public class Material : Object
 	{
-		readonly MaterialPropertyBlock _values = new MaterialPropertyBlock();
-		readonly Dictionary<int, Texture> _textures = new Dictionary<int, Texture>();
 		public Shader shader;
 
 		public Material(Shader shader) { this.shader = shader; }
@@ -59,36 +40,20 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			source._values.CopyTo(_values);
-			_textures = new Dictionary<int, Texture>(source._textures);
 		}
 
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public bool HasProperty(string name) => _values.Floats.ContainsKey(Shader.PropertyToID(name)) || _values.Colors.ContainsKey(Shader.PropertyToID(name)) || _textures.ContainsKey(Shader.PropertyToID(name));
-		public void SetColor(string name, Color value) => _values.SetColor(name, value);
-		public void SetColor(int id, Color value) => _values.SetColor(id, value);
-		public Color GetColor(string name) => _values.Colors.TryGetValue(Shader.PropertyToID(name), out var c) ? c : Color.white;
-		public Color GetColor(int id) => _values.Colors.TryGetValue(id, out var c) ? c : Color.white;
-		public void SetFloat(string name, float value) => _values.SetFloat(name, value);
-		public void SetFloat(int id, float value) => _values.SetFloat(id, value);
-		public float GetFloat(string name) => _values.GetFloat(name);
-		public float GetFloat(int id) => _values.GetFloat(id);
-		public void SetTexture(string name, Texture value) => _textures[Shader.PropertyToID(name)] = value;
-		public Texture GetTexture(string name) => _textures.TryGetValue(Shader.PropertyToID(name), out var t) ? t : null;
+		public void SetColor(int id, Color value) { }
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class Renderer : Component
 	{
 		Material[] _shared = new Material[0];
 		bool _instanced;
-		readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
 		public bool enabled = true;
 		public int sortingLayerID;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial
 		{
@@ -123,25 +88,20 @@ namespace UnityEngine
 			set => sharedMaterials = value;
 		}
 
-		public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(_block);
-		public void GetPropertyBlock(MaterialPropertyBlock properties) => _block.CopyTo(properties);
+		public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 	}
 
 	public class MeshRenderer : Renderer { }
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
-		public Mesh sharedMesh;
-		public void SetBlendShapeWeight(int index, float value) => _weights[index] = value;
-		public float GetBlendShapeWeight(int index) => _weights.TryGetValue(index, out var v) ? v : 0;
+		public void SetBlendShapeWeight(int index, float value) { }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class LineRenderer : Renderer
@@ -149,7 +109,6 @@ namespace UnityEngine
 		Vector3[] _positions = new Vector3[0];
 		public Gradient colorGradient = new Gradient();
 		public float widthMultiplier = 1;
-		public bool useWorldSpace = true;
 
 		public int positionCount
 		{
@@ -158,16 +117,8 @@ namespace UnityEngine
 		}
 
 		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-		public Vector3 GetPosition(int index) => _positions[index];
 
 		public void SetPositions(Vector3[] positions) => Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = Math.Min(positions.Length, _positions.Length);
-			Array.Copy(_positions, positions, n);
-			return n;
-		}
 	}
 
 	public class Mesh : Object
@@ -183,12 +134,6 @@ namespace UnityEngine
 		{
 			get => _submeshes.Count;
 			set { while (_submeshes.Count < value) _submeshes.Add(new int[0]); if (value < _submeshes.Count) _submeshes.RemoveRange(value, _submeshes.Count - value); }
-		}
-
-		public int[] triangles
-		{
-			get => _submeshes.SelectMany(t => t).ToArray();
-			set => _submeshes = new List<int[]> { (int[]) value.Clone() };
 		}
 
 		public int[] GetTriangles(int submesh) => (int[]) _submeshes[submesh].Clone();
@@ -215,9 +160,6 @@ namespace UnityEngine
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-
-		public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0),
-			new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
 			new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };

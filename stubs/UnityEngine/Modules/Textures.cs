@@ -6,9 +6,7 @@ using SixLabors.ImageSharp.PixelFormats;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-	public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4, BGRA32 = 14 }
 
 	public class Texture : Object
 	{
@@ -16,7 +14,6 @@ namespace UnityEngine
 		protected int _width, _height;
 		public int width => _width;
 		public int height => _height;
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 
 		public bool Resize(int w, int h)
@@ -35,28 +32,17 @@ namespace UnityEngine
 			if (_width == 0 || _height == 0) return;
 			_pixels[Wrap(y, _height) * _width + Wrap(x, _width)] = color;
 		}
-
-		public Color[] GetPixels() => (Color[]) _pixels.Clone();
-		public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length));
 	}
 
 	public class Texture2D : Texture
 	{
-		public TextureFormat format = TextureFormat.RGBA32;
-
 		public Texture2D(int width, int height) => Resize(width, height);
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) => format = textureFormat;
 
 		public Color32[] GetPixels32()
 		{
 			var result = new Color32[_pixels.Length];
 			for (int i = 0; i < result.Length; i++) result[i] = _pixels[i];
 			return result;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			for (int i = 0; i < colors.Length && i < _pixels.Length; i++) _pixels[i] = colors[i];
 		}
 
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
@@ -86,26 +72,6 @@ namespace UnityEngine
 			image.SaveAsPng(stream);
 			return stream.ToArray();
 		}
-
-		public bool LoadImage(byte[] data)
-		{
-			try
-			{
-				using var image = Image.Load<Rgba32>(data);
-				Resize(image.Width, image.Height);
-				for (int y = 0; y < _height; y++)
-				for (int x = 0; x < _width; x++)
-				{
-					var p = image[x, _height - 1 - y];
-					_pixels[y * _width + x] = new Color32(p.R, p.G, p.B, p.A);
-				}
-				return true;
-			}
-			catch (Exception)
-			{
-				return false;
-			}
-		}
 	}
 
 	public class RenderTexture : Texture
@@ -118,8 +84,5 @@ namespace UnityEngine
 			Resize(width, height);
 			this.depth = depth;
 		}
-
-		public bool Create() => true;
-		public void Release() { }
 	}
 }

@@ -5,24 +5,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public float planeDistance = 100;
 		public float scaleFactor = 1;
-		public int sortingOrder;
 	}
 }
 
 namespace UnityEngine.EventSystems
 {
-	public abstract class UIBehaviour : MonoBehaviour
-	{
-		public bool IsActive() => enabled && gameObject.activeInHierarchy;
-	}
+	public abstract class UIBehaviour : MonoBehaviour { }
 }
 
 namespace UnityEngine.UI
@@ -30,24 +21,14 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public Material material;
-		public RectTransform rectTransform => transform as RectTransform;
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-		public bool maskable = true;
-	}
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-
 		float _fillAmount = 1;
 		public Sprite sprite;
-		public Type type;
-		public bool preserveAspect;
 
 		public float fillAmount
 		{
@@ -59,20 +40,14 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0, 0, 1, 1);
 	}
 
 	public class Text : MaskableGraphic
 	{
 		public string text = "";
-		public int fontSize = 14;
-		public bool supportRichText = true;
 	}
 
-	public class Selectable : UIBehaviour
-	{
-		public bool interactable = true;
-	}
+	public class Selectable : UIBehaviour { }
 
 	public class Slider : Selectable
 	{
@@ -83,19 +58,11 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged = new SliderEvent();
 		public class SliderEvent : UnityEvent<float> { }
 
-		public float normalizedValue
-		{
-			get => Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.InverseLerp(minValue, maxValue, value);
-			set => this.value = Mathf.Lerp(minValue, maxValue, value);
-		}
-
 		public float value
 		{
 			get => wholeNumbers ? Mathf.Round(_value) : _value;
 			set => Set(value, true);
 		}
-
-		public void SetValueWithoutNotify(float input) => Set(input, false);
 
 		void Set(float input, bool notify)
 		{
@@ -107,32 +74,9 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Scrollbar : Selectable
-	{
-		float _value;
-		public float size = 0.2f;
-		public ScrollEvent onValueChanged = new ScrollEvent();
-		public class ScrollEvent : UnityEvent<float> { }
+	public class Scrollbar : Selectable { }
 
-		public float value
-		{
-			get => _value;
-			set
-			{
-				float next = Mathf.Clamp01(value);
-				if (next == _value) return;
-				_value = next;
-				onValueChanged.Invoke(next);
-			}
-		}
-	}
-
-	public class ScrollRect : UIBehaviour
-	{
-		public RectTransform content;
-		public Scrollbar verticalScrollbar;
-		public float verticalNormalizedPosition;
-	}
+	public class ScrollRect : UIBehaviour { }
 
 	public class InputField : Selectable
 	{
@@ -171,11 +115,7 @@ namespace UnityEngine.UI
 		public void MoveTextEnd(bool shift) => caretPosition = _text.Length;
 	}
 
-	public class LayoutElement : UIBehaviour
-	{
-		public bool ignoreLayout;
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-	}
+	public class LayoutElement : UIBehaviour { }
 
 	public class VerticalLayoutGroup : UIBehaviour
 	{
