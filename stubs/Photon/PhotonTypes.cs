@@ -43,7 +43,6 @@ public class TypedLobby
 	public string Name = "";
 	public LobbyType Type = LobbyType.Default;
 	public TypedLobby() { }
-	internal bool Same(TypedLobby other) => (Name ?? "") == ((other ?? Default).Name ?? "") && Type == (other ?? Default).Type;
 }
 
 public class RoomOptions

@@ -5,10 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public class Canvas : Behaviour
-	{
-		public float scaleFactor = 1;
-	}
+	public class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.EventSystems
