@@ -65,6 +65,7 @@ namespace Quantum
 
 		public static void UnPause(Frame f, SimulationState state)
 		{
+			if (f.Global->Time.TimeScale != FP._0) return;
 			state.ResumeIn = FP._0;
 			f.Global->Time.TimeScale = FP._1;
 			f.Events.Add(new EventPause { Type = PauseType.UnPause });

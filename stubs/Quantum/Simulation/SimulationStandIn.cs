@@ -81,11 +81,11 @@ namespace Quantum
 					RoundSimulation.Pause(f, state, pause.Pause);
 					break;
 				case GoBackToCharacterSelectionCommand _:
-					if (f.Global->Time.TimeScale == FP._0) RoundSimulation.UnPause(f, state);
+					RoundSimulation.UnPause(f, state);
 					f.Events.Add(new EventOnGameStateChange { NewState = EGameState.CharacterSelection });
 					break;
 				case GoBackToLevelSelectionCommand _:
-					if (f.Global->Time.TimeScale == FP._0) RoundSimulation.UnPause(f, state);
+					RoundSimulation.UnPause(f, state);
 					LevelSelectionSimulation.Start(f, state);
 					f.Events.Add(new EventOnGameStateChange { NewState = EGameState.LevelSelection });
 					break;
