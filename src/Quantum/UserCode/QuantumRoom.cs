@@ -537,6 +537,10 @@ public class QuantumRoom : MonoBehaviour, IState
                     val = intVal;
                     result = (EMatchType) (val & (int) EMatchType.All);
                     return true;
+                case byte byteVal:
+                    val = byteVal;
+                    result = (EMatchType) (val & (int) EMatchType.All);
+                    return true;
                 case string strVal when int.TryParse(strVal, out val):
                     result = (EMatchType) (val & (int) EMatchType.All);
                     return true;

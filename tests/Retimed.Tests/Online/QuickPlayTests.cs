@@ -58,6 +58,11 @@ namespace Retimed.Tests
 			GameRun.Frames(30);
 			SearchRoom.CheckForStart();
 			Assert.False(PhotonNetwork.room.CustomProperties.ContainsKey(QuantumRoom.MATCH_START_KEY));
+
+			PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { QuantumRoom.MATCH_TYPE_SQL_KEY, (byte)EMatchType.Duel }, { QuantumRoom.MATCH_START_KEY, true } });
+			GameRun.Frames(1);
+			Assert.Equal(EGameState.CharacterSelection, Game.Current.State);
+			Assert.Equal(RoundMode.BestOf, Game.Current.PlayRoundSettings.RoundMode);
 			Assert.Equal(EMatchType.Duel, QuantumRoomHelper.GetValidMatchType(2));
 			Assert.Equal(EMatchType.FreeForAll, QuantumRoomHelper.GetValidMatchType(4));
 			Assert.Equal(3, EMatchType.FreeForAll.MinPlayerCount());
@@ -83,6 +88,12 @@ namespace Retimed.Tests
 			Assert.True(lobby.Roots[0].activeSelf);
 
 			PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { QuantumRoom.START_GAME, true } });
+			GameRun.Frames(3);
+			Assert.False(lobby.Roots[0].activeSelf);
+
+			Game.ChangeMainGameState(EGameState.OnlineModeSelection);
+			GameRun.Frames(3);
+			Game.ChangeMainGameState(EGameState.OnlineLobby);
 			GameRun.Frames(3);
 			Assert.False(lobby.Roots[0].activeSelf);
 			Assert.Equal(0, Engine.ExceptionCount);

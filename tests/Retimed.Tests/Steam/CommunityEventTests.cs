@@ -64,6 +64,13 @@ namespace Retimed.Tests
 			GameRun.Frames(5);
 			Assert.Equal(room, PhotonNetwork.room?.Name);
 			Assert.True(Game.Current.References.QuantumRoom.IsAssemblingRoom());
+
+			Assert.Equal(Friend, community.GetNextPlayer());
+			CSteamID other = new CSteamID(0x0110000100000003UL);
+			SteamAPI.StandInAs(Friend, () => SteamMatchmaking.LeaveLobby(community.CurrentLobby));
+			SteamAPI.StandInAs(other, () => SteamMatchmaking.JoinLobby(community.CurrentLobby));
+			GameRun.Frames(2);
+			Assert.Equal(other, community.GetNextPlayer());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

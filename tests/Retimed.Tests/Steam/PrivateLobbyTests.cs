@@ -22,16 +22,15 @@ namespace Retimed.Tests
 			GameRun.Frames(20);
 			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
 
-			GameRun.Press(KeyCode.Return, KeyCode.Q);
+			GameRun.Press(KeyCode.Return);
+			lobby.JoinLocalPlayer(0, false);
+			GameRun.Press(KeyCode.Q);
 			Assert.Equal("Player", lobby.Players[0].Name);
 			Assert.Equal(184, lobby.Players[0].Avatar.width);
 			Assert.True(lobby.RemoteLobbyOwner());
 			Assert.True(overlayOpened);
 			Assert.False(SteamWrapper.OverlayActivated);
 			CSteamID id = lobby.CurrentLobby;
-
-			lobby.JoinLocalPlayer(0, false);
-			GameRun.Frames(2);
 			Assert.True(lobby.Players[1].IsAppendix);
 			Assert.NotEqual("", SteamMatchmaking.GetLobbyData(id, PrivateLobby.APPENDIX_PLAYER_KEY));
 
@@ -99,6 +98,14 @@ namespace Retimed.Tests
 			Assert.Equal(EGameState.PrivateLobby, Game.Current.State);
 			Assert.Equal(new[] { EGameState.StartScreen, EGameState.MainMenu }, Game.Current.MainState.NavigationStack);
 			Assert.Equal(invited, Game.Current.References.PrivateLobby.CurrentLobby.m_SteamID);
+			Assert.Contains(Game.Current.References.PrivateLobby.Players, p => p.SteamID == Friend.m_SteamID);
+
+			CSteamID other = new CSteamID(0x0110000100000003UL);
+			CallResult<LobbyCreated_t> otherCreated = CallResult<LobbyCreated_t>.Create((result, failed) => SteamAPI.StandInAs(other, () => SteamFriends.ActivateGameOverlayInviteDialog(new CSteamID(result.m_ulSteamIDLobby))));
+			SteamAPI.StandInAs(other, () => otherCreated.Set(SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, 4)));
+			GameRun.Frames(5);
+			Assert.NotEqual(invited, Game.Current.References.PrivateLobby.CurrentLobby.m_SteamID);
+			Assert.DoesNotContain(Game.Current.References.PrivateLobby.Players, p => p.SteamID == Friend.m_SteamID);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

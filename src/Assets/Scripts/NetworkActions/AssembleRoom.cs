@@ -114,6 +114,10 @@ public class AssembleRoom: INetworkAction {
                         finished = true;
                     }
 
+                    if (finished) {
+                        State = AssembleRoomState.Finished;
+                    }
+
                     break;
                 }
 
@@ -136,6 +140,7 @@ public class AssembleRoom: INetworkAction {
                 }
 
                 break;
+            case AssembleRoomState.Finished:
             case AssembleRoomState.Canceled:
             case AssembleRoomState.Error:
                 finished = true;

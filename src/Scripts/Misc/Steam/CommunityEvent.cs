@@ -310,6 +310,7 @@ public class CommunityEvent : MonoBehaviour
             case EChatMemberStateChange.Left:
             case EChatMemberStateChange.Disconnected:
                 var changedId = new CSteamID(chatUpdate.m_ulSteamIDUserChanged);
+                TemporaryIgnore.Remove(changedId.m_SteamID);
 
                 // Remove him if he was selected
                 if (IsPlayerSelected(changedId))

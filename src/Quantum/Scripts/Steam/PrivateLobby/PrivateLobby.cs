@@ -137,6 +137,7 @@ public class PrivateLobby : MonoBehaviour, IPrivateLobby, IState
 		if(CurrentLobby.IsValid())
 		{
 			SteamMatchmaking.LeaveLobby(CurrentLobby);	
+			Players.RemoveAll(p => !p.IsLocal);
 		}
 
 		var call = SteamMatchmaking.JoinLobby(new CSteamID(lobbyID));
@@ -197,6 +198,7 @@ public class PrivateLobby : MonoBehaviour, IPrivateLobby, IState
 			GUIUtility.systemCopyBuffer = $"steam://joinlobby/{SteamUtils.GetAppID()}/{created.m_ulSteamIDLobby}/{SteamUser.GetSteamID()}";
 			
 			CurrentLobby.m_SteamID = created.m_ulSteamIDLobby;
+			UpdateLobbyAppendixlPlayers();
 			if(_openInviteOverlayOnceLobbyIsCreated)
 			{
 				Debug.Log("OpenOverlay");

@@ -401,6 +401,8 @@ public class QuantumMultiplayer : MonoBehaviour, IState
             World.Destroy();
             World = null;
         }
+
+        _started = false;
     }
 
     public void StateChange(EGameState previouseState, EGameState currentState)
