@@ -1067,13 +1067,20 @@ public class QuantumWorld
         switch (pause.Type)
         {
             case PauseType.PauseOverlay:
-                UI.StartCountdown.StopCountdown();
+                if (UI != null)
+                {
+                    UI.StartCountdown.StopCountdown();
+                }
+
                 Pause();
                 break;
 
             case PauseType.Resume:
                 PauseOverlay.ResetOverlayState();
-                UI.StartCountdown.PlayFightCountdown();
+                if (UI != null)
+                {
+                    UI.StartCountdown.PlayFightCountdown();
+                }
                 break;
 
             case PauseType.UnPause:
