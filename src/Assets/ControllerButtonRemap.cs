@@ -158,7 +158,7 @@ public class ControllerButtonRemap : MonoBehaviour, IState
                     row.Buttons.Buttons[buttonIndex].OnButtonClick.RemoveAllListeners();
                     
                     Int32 index = i;
-                    row.Buttons.Buttons[buttonIndex].OnButtonClick.AddListener(() => { OnInputFieldClicked(index, elementMap.id); });
+                    row.Buttons.Buttons[buttonIndex].OnButtonClick.AddListener(() => { OnInputFieldClicked(index, map, elementMap.id); });
                     
                     buttonIndex++;
                     
@@ -216,14 +216,12 @@ public class ControllerButtonRemap : MonoBehaviour, IState
          });
     }
 
-    private void OnInputFieldClicked(Int32 index, Int32 actionElementMapToReplaceId)
+    private void OnInputFieldClicked(Int32 index, ControllerMap joystickMap, Int32 actionElementMapToReplaceId)
     {
         if (index < 0 || index >= rows.Count)
         {
             return;
         }
-
-        ControllerMap joystickMap = Player0.controllers.maps.GetMap(ControllerType.Joystick, 0, MAP_CATEGORY, LAYOUT);
 
         ControllerMap controllerMap;
 

@@ -17,7 +17,7 @@ public class ComponentSelectionDrawer : PropertyDrawer
     private string Path;
     public override void OnGUI(Rect position, SerializedProperty property, GUIContent label)
     {
-        Component component;
+        Object component;
         //loading component
         if (property.objectReferenceValue == null)
         {
@@ -25,17 +25,17 @@ public class ComponentSelectionDrawer : PropertyDrawer
         }
         else
         {
-            component = ((GameObject)property.objectReferenceValue).GetComponent(fieldInfo.FieldType);
+            component = property.objectReferenceValue;
 
         }
 
         //drawing
         label.tooltip = Path + "." + fieldInfo.Name;
-        component = EditorGUI.ObjectField(position, label, component, fieldInfo.FieldType, true) as Component;
+        component = EditorGUI.ObjectField(position, label, component, fieldInfo.FieldType, true);
 
         //storing component
         if (component != null)
-            property.objectReferenceValue = component.gameObject;
+            property.objectReferenceValue = component;
         else
             property.objectReferenceValue = null;
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Quantum.Retimed.Util;
@@ -294,6 +295,7 @@ public class UIElementCollection
 		if (current.Navigation == NavigationMode.Explicit)
 		{
 			UIElement explicitNeighbour = null;
+			HashSet<UIElement> visited = new HashSet<UIElement> { current };
 			while (true)
 			{
 				switch (directionType)
@@ -312,13 +314,13 @@ public class UIElementCollection
 						break;
 				}
 
-				if (explicitNeighbour == null || explicitNeighbour.Selectable)
+				if (explicitNeighbour == null || explicitNeighbour.Selectable || !visited.Add(explicitNeighbour))
 					break;
 
 				current = explicitNeighbour;
 			}
 
-			if (explicitNeighbour == null)
+			if (explicitNeighbour == null || !explicitNeighbour.Selectable)
 				return Active;
 
 			int explicitResult = Array.IndexOf(Elements, explicitNeighbour);

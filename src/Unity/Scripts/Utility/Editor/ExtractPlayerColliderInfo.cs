@@ -195,11 +195,13 @@ public class ExtractPlayerColliderInfo : MonoBehaviour {
 
     public float GetAverageValue(float[] values, int offset, int step) {
         float result = 0;
+        int count = 0;
         for (int i = offset; i < values.Length; i = i + step) {
             result = result + values[i];
+            count = count + 1;
         }
 
-        result = result / (values.Length / step);
+        result = result / count;
 
         return result;
     }

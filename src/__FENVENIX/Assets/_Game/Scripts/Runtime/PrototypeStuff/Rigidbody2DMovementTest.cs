@@ -50,7 +50,7 @@ public class Rigidbody2DMovementTest : MonoBehaviour
 		}
 		else if (MovementType == EMovementType.MovePosition)
 		{
-			myRigidbody.MovePosition(transform.position + velocity * Time.deltaTime);
+			myRigidbody.MovePosition(transform.position + velocity * Mathf.Max(Time.deltaTime, Time.fixedDeltaTime));
 		}
 	}
 }
