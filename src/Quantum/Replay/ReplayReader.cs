@@ -137,8 +137,8 @@ namespace DepricatedRetimed {
         }
 
         public bool TrySetReplayTime(float time) {
-            for (int i = 1; i < ChunkTimings.Length; i++) {
-                if (ChunkTimings[i] > time) {
+            for (int i = 1; i <= ChunkTimings.Length; i++) {
+                if (i == ChunkTimings.Length || ChunkTimings[i] > time) {
                     LoadChunkIfNecessary(i - 1);
                     for (int j = 1; j < CurrentChunkFrameCount; j++) {
                         if (FrameTimings[j] > time) {

@@ -76,6 +76,8 @@ namespace Retimed.Tests
 			Assert.Equal(34, reader.FrameIndex);
 			Assert.True(reader.TrySetReplayPosition(0.5f));
 			Assert.Equal(30, reader.FrameIndex);
+			Assert.True(reader.TrySetReplayTime(7.05f));
+			Assert.Equal(70, reader.FrameIndex);
 			reader.Close();
 			File.Delete(writer.Path);
 		}
@@ -103,6 +105,8 @@ namespace Retimed.Tests
 			replay.ExtractFrameData(other, 0, other.Length, ref b);
 			Assert.False(a.Equal(b));
 			Assert.True(a.Equal(a.Clone()));
+			a.Clone(ref b);
+			Assert.True(a.Equal(b));
 		}
 	}
 }

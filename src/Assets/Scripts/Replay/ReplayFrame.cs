@@ -35,6 +35,7 @@ public class ReplayFrame
 		target.Singleton = Singleton;
 		target.Singleton.Buffer = target.Buffer;
 		
+		target.Entities.Clear();
 		foreach (var kvp in Entities)
 		{
 			var region = kvp.Value;

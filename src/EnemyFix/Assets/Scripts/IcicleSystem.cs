@@ -22,6 +22,7 @@ public static class IcicleSystem
 				{
 					case IcicleState.IceCrystal: 
 						localIcicle.Reference.BrokenRoot.SetActive(false);
+						localIcicle.AppliedBulletHit = false;
 						break;
 					case IcicleState.HangGrowth:
 					    var anim = localIcicle.Reference.GrowthAnimation;

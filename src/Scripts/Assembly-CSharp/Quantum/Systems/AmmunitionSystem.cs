@@ -35,7 +35,7 @@ public static class AmmunitionSystem {
       AnimationData anAnimData = settings.OpenAnimation;
       float anTime;
       if (isReady) {
-        anTime = Mathf.Clamp(timeSinceSpawn + HalfOpenAnimationDuration, 0, HalfOpenAnimationDuration * 2);
+        anTime = Mathf.Clamp(HalfOpenAnimationDuration - countDown, 0, HalfOpenAnimationDuration * 2);
       }
       else if (countDown < HalfOpenAnimationDuration) {
         anTime = HalfOpenAnimationDuration - countDown;

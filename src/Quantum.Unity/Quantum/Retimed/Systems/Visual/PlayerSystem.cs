@@ -126,7 +126,7 @@ public static class PlayerSystem
         var lastSettings = settings.Animations[(int)playerAnimation.Previous.Type];
         var nextSettings = settings.Animations[(int)playerAnimation.Current.Type];
 
-        SpineUtil.PoseSkeleton(characterReferences.SkeletonAnimation.Skeleton, lastSettings.Name, playerAnimation.Previous.TrackTime.AsFloat, nextSettings.Loop, playerAnimation.MixPercentage.AsFloat, nextSettings.Name, playerAnimation.Current.TrackTime.AsFloat, nextSettings.Loop);
+        SpineUtil.PoseSkeleton(characterReferences.SkeletonAnimation.Skeleton, lastSettings.Name, playerAnimation.Previous.TrackTime.AsFloat, lastSettings.Loop, playerAnimation.MixPercentage.AsFloat, nextSettings.Name, playerAnimation.Current.TrackTime.AsFloat, nextSettings.Loop);
 
         if (playerAnimation.Direction != localAnimation.AppliedDirection)
             characterReferences.SkeletonAnimation.skeleton.FlipX = playerAnimation.Direction;
