@@ -384,14 +384,13 @@ public class QuantumRoom : MonoBehaviour, IState
                             Game.Current.PlayRoundSettings = runner;
 
                             Game.ChangeMainGameState(EGameState.CharacterSelection);
+                            Game.Current.References.NetworkMessages.HideStatusMessage(_messageID);
                         }
                         else
                         {
                             Debug.LogError($"Invalid roomtype {matchType}");
                             TrySearchRoom(UserSettings.MatchType);
                         }
-
-                        Game.Current.References.NetworkMessages.HideStatusMessage(_messageID);
                     }
                 }
                 else if (_searchRoom.State == SearchRoom.SearchRoomState.Joined ||

@@ -32,7 +32,7 @@ public class CommunityEventState : MonoBehaviour, IState
     private int _displayedPageIndex = -1;
     private int _displayedPageCount = -1;
     private const int TARGET_PLAYER_COUNT = 2;
-    private int _pageCount => Mathf.FloorToInt((float)(Game.Current.References.CommunityEvent.PlayerCount() - 1) / UnselectedPlayerButtons.Length);
+    private int _pageCount => Mathf.FloorToInt((float)Mathf.Max(0, Game.Current.References.CommunityEvent.PlayerCount() - 2) / UnselectedPlayerButtons.Length);
     #region State Management
 
     public int Priority => 50;
@@ -224,7 +224,7 @@ public class CommunityEventState : MonoBehaviour, IState
                 for (int i = 0; i < lobbyNumMembers; i++)
                 {
                     var user = SteamMatchmaking.GetLobbyMemberByIndex(community.CurrentLobby, i);
-                    if (!excludedPlayers.Contains(user.m_SteamID))
+                    if (!excludedPlayers.Contains(user.m_SteamID) && !lastPlayers.ContainsKey(user.m_SteamID))
                     {
                         if (randomPlayerIndex <= 0)
                         {

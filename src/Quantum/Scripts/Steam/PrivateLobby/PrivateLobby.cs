@@ -431,12 +431,12 @@ public class PrivateLobby : MonoBehaviour, IPrivateLobby, IState
 		joinedPlayer.UserID = id.ToString();
 		joinedPlayer.Name = SteamFriends.GetFriendPersonaName(new CSteamID(id));
         SetPlayerAvatarImage(joinedPlayer);
-		PrivateLobbyCallback.InvokeOnDataChanged();
 		Players.Add(joinedPlayer);
+		PrivateLobbyCallback.InvokeOnDataChanged();
 	}
 	private void OnPersonaStateChange(PersonaStateChange_t param)
 	{
-		if(param.m_nChangeFlags == EPersonaChange.k_EPersonaChangeName)
+		if((param.m_nChangeFlags & EPersonaChange.k_EPersonaChangeName) != 0)
 		{
 			if(Players.First(param.m_ulSteamID, (id, p) => p.SteamID == id, out JoinedPlayer player))
 			{
