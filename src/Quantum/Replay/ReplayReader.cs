@@ -115,7 +115,7 @@ namespace DepricatedRetimed {
 
         public bool IncrementTowardsTime(float targetTime) {
             var shouldIncrement = false;
-            if (FrameIndex < Header.FrameCount - 1) {
+            if (FrameIndex < Header.FrameCount) {
                 int nextframeIndex = FrameIndex;
 
                 var nextChunkIndex = FrameIndexToChunkIndex(nextframeIndex);
@@ -155,7 +155,7 @@ namespace DepricatedRetimed {
         }
 
         public bool TrySetReplayIndex(int index) {
-            if (index > 0 && index < Header.FrameCount) {
+            if (index >= 0 && index < Header.FrameCount) {
                 FrameIndex = index;
                 return true;
             }

@@ -164,7 +164,7 @@ public class ReplayWriter : Replay
 		{
 			Debug.LogError("ERROR: Replay finalyzation failed");
 			Debug.LogException(e);
-			
+			Destroy();
 		}
 	}
 	

@@ -52,7 +52,7 @@ public class Heatmap : MonoBehaviour {
             }
         }
 
-        float clipingValue = (maxValue / (float) distributed) * 2 * clipingPercentage;
+        float clipingValue = maxValue > 0 ? (maxValue / (float) distributed) * 2 * clipingPercentage : 1;
 
         var heatmap = new Texture2D (resolution, resolution);
 
