@@ -404,6 +404,7 @@ public partial class CharacterSelection : MonoBehaviour, IState
 		Shared.gameObject.SetActive(false);
 		
 		EventOnGameStateChange.OnRaisedFromGame -= OnGameStateChange;
+		QuantumWorld.OnGameStartCallback -= OnGameStart;
 		EventOnCharacterSelectionConnected.OnRaisedFromGame -= OnCharacterSelectionConnected;
 		EventOnCharacterSelelectedFinished.OnRaisedFromGame -= OnCharacterSelectionFinished;
 		Quantum.Networking.PhotonCallbacks.RoomUsersChanged -= OnRoomUsersChanged;

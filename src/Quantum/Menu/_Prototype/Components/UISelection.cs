@@ -178,7 +178,7 @@ public class UISelection : UIElement
 
 	private bool CanNavigateForward()
 	{
-		return Loop || _index < Items.Length - 1;
+		return Loop || _index < (Items?.Length ?? 0) - 1;
 	}
 
 	private bool CanNaviagetBackwards()

@@ -183,7 +183,7 @@ public class UISlider : UIElement
 		int prevValue = Value;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(HandleBackground, input.MousePosition, Game.Current.References.Camera, out Vector2 localMP);
 		Rect rect = HandleBackground.rect;
-		Value = Mathf.RoundToInt(Mathf.InverseLerp(rect.min.x, rect.max.x, localMP.x) * _valueCount);
+		Value = Mathf.RoundToInt(Mathf.InverseLerp(rect.min.x, rect.max.x, localMP.x) * (_valueCount - 1));
 		
 		if(prevValue != Value)
 			OnValueChange.Invoke(Value);

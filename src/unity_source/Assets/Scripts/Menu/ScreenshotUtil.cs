@@ -4,9 +4,11 @@ using UnityEngine;
 public static class ScreenshotUtil {
   public static void GetScreenshotTexture(ref Texture2D texture, ref RenderTexture renderTexture, int width, int height, Camera camera) {
     if (texture == null || texture.width != width || texture.height != height) {
+      Object.Destroy(texture);
       texture = new Texture2D(width, height);
     }
     if (renderTexture == null || renderTexture.width != width || renderTexture.height != height) {
+      Object.Destroy(renderTexture);
       renderTexture = new RenderTexture(width, height, 24);
     }
 
@@ -26,5 +28,7 @@ public static class ScreenshotUtil {
     RenderTexture renderTexture = null;
     GetScreenshotTexture(ref texture, ref renderTexture, width, height, camera);
     File.WriteAllBytes(path, texture.EncodeToPNG());
+    Object.Destroy(texture);
+    Object.Destroy(renderTexture);
   }
 }

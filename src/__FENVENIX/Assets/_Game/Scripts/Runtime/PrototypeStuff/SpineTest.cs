@@ -88,7 +88,7 @@ public class SpineTest : MonoBehaviour
 
 
     var current = SkeletonAnimation.state.GetCurrent(0);
-    var from = current.MixingFrom;
+    var from = current?.MixingFrom;
 
     if (contents == null)
     {
