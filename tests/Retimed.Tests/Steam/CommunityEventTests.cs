@@ -66,11 +66,10 @@ namespace Retimed.Tests
 			Assert.True(Game.Current.References.QuantumRoom.IsAssemblingRoom());
 
 			Assert.Equal(Friend, community.GetNextPlayer());
-			CSteamID other = new CSteamID(0x0110000100000003UL);
 			SteamAPI.StandInAs(Friend, () => SteamMatchmaking.LeaveLobby(community.CurrentLobby));
-			SteamAPI.StandInAs(other, () => SteamMatchmaking.JoinLobby(community.CurrentLobby));
+			SteamAPI.StandInAs(OtherFriend, () => SteamMatchmaking.JoinLobby(community.CurrentLobby));
 			GameRun.Frames(2);
-			Assert.Equal(other, community.GetNextPlayer());
+			Assert.Equal(OtherFriend, community.GetNextPlayer());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 	}

@@ -100,9 +100,8 @@ namespace Retimed.Tests
 			Assert.Equal(invited, Game.Current.References.PrivateLobby.CurrentLobby.m_SteamID);
 			Assert.Contains(Game.Current.References.PrivateLobby.Players, p => p.SteamID == Friend.m_SteamID);
 
-			CSteamID other = new CSteamID(0x0110000100000003UL);
-			CallResult<LobbyCreated_t> otherCreated = CallResult<LobbyCreated_t>.Create((result, failed) => SteamAPI.StandInAs(other, () => SteamFriends.ActivateGameOverlayInviteDialog(new CSteamID(result.m_ulSteamIDLobby))));
-			SteamAPI.StandInAs(other, () => otherCreated.Set(SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, 4)));
+			CallResult<LobbyCreated_t> otherCreated = CallResult<LobbyCreated_t>.Create((result, failed) => SteamAPI.StandInAs(OtherFriend, () => SteamFriends.ActivateGameOverlayInviteDialog(new CSteamID(result.m_ulSteamIDLobby))));
+			SteamAPI.StandInAs(OtherFriend, () => otherCreated.Set(SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, 4)));
 			GameRun.Frames(5);
 			Assert.NotEqual(invited, Game.Current.References.PrivateLobby.CurrentLobby.m_SteamID);
 			Assert.DoesNotContain(Game.Current.References.PrivateLobby.Players, p => p.SteamID == Friend.m_SteamID);

@@ -10,6 +10,7 @@ namespace Retimed.Tests
 	public abstract class SteamOn : IDisposable
 	{
 		protected static readonly CSteamID Friend = new CSteamID(0x0110000100000002UL);
+		protected static readonly CSteamID OtherFriend = new CSteamID(0x0110000100000003UL);
 		protected readonly List<LobbyChatMsg_t> Chat = new List<LobbyChatMsg_t>();
 
 		protected SteamOn()
