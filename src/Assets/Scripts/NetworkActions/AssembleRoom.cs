@@ -52,7 +52,7 @@ public class AssembleRoom: INetworkAction {
         ErrorMessageTerm = null;
 
         if (!PhotonNetwork.connected) {
-            PhotonNetwork.ConnectUsingSettings("1.20.1");
+            PhotonNetwork.ConnectUsingSettings(QuantumRoom.NETWORK_VERSION);
         } else if (PhotonNetwork.inRoom) {
             PhotonNetwork.LeaveRoom();
         } else {
@@ -95,10 +95,10 @@ public class AssembleRoom: INetworkAction {
                 var room = PhotonNetwork.room;
 
                 bool allReady;
-                QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, "ms", out allReady);
+                QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, QuantumRoom.MATCH_START_KEY, out allReady);
 
                 if (allReady) {
-                    if (QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, "mst", out var startTime)) {
+                    if (QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, QuantumRoom.MATCH_START_TIME, out var startTime)) {
                         var totalMilliseconds = QuantumRoomHelper.SubtractTime(startTime, PhotonNetwork.time);
 
                         if (PhotonNetwork.isMasterClient &&
@@ -122,7 +122,7 @@ public class AssembleRoom: INetworkAction {
                 }
 
                 CheckForStart();
-                QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, "ms", out allReady);
+                QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, QuantumRoom.MATCH_START_KEY, out allReady);
                 if (allReady) {
                     break;
                 }
@@ -159,7 +159,7 @@ public class AssembleRoom: INetworkAction {
     public void CreateRoom() {
         State = AssembleRoomState.Creating;
         Hashtable customProperties = new Hashtable();
-        customProperties.Add("nr", Guid.NewGuid().ToString());
+        customProperties.Add(QuantumRoom.NEXT_ROOM_KEY, Guid.NewGuid().ToString());
         RoomOptions roomOptions = new RoomOptions() {
             IsVisible = false,
             IsOpen = true,
@@ -242,8 +242,8 @@ public class AssembleRoom: INetworkAction {
         if (PhotonNetwork.isMasterClient) {
             var room = PhotonNetwork.room;
 
-            QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, "ms", out var allReady);
-            QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, "mst", out var startTime);
+            QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, QuantumRoom.MATCH_START_KEY, out var allReady);
+            QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, QuantumRoom.MATCH_START_TIME, out var startTime);
 
             if (room.PlayerCount == _targetPlayerCount) {
                 // All are here
@@ -251,14 +251,14 @@ public class AssembleRoom: INetworkAction {
                 if (!allReady ||
                     QuantumRoomHelper.IsBigger(startTime, newStart)) {
                     Hashtable hash = new Hashtable();
-                    hash.Add("ms", true);
-                    hash.Add("mst", newStart);
+                    hash.Add(QuantumRoom.MATCH_START_KEY, true);
+                    hash.Add(QuantumRoom.MATCH_START_TIME, newStart);
                     room.SetCustomProperties(hash);
                 }
             } else if (allReady) {
                 // Not everyone is here, cancel the start
                 Hashtable hash = new Hashtable();
-                hash.Add("ms", false);
+                hash.Add(QuantumRoom.MATCH_START_KEY, false);
                 room.SetCustomProperties(hash);
             }
         }

@@ -31,7 +31,7 @@ public class ConnectToPhoton : INetworkAction {
         State = ConnectToPhotonState.Connecting;
         RegisterCallbacks();
         if (!PhotonNetwork.connected) {
-            PhotonNetwork.ConnectUsingSettings("1.20.1");
+            PhotonNetwork.ConnectUsingSettings(QuantumRoom.NETWORK_VERSION);
         }
     }
 

@@ -28,7 +28,7 @@ public class CreateRoom : INetworkAction {
         RegisterCallbacks();
 
         if (!PhotonNetwork.connected) {
-            PhotonNetwork.ConnectUsingSettings("1.20.1");
+            PhotonNetwork.ConnectUsingSettings(QuantumRoom.NETWORK_VERSION);
         } else if (PhotonNetwork.inRoom) {
             PhotonNetwork.LeaveRoom();
         } else {
@@ -74,7 +74,7 @@ public class CreateRoom : INetworkAction {
     public void PerformCreateRoom() {
         State                        = CreateRoomState.Creating;
         Hashtable customProperties   = new Hashtable();
-        customProperties.Add("nr", Guid.NewGuid().ToString());
+        customProperties.Add(QuantumRoom.NEXT_ROOM_KEY, Guid.NewGuid().ToString());
         RoomOptions roomOptions = new RoomOptions() {
             IsVisible = false,
             IsOpen = true,

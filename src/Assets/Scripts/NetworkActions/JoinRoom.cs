@@ -77,10 +77,10 @@ public class JoinRoom : INetworkAction {
         if (State == JoinRoomState.Joined && PhotonNetwork.inRoom) {
             var room = PhotonNetwork.room;
 
-            QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, "ms", out var allReady);
+            QuantumRoomHelper.TryGetValue<bool>(room.CustomProperties, QuantumRoom.MATCH_START_KEY, out var allReady);
 
             if (allReady) {
-                if (QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, "mst", out var startTime)) {
+                if (QuantumRoomHelper.TryGetValue<double>(room.CustomProperties, QuantumRoom.MATCH_START_TIME, out var startTime)) {
                     if (QuantumRoomHelper.IsBigger(PhotonNetwork.time, startTime)) {
                         State = JoinRoomState.Finished;
                     }
@@ -104,7 +104,7 @@ public class JoinRoom : INetworkAction {
 
     // Step 1
     private void ConnectToRegionServer() {
-        if (!PhotonNetwork.ConnectToRegion(Region, "1.20.1")) {
+        if (!PhotonNetwork.ConnectToRegion(Region, QuantumRoom.NETWORK_VERSION)) {
             State            = JoinRoomState.Error;
             ErrorMessageTerm = "Menu/ConnectionFailed";
         }
