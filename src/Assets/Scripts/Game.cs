@@ -65,7 +65,7 @@ public class Game : MonoBehaviour {
 
 	// Colliders collected by OverlapAreaNonAlloc
 	public static Collider2D[] Colliders = new Collider2D[20];
-	public static ContactPoint2D[] ContactPoints = new ContactPoint2D[20];
+	public static ContactPoint2D[] ContactPoints = new ContactPoint2D[CONTACT_POINT_COUNT];
 	public static RaycastHit2D[] RaycastHits = new RaycastHit2D[20];
 
 	public static bool Initiated;
