@@ -82,7 +82,7 @@ public static class SaveData
 	public static int[] CalculateUnlockStatus()
 	{
 		LevelInfo[] levels = Game.Assets.LevelSettings.Levels;
-		int[] unlockedDifficultyForLevel = ArrayUtil.CreateMinusOneArray(10);
+		int[] unlockedDifficultyForLevel = ArrayUtil.CreateMinusOneArray(Game.MAX_LEVEL_COUNT);
 		int currentLevel = Game.Assets.LevelSettings.FirstStoryLevel;
 		while (true)
 		{
