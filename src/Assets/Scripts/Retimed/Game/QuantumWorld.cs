@@ -826,7 +826,7 @@ public class QuantumWorld
             text = LocalizationManager.GetTranslation("Menu/PointForTeam",
                 a => teamName);
 
-            color = Game.Assets.ColorSkins[(int)message.TeamID].Color;
+            color = Game.Assets.ColorSkins[message.TeamID].Color;
         }
 
 
