@@ -143,7 +143,7 @@ public class ButtonRemap : MonoBehaviour, IState
 		for (Int32 i = 0; i < rows.Count; ++i)
 		{
 			Row row    = rows[i];
-			var actionIndex = rows[i].Action;
+			var action = rows[i].Action;
 			
 			String actionInputLabel = string.Empty;
 			Int32 actionElementMapId = -1;
@@ -152,7 +152,7 @@ public class ButtonRemap : MonoBehaviour, IState
 			{
 				var controllerType = controllerTypeEnum == 0 ? ControllerType.Keyboard : ControllerType.Mouse;
 			
-				foreach (Rewired.ActionElementMap map in KeyboardPlayer.controllers.maps.GetMap(controllerType, 0, MAP_CATEGORY, LAYOUT).ElementMapsWithAction(actionIndex.id))
+				foreach (Rewired.ActionElementMap map in KeyboardPlayer.controllers.maps.GetMap(controllerType, 0, MAP_CATEGORY, LAYOUT).ElementMapsWithAction(action.id))
 				{	
 					if (map.ShowInField(row.ActionRange) == false)
 					{

@@ -141,13 +141,13 @@ public class ControllerButtonRemap : MonoBehaviour, IState
                 button.Label.Text = "...";
             }
 
-            var actionIndex = rows[i].Action;
+            var action = rows[i].Action;
 
             Int32 buttonIndex = 0;
             
             foreach (ControllerMap map in controllerMaps)
             {
-                foreach (ActionElementMap elementMap in map.ElementMapsWithAction(actionIndex.id))
+                foreach (ActionElementMap elementMap in map.ElementMapsWithAction(action.id))
                 {	
                     if (elementMap.ShowInField(row.ActionRange) == false)
                     {
