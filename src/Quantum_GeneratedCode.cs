@@ -6,8 +6,8 @@ public class LocalComponents
     public event Action<Quantum.EntityRef> OnDestroy;
 
     private const int TOTAL_ENTITY_COUNT = 533;
-    public bool[] ActiveEntities = new bool[533];
-    public int[] EntityVersion = new int[533];
+    public bool[] ActiveEntities = new bool[TOTAL_ENTITY_COUNT];
+    public int[] EntityVersion = new int[TOTAL_ENTITY_COUNT];
     public SlomotionMaterial[] SlomotionMaterialComponents;
     public SimpleGrass[] SimpleGrassComponents;
     public DynamicGrass[] DynamicGrassComponents;
