@@ -19,15 +19,15 @@ namespace Quantum.Retimed.Assets
 
         public float FadeVolume;
 
-        public float[] LayerVolumes = new float[5];
+        public float[] LayerVolumes = new float[MusicSystem.LAYER_COUNT];
 
-        public float[] TargetLayerVolumes = new float[5];
+        public float[] TargetLayerVolumes = new float[MusicSystem.LAYER_COUNT];
 
-        public float[] LayerFadedSpeed = new float[5];
+        public float[] LayerFadedSpeed = new float[MusicSystem.LAYER_COUNT];
 
         public MusicTrackInstance()
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < MusicSystem.LAYER_COUNT; i++)
             {
                 LayerVolumes[i] = 1;
                 TargetLayerVolumes[i] = 1;
