@@ -6,9 +6,9 @@ using MSLib.Linq;
 
 namespace DepricatedRetimed {
     public class ReplayReader : Replay {
-        public int[] FramePositions = new int[30];
-        public int[] FrameSizes = new int[30];
-        public float[] FrameTimings = new float[30];
+        public int[] FramePositions = new int[KEY_FRAME_INTERVAL];
+        public int[] FrameSizes = new int[KEY_FRAME_INTERVAL];
+        public float[] FrameTimings = new float[KEY_FRAME_INTERVAL];
 
 		public ReplayHeader Header;
 		public long[]		ChunkPositions;
@@ -39,7 +39,7 @@ namespace DepricatedRetimed {
                 if (replayReader.Header.FrameCount < 0)
                     throw new InvalidDataException("Invalid replay frame count: " + replayReader.Header.FrameCount);
 
-                var chunkCount = Mathf.CeilToInt(replayReader.Header.FrameCount / 30f);
+                var chunkCount = Mathf.CeilToInt(replayReader.Header.FrameCount / (float)KEY_FRAME_INTERVAL);
                 replayReader.ChunkCount = chunkCount;
                 replayReader.ChunkTimings = new float[chunkCount];
                 replayReader.ChunkSizes = new int[chunkCount];
@@ -95,7 +95,7 @@ namespace DepricatedRetimed {
             CompressedBuffer.Clear();
             CompressedBuffer.WriteBytes(Handle, dataLength);
 
-            CurrentChunkFrameCount = index < ChunkCount - 1 ? 30 : Header.FrameCount - index * 30;
+            CurrentChunkFrameCount = index < ChunkCount - 1 ? KEY_FRAME_INTERVAL : Header.FrameCount - index * KEY_FRAME_INTERVAL;
 
             CompressedBuffer.Index = 0;
             for (int i = 0; i < CurrentChunkFrameCount; i++) {
@@ -142,11 +142,11 @@ namespace DepricatedRetimed {
                     LoadChunkIfNecessary(i - 1);
                     for (int j = 1; j < CurrentChunkFrameCount; j++) {
                         if (FrameTimings[j] > time) {
-                            FrameIndex = ((i - 1) * 30 + j - 1);
+                            FrameIndex = ((i - 1) * KEY_FRAME_INTERVAL + j - 1);
                             return true;
                         }
                     }
-                    FrameIndex = ((i - 1) * 30 + CurrentChunkFrameCount - 1);
+                    FrameIndex = ((i - 1) * KEY_FRAME_INTERVAL + CurrentChunkFrameCount - 1);
                     return true;
                 }
             }
@@ -172,11 +172,11 @@ namespace DepricatedRetimed {
         }
 
         public static int FrameIndexToChunkIndex(int frameIndex) {
-            return Mathf.FloorToInt(frameIndex / 30f);
+            return Mathf.FloorToInt(frameIndex / (float)KEY_FRAME_INTERVAL);
         }
 
         public static int FrameIndexToRelativeFrameIndex(int frameIndex) {
-            return frameIndex % 30;
+            return frameIndex % KEY_FRAME_INTERVAL;
         }
 
 		public bool EndReached() {
