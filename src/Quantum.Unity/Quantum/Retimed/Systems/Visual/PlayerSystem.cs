@@ -23,7 +23,7 @@ public static class PlayerSystem
             }
         }
 
-        var previousFrameIndex = (predicted.Count + 1) % 6;
+        var previousFrameIndex = (predicted.Count + 1) % (QuantumWorld.FRAME_DELAY + 1);
 
         playerIterator = verified.GetAllPlayers();
 
