@@ -183,7 +183,7 @@ public static class TimeSystem
         var extraIterCount = 0;
         while (playerIterator.Next())
         {
-            var playerPosition = (Vector2)FPMathUtils.ToUnityVector2(Quantum.Retimed.Systems.PlayerSystem.CenterToRoot + playerIterator.Current->Transform2D.Position);
+            var playerPosition = FPMathUtils.ToUnityVector2(Quantum.Retimed.Systems.PlayerSystem.CenterToRoot + playerIterator.Current->Transform2D.Position);
             _cachedPlayerPositions[extraIterCount++] = playerPosition;
         }
         var playerCount = extraIterCount;
@@ -205,7 +205,7 @@ public static class TimeSystem
             for (int playerIndex = 0; playerIndex < playerCount; playerIndex++)
             {
                 // Check if player is in effect range
-                var diff = (Vector2)localTimeScale.Position - _cachedPlayerPositions[playerIndex];
+                var diff = localTimeScale.Position - _cachedPlayerPositions[playerIndex];
                 if (diff.x < settings.PlayerEffectRangeX && diff.x > -settings.PlayerEffectRangeX && diff.y < settings.PlayerEffectRangeY && diff.y > -settings.PlayerEffectRangeY)
                 {
                     overWritePlayer = playerIndex;
