@@ -9,7 +9,7 @@ public struct OnlineRoom {
 
     public void FetchRoomData() {
         if (PhotonNetwork.inRoom) {
-            Valid      = QuantumRoomHelper.TryGetValue(PhotonNetwork.room.CustomProperties, "nr", out NextRoomID);
+            Valid      = QuantumRoomHelper.TryGetValue(PhotonNetwork.room.CustomProperties, QuantumRoom.NEXT_ROOM_KEY, out NextRoomID);
             Players    = ArrayUtil.Select(PhotonNetwork.playerList, p => p.UserId);
             Region     = PhotonNetwork.CloudRegion;
             Debug.Log($"FetchingRoomData {PhotonNetwork.room.PlayerCount}");
