@@ -46,7 +46,7 @@ public class LocalTimeScale : IComponent
     public void Reset()
     {
         DefaultTimeScale = 1;
-        SlomotionTimeScale = .2f;
+        SlomotionTimeScale = TimeSystem.SLOMOTION_TIME_SCALE;
         Position = default(Vector2);
         Scale = 1;
         Time = 0;
