@@ -251,7 +251,7 @@ public static unsafe partial class UISystem {
             
             // Selection is based on player position in level selection
             if (levelSelection) {
-              direction = Game.Current.References.Camera.ScreenToWorldPoint(Input.mousePosition) - (Vector3) chatDisplay.Root.position;
+              direction = Game.Current.References.Camera.ScreenToWorldPoint(Input.mousePosition) - chatDisplay.Root.position;
             }
             if (direction.magnitude > 1) {
               // Find the four actions defined by the pad
