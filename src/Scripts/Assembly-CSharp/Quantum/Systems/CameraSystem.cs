@@ -34,15 +34,15 @@ public static class CameraSystem {
     if (backgroundComponents.Length > 0) {
       if (backgroundComponents[0].Target != null) {
         CameraPositionUnion cameraPosition = f.Global->CameraMovement.DefaultPosition;
-        float dizeMultiplier = camera.orthographicSize / cameraPosition.CameraPosition.OrthographicSize.AsFloat;
+        float sizeMultiplier = camera.orthographicSize / cameraPosition.CameraPosition.OrthographicSize.AsFloat;
         for (int i = 0; i < backgroundComponents.Length; i++) {
           LevelBackground component = backgroundComponents[i];
           Vector3 delta = component.StartPosition - cameraPosition.CameraPosition.Position.ToUnityVector3();
-          Vector3 newPosition = (camera.transform.position + delta * dizeMultiplier);
+          Vector3 newPosition = (camera.transform.position + delta * sizeMultiplier);
           newPosition.z = component.StartPosition.z;
           component.Target.position = Vector3.Lerp(component.StartPosition, newPosition, component.Speed);
 
-          Vector3 newSize = component.StartScale * dizeMultiplier;
+          Vector3 newSize = component.StartScale * sizeMultiplier;
           component.Target.localScale = Vector3.Lerp(component.StartScale, newSize, component.Speed);
         }
       }
