@@ -21,7 +21,7 @@ public static class EnemySystem
 			var enemy = enemyFilters.Enemy;
 			var localTime = enemyFilters.LocalTime;
 			var time = localTime->Time;
-			var speed = (float)localTime->Scale.AsFloat;
+			var speed = localTime->Scale.AsFloat;
 			var localEnemies = localComponents.GetLocalEnemy(enemyFilters.Current->EntityRef);
 			var enemyReferences = localEnemies.Instance;
 
@@ -71,7 +71,7 @@ public static class EnemySystem
 			bool running = false;
 			bool stunned = false;
 
-			walkerReferences.Animation.timeScale = (float)walker->LocalTime.Scale.AsFloat;
+			walkerReferences.Animation.timeScale = walker->LocalTime.Scale.AsFloat;
 
 			if (walkerGrounded)
 			{
@@ -129,13 +129,13 @@ public static class EnemySystem
 			if (walkerReferences.StunParticle != null)
 			{
                 walkerReferences.StunParticle.SetActive(stunned);
-                walkerReferences.StunParticle.transform.Rotate(walkerReferences.StunParticleRotation * (float)walker->LocalTime.Scale.AsFloat);
+                walkerReferences.StunParticle.transform.Rotate(walkerReferences.StunParticleRotation * walker->LocalTime.Scale.AsFloat);
 			}
 
             if (walkerReferences.RunSound != null)
             {
                 walkerReferences.RunSound.enabled = walker->Fields.State == WalkerState.Charging;
-                walkerReferences.RunSound.pitch = (float)walker->LocalTime.Scale.AsFloat;
+                walkerReferences.RunSound.pitch = walker->LocalTime.Scale.AsFloat;
             }
         }
 	}
@@ -183,7 +183,7 @@ public static class EnemySystem
                 var enemyShooting = flyer->EnemyShooting;
                 var targetPlayerEntity = flyer->EnemyTarget.TargetEntity;
 				var targetPlayer = f.GetEntity(targetPlayerEntity);
-				sniperReferences.Animation.timeScale = (float)flyer->LocalTime.Scale.AsFloat;
+				sniperReferences.Animation.timeScale = flyer->LocalTime.Scale.AsFloat;
                 if (enemyShooting.State == EnemyShootingState.AIM && targetPlayer != null)
                 {
                     sniperReferences.AimLine.enabled = true;
@@ -228,7 +228,7 @@ public static class EnemySystem
 
             }else if(localEnemy.Instance is FlyerReferences flyerReferences)
             {
-                flyerReferences.Animation.timeScale = (float)flyer->LocalTime.Scale.AsFloat;
+                flyerReferences.Animation.timeScale = flyer->LocalTime.Scale.AsFloat;
                 float speed = flyer->Fields.Velocity.X.AsFloat;
                 speed = Mathf.SmoothDampAngle(localEnemy.PreviousSpeed, speed, ref localEnemy.SpeedVelocity, flyerReferences.RotationSmooth);
                 localEnemy.PreviousSpeed = speed;
@@ -246,7 +246,7 @@ public static class EnemySystem
 
                 if (flyerReferences.PropellerSound != null)
                 {
-                    flyerReferences.PropellerSound.pitch = (float)flyer->LocalTime.Scale.AsFloat;
+                    flyerReferences.PropellerSound.pitch = flyer->LocalTime.Scale.AsFloat;
                 }
             }
         }
@@ -263,7 +263,7 @@ public static class EnemySystem
             jumpReferences.transform.position = jumper->Transform2D.Position.ToUnityVector3();
             var time = jumper->LocalTime.Time;
 
-            jumpReferences.Animation.timeScale = (float)jumper->LocalTime.Scale.AsFloat;
+            jumpReferences.Animation.timeScale = jumper->LocalTime.Scale.AsFloat;
 
             float timeToStateChange = (jumper->Fields.NextStateChange - time).AsFloat;
             float jumpTime = (time - jumper->Fields.JumpEndTime).AsFloat;
