@@ -52,15 +52,15 @@ public class SearchRoom : INetworkAction
         ErrorCode = null;
         ErrorMessageTerm = null;
         
-        var table = new Hashtable {{"mt", ((int) TargetMatchType).ToString()}, 
-            {"lp", _appendixPlayerCount.ToString()},
-            {"ep", _expectedUser}
+        var table = new Hashtable {{QuantumRoom.MATCH_TYPE_KEY, ((int) TargetMatchType).ToString()}, 
+            {QuantumRoom.APPENDIX_PLAYER_COUNT_KEY, _appendixPlayerCount.ToString()},
+            {QuantumRoom.EXPECTED_PLAYER_KEY, _expectedUser}
         };
         PhotonNetwork.SetPlayerCustomProperties(table);
 
         if (!PhotonNetwork.connected)
         {
-            PhotonNetwork.ConnectUsingSettings("1.20.1");
+            PhotonNetwork.ConnectUsingSettings(QuantumRoom.NETWORK_VERSION);
         }
         else if (PhotonNetwork.inRoom)
         {
@@ -123,11 +123,11 @@ public class SearchRoom : INetworkAction
                 var currentRoom = PhotonNetwork.room;
 
                 bool matchStart;
-                currentRoom.CustomProperties.TryGetValue("ms", out matchStart);
+                currentRoom.CustomProperties.TryGetValue(QuantumRoom.MATCH_START_KEY, out matchStart);
 
                 if (matchStart)
                 {
-                    if (currentRoom.CustomProperties.TryGetValue("mst", out double targetTime))
+                    if (currentRoom.CustomProperties.TryGetValue(QuantumRoom.MATCH_START_TIME, out double targetTime))
                     {
                         var remainingCount = targetTime.SubtractTime(PhotonNetwork.time);
                         if (PhotonNetwork.isMasterClient && remainingCount < 5 && currentRoom.IsOpen)
@@ -148,7 +148,7 @@ public class SearchRoom : INetworkAction
                 }
 
                 CheckForStart();
-                currentRoom.CustomProperties.TryGetValue("ms", out matchStart);
+                currentRoom.CustomProperties.TryGetValue(QuantumRoom.MATCH_START_KEY, out matchStart);
                 if (matchStart) goto case SearchRoomState.LeavingRoom;
 
                 EMatchType matchType = QuantumRoom.GetRoomMatchType();
@@ -185,7 +185,7 @@ public class SearchRoom : INetworkAction
     public void PerformeSearchRoom()
     {
         State = SearchRoomState.Joining;
-        var expr = $"({"C0"} & {(int) TargetMatchType}) != 0";
+        var expr = $"({QuantumRoom.MATCH_TYPE_SQL_KEY} & {(int) TargetMatchType}) != 0";
         PhotonNetwork.JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, QuantumRoom.DefaultSQLLobby, expr,
             _expectedUser);
     }
@@ -194,8 +194,8 @@ public class SearchRoom : INetworkAction
     {
         State = SearchRoomState.Creating;
         var aimedMaxPlayer = QuantumRoomHelper.MaxPlayerCount(TargetMatchType);
-        var table = CreateHashtable("C0", TargetMatchType);
-        table.Add("nr", Guid.NewGuid().ToString());
+        var table = CreateHashtable(QuantumRoom.MATCH_TYPE_SQL_KEY, TargetMatchType);
+        table.Add(QuantumRoom.NEXT_ROOM_KEY, Guid.NewGuid().ToString());
         var roomOptions = new RoomOptions
         {
             IsVisible = true,
@@ -203,7 +203,7 @@ public class SearchRoom : INetworkAction
             PublishUserId = true,
             MaxPlayers = (byte) aimedMaxPlayer,
             CustomRoomProperties = table,
-            CustomRoomPropertiesForLobby = new[] {"C0"}
+            CustomRoomPropertiesForLobby = new[] {QuantumRoom.MATCH_TYPE_SQL_KEY}
         };
         PhotonNetwork.CreateRoom(null, roomOptions,
             QuantumRoom.DefaultSQLLobby, _expectedUser);
@@ -264,7 +264,7 @@ public class SearchRoom : INetworkAction
 
         if (PhotonNetwork.inRoom && PhotonNetwork.isMasterClient)
         {
-            if (otherPlayer.CustomProperties.TryGetValue("ep", out string[] expectedPlayers))
+            if (otherPlayer.CustomProperties.TryGetValue(QuantumRoom.EXPECTED_PLAYER_KEY, out string[] expectedPlayers))
             {
                 var currentExpected = PhotonNetwork.room.ExpectedUsers;
                 var updateExpectedPlayers = currentExpected.RemoveAll(c => expectedPlayers.Contains(c)).ToArray();
@@ -287,7 +287,7 @@ public class SearchRoom : INetworkAction
 
     public static void SetRoomMatchType(EMatchType matchType)
     {
-        var table = CreateHashtable("C0", matchType);
+        var table = CreateHashtable(QuantumRoom.MATCH_TYPE_SQL_KEY, matchType);
         PhotonNetwork.room.SetCustomProperties(table);
         PhotonNetwork.room.MaxPlayers = QuantumRoomHelper.MaxPlayerCount(matchType);
     }
@@ -302,8 +302,8 @@ public class SearchRoom : INetworkAction
 
             var roomMatchType = QuantumRoom.GetRoomMatchType();
 
-            currentRoom.CustomProperties.TryGetValue("ms", out bool matchStart);
-            currentRoom.CustomProperties.TryGetValue("mst", out double startTargetTime);
+            currentRoom.CustomProperties.TryGetValue(QuantumRoom.MATCH_START_KEY, out bool matchStart);
+            currentRoom.CustomProperties.TryGetValue(QuantumRoom.MATCH_START_TIME, out double startTargetTime);
 
             if (playerCount > 2) // set to free for all if there are more than 2
             {
@@ -331,8 +331,8 @@ public class SearchRoom : INetworkAction
                 {
                     currentRoom.SetCustomProperties(new Hashtable
                     {
-                        {"ms", true},
-                        {"mst", newTargetTime}
+                        {QuantumRoom.MATCH_START_KEY, true},
+                        {QuantumRoom.MATCH_START_TIME, newTargetTime}
                     });
                 }
             }
@@ -340,7 +340,7 @@ public class SearchRoom : INetworkAction
             {
                 currentRoom.SetCustomProperties(new Hashtable
                 {
-                    {"ms", false}
+                    {QuantumRoom.MATCH_START_KEY, false}
                 });
             }
         }
