@@ -209,18 +209,18 @@ public static class InputHandler
 		bool controllerInput = false;
 
 
-		bool confirmDown = rewiredPlayer.GetButtonDown(7);
-		bool confirmUp = rewiredPlayer.GetButtonUp(7);
-		bool abortDown = rewiredPlayer.GetButtonDown(10);
-		bool abortUp = rewiredPlayer.GetButtonUp(10);
-		bool start = rewiredPlayer.GetButtonDown(5);
-		bool back = rewiredPlayer.GetButtonDown(6);
-		bool actionTop1 = rewiredPlayer.GetButtonDown(19);
-		bool actionTop2 = rewiredPlayer.GetButtonDown(20);
-		bool holdNavigateHorizontalUp = rewiredPlayer.GetButton(9);
-		bool holdNavigateHorizontalDown = rewiredPlayer.GetNegativeButton(9);
-		bool holdNavigateVerticalUp = rewiredPlayer.GetButton(13);
-		bool holdNavigateVerticalDown = rewiredPlayer.GetNegativeButton(13);
+		bool confirmDown = rewiredPlayer.GetButtonDown((int)KeyCodes.UiAccept);
+		bool confirmUp = rewiredPlayer.GetButtonUp((int)KeyCodes.UiAccept);
+		bool abortDown = rewiredPlayer.GetButtonDown((int)KeyCodes.UiAbort);
+		bool abortUp = rewiredPlayer.GetButtonUp((int)KeyCodes.UiAbort);
+		bool start = rewiredPlayer.GetButtonDown((int)GameAction.Pause);
+		bool back = rewiredPlayer.GetButtonDown((int)GameAction.WorldPause);
+		bool actionTop1 = rewiredPlayer.GetButtonDown((int)KeyCodes.ActionTop1);
+		bool actionTop2 = rewiredPlayer.GetButtonDown((int)KeyCodes.ActionTop2);
+		bool holdNavigateHorizontalUp = rewiredPlayer.GetButton((int)KeyCodes.UiRight);
+		bool holdNavigateHorizontalDown = rewiredPlayer.GetNegativeButton((int)KeyCodes.UiRight);
+		bool holdNavigateVerticalUp = rewiredPlayer.GetButton((int)KeyCodes.UiUp);
+		bool holdNavigateVerticalDown = rewiredPlayer.GetNegativeButton((int)KeyCodes.UiUp);
 
 		uiInput.ConfirmDown |= confirmDown;
 		uiInput.ConfirmUp |= confirmUp;
@@ -235,25 +235,25 @@ public static class InputHandler
 		uiInput.HoldNavigateUp |= holdNavigateVerticalUp;
 		uiInput.HoldNavigateDown |= holdNavigateVerticalDown;
 
-		if (rewiredPlayer.GetButtonDown(9))
+		if (rewiredPlayer.GetButtonDown((int)KeyCodes.UiRight))
 		{
 			uiInput.NavigateHorizontal = 1;
 			uiInput.NavigateRight = true;
 		}
 
-		if (rewiredPlayer.GetNegativeButtonDown(9))
+		if (rewiredPlayer.GetNegativeButtonDown((int)KeyCodes.UiRight))
 		{
 			uiInput.NavigateHorizontal = -1;
 			uiInput.NavigateLeft = true;
 		}
 
-		if (rewiredPlayer.GetButtonDown(13))
+		if (rewiredPlayer.GetButtonDown((int)KeyCodes.UiUp))
 		{
 			uiInput.NavigateVertical = 1;
 			uiInput.NavigateUp = true;
 		}
 
-		if (rewiredPlayer.GetNegativeButtonDown(13))
+		if (rewiredPlayer.GetNegativeButtonDown((int)KeyCodes.UiUp))
 		{
 			uiInput.NavigateVertical = -1;
 			uiInput.NavigateDown = true;
