@@ -13,13 +13,13 @@ public class SteamStatsWrapper : MonoBehaviour {
 	public static readonly int[] Steps = new int[] { 3, 5, 10, 50, 100 , 250, 300, 500, 1000, 1200, 2400, 2500, 3600, 10000 };
 
 	private static void OnUserStatsReceived(UserStatsReceived_t param) {
-		if ((ulong)param.m_nGameID == 760810) {
+		if (param.m_nGameID == SteamWrapper.GAME_ID) {
 			if (param.m_eResult == EResult.k_EResultOK) {
 				Debug.Log("Received stats and achievements from Steam");
 				_initialized = true;
 
 				if (SteamUserStats.GetStat("VERSION", out int version)) {
-					if (version < 11) {
+					if (version < SteamWrapper.VERSION) {
 						Debug.Log($"Resetting all stats currentVersion {version} target version {SteamWrapper.VERSION}");
 				
                         SteamUserStats.ResetAllStats(bAchievementsToo: true);
