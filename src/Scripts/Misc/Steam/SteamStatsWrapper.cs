@@ -179,13 +179,13 @@ public class SteamStatsWrapper : MonoBehaviour {
 
     private static int GetStat(string name)
     {
-        SteamUserStats.GetStat(name, out int deathCount);
-        return deathCount;
+        SteamUserStats.GetStat(name, out int value);
+        return value;
     }
 
     private static float GetFloatStat(string name)
     {
-        SteamUserStats.GetStat(name, out float deathCount);
-        return deathCount;
+        SteamUserStats.GetStat(name, out float value);
+        return value;
     }
 }
