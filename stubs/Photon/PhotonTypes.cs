@@ -19,11 +19,6 @@ namespace ExitGames.Client.Photon
 	}
 }
 
-namespace Photon.Analytics { }
-
-[System.AttributeUsage(System.AttributeTargets.Field | System.AttributeTargets.Property | System.AttributeTargets.Parameter)]
-public class NotNullAttribute : System.Attribute { }
-
 public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5, usw = 6, sa = 7, cae = 8, kr = 9, @in = 10, ru = 11, rue = 12 }
 public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
 public enum ServerConnection { MasterServer, GameServer, NameServer }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Photon.Analytics;
+using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Audio;
 
